@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace BradaRio.CustomControls
+{
+    /// <summary>
+    /// Adds no members of its own, so the type only serves to be told apart from a plain SearchBar.
+    /// </summary>
+    public class NumericSearchBar : SearchBar
+    {
+    }
+}

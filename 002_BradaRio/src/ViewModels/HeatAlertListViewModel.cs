@@ -1,0 +1,35 @@
+using AndroidX.Lifecycle;
+using BradaRio.Models;
+using BradaRio.Views;
+using ReactiveUI.Fody.Helpers;
+
+namespace BradaRio.ViewModels
+{
+    /// <summary>
+    /// Heat alert list on BaseAnimalListViewModel; the fourth column shows Flag rather than a queue
+    /// number.
+    /// </summary>
+    public class HeatAlertListViewModel : BaseAnimalListViewModel
+    {
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.HeatDate;
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.Flag;
+
+        [Reactive]
+        public override string Title { get; set; }
+
+        [Reactive]
+        public override string Icon { get; set; }
+
+        public override AlertType AlertType { get; protected set; } = AlertType.Heat;
+
+        /// <summary>
+        /// Marks the demo popup as a heat alert.
+        /// </summary>
+        private void HandleDemoMode()
+        {
+            DemoPopupAlertType = AlertType.Heat;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Reactive.Linq;
+using BradaRio.Models;
+using BradaRio.Translations;
+using BradaRio.Views;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+
+namespace BradaRio.ViewModels
+{
+	public class MilkingCowListViewModel : BaseAnimalListViewModel
+	{
+		/// <summary>
+		/// Reactive so changes to the title and icon notify bound views, which the base overrides
+		/// alone would not.
+		/// </summary>
+		[Reactive]
+		public override string Title { get; set; }
+		
+		[Reactive]
+		public override string Icon { get; set; }
+		
+		/// <summary>
+		/// The field layout and alert type are set only by this class or subclasses.
+		/// </summary>
+		public override AnimalListFieldType FirstField { get; protected set; }
+		public override AnimalListFieldType SecondField { get; protected set; }
+		public override AnimalListFieldType ThirdField { get; protected set; }
+		public override AnimalListFieldType FourthField { get; protected set; }
+		public override AlertType AlertType { get; protected set; }
+	}
+}

@@ -1,0 +1,35 @@
+using AndroidX.Lifecycle;
+using BradaRio.Models;
+using BradaRio.Views;
+using ReactiveUI.Fody.Helpers;
+
+namespace BradaRio.ViewModels
+{
+    /// <summary>
+    /// Transition alert list, with the columns AnimalId, LactNr, TransitionAlertDate and
+    /// TransitionAlertQueueNr.
+    /// </summary>
+    public class TransitionAlertsListViewModel : BaseGenericAnimalListViewModel
+    {
+        [Reactive]
+        public override string Title { get; set; }
+
+        [Reactive]
+        public override string Icon { get; set; }
+
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.TransitionAlertDate;
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.TransitionAlertQueueNr;
+
+        public override AlertType AlertType { get; protected set; } = AlertType.TransitionAlert;
+
+        /// <summary>
+        /// Marks the demo popup as a transition alert.
+        /// </summary>
+        private void HandleDemoMode()
+        {
+            DemoPopupAlertType = AlertType.TransitionAlert;
+        }
+    }
+}
