@@ -29,7 +29,7 @@ namespace BradaRio.Infrastructure.Shared
             ("DeveloperLocalEmulator", "https://10.0.2.2/bradario.api", "<DEV_AADB2C_CLIENT_ID>")
         }.AsReadOnly();
 
-        IReadOnlyList<(string Alias, string ApiUrl, string AADB2CclientId)> IApiBaseUrlService.AvailableApiUrls => AvailableApiUrls;
+        IReadOnlyList<(string alias, string apiUrl, string websiteUrl)> IApiBaseUrlService.AvailableApiUrls => AvailableApiUrls;
 
         private readonly IKeyValueStoreService _keyValueStore;
 
