@@ -26,7 +26,7 @@ namespace BradaRio.Infrastructure.Shared
             ("Beta", "https://sensor.beta-herd.example/bradario.api", "<BETA_AADB2C_CLIENT_ID>"),
             ("Beta-01", "https://sensor-01.beta-herd.example/bradario.api", "<BETA_AADB2C_CLIENT_ID>"),
             ("Dev", "https://sensor.dev-herd.example/bradario.api", "<DEV_AADB2C_CLIENT_ID>"),
-            ("DeveloperLocalEmulator", "https://10.0.2.2/bradario.api", "<DEV_AADB2C_CLIENT_ID>")
+            ("DeveloperLocalEmulator", Environment.GetEnvironmentVariable("BRADARIO_LOCAL_API_URL") ?? "https://10.0.2.2/bradario.api", "<DEV_AADB2C_CLIENT_ID>")
         }.AsReadOnly();
 
         IReadOnlyList<(string alias, string apiUrl, string websiteUrl)> IApiBaseUrlService.AvailableApiUrls => AvailableApiUrls;

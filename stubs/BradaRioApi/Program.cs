@@ -48,12 +48,14 @@ namespace BradaRioApi
     public static class Program
     {
         static Seed Db;
-        static readonly Dictionary<string, HashSet<long>> Acknowledged = new();
 
         // The calls whose Headers attribute names Api-Version 2; every other call sends 1.
         static readonly Regex Version2 = new(@"^(GET /private/(animals|security|transitionAlerts|animals/\d+/behaviour/activity)|(POST|PUT) /private/notificationsettings(/[^/]+)?)$", RegexOptions.IgnoreCase);
 
-        public static void Main(string[] args)
+        public static void Main(string[] args) => Build(args).Run();
+
+        // Tests may start the server in-process: Build(args).StartAsync().
+        public static WebApplication Build(string[] args)
         {
             var port = Environment.GetEnvironmentVariable("BRADARIO_API_PORT") ?? "5080";
             var maintenance = Environment.GetEnvironmentVariable("BRADARIO_API_MAINTENANCE") == "1";
@@ -334,9 +336,9 @@ namespace BradaRioApi
             app.MapPost("/private/acknowledgenotifications/{id}", (string id, AckIn body) =>
             {
                 if (!Db.Installations.ContainsKey(id)) return Results.NotFound();
-                if (!Acknowledged.ContainsKey(id)) Acknowledged[id] = new HashSet<long>();
-                Acknowledged[id].UnionWith(body?.Notifications ?? Array.Empty<long>());
-                return Results.Ok(new { acknowledged = Acknowledged[id].Count });
+                if (!Db.Acknowledged.ContainsKey(id)) Db.Acknowledged[id] = new HashSet<long>();
+                Db.Acknowledged[id].UnionWith(body?.Notifications ?? Array.Empty<long>());
+                return Results.Ok(new { acknowledged = Db.Acknowledged[id].Count });
             });
 
             app.MapGet("/private/groups", (HttpContext h) => Results.Ok(GroupsOf(h).Select(g => new { id = g.Id, name = g.Name })));
@@ -414,7 +416,7 @@ namespace BradaRioApi
                 });
             });
 
-            app.Run();
+            return app;
         }
 
         // Bearer token of the sign-in stand-in, company header, Api-Version and paging are checked

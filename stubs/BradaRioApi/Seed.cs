@@ -23,9 +23,10 @@ namespace BradaRioApi
         public List<Command> Commands = new();
         public List<SettingsCategory> Settings = new();
         public EndOfLife EndOfLife = new();
+        public Dictionary<string, System.Text.Json.Nodes.JsonObject> Installations = new();
+        public Dictionary<string, HashSet<long>> Acknowledged = new();
 
         public static DateTime Start;
-        public Dictionary<string, System.Text.Json.Nodes.JsonObject> Installations = new();
 
         public static DateTime? Ago(double? days) => days == null ? null : Start.AddDays(-days.Value);
         public static DateTime? HoursAgo(double? hours) => hours == null ? null : Start.AddHours(-hours.Value);
@@ -67,7 +68,7 @@ namespace BradaRioApi
 
     public class Account
     {
-        public string Email, Name, Oid, Role;
+        public string Email, Name, Role;
         public long UserId;
         public List<string> Companies = new();
     }
