@@ -27,7 +27,6 @@ namespace AndroidHost.Device
         static readonly List<(Context Context, BroadcastReceiver Receiver, IntentFilter Filter)> _receivers =
             new List<(Context, BroadcastReceiver, IntentFilter)>();
         static readonly HashSet<string> _granted = new HashSet<string>();
-        static readonly Dictionary<string, object> _systemServices = new Dictionary<string, object>();
         static Assembly _app;
         static XElement _manifest;
         static int _startId;
@@ -97,15 +96,17 @@ namespace AndroidHost.Device
         /// <summary>Runs the action on the UI thread, now when already on it.</summary>
         public static void RunOnUiThread(Action action)
         {
-            // TODO: run at once on the UI thread, else UiThread.Post (androidres).
-            action();
+            if (UiThread.IsMainThread)
+            {
+                action();
+            }
+            else
+            {
+                UiThread.Post(action);
+            }
         }
 
-        static void Post(Action action)
-        {
-            // TODO: UiThread.Post (androidres).
-            action();
-        }
+        static void Post(Action action) => UiThread.Post(action);
 
         /// <summary>The user pressed the back key.</summary>
         public static void Back() => Post(() => Current?.OnBackPressed());
@@ -326,21 +327,15 @@ namespace AndroidHost.Device
             });
         }
 
-        internal static object GetSystemService(Context context, string name)
+        internal static object GetSystemService(Context context, string name) => name switch
         {
-            lock (_systemServices)
-            {
-                return _systemServices.TryGetValue(name, out var service) ? service : null;
-            }
-        }
-
-        /// <summary>Installs a system service (the notification manager, the USB manager, ...).</summary>
-        internal static void AddSystemService(string name, object service)
-        {
-            lock (_systemServices)
-            {
-                _systemServices[name] = service;
-            }
-        }
+            Context.NotificationService => NotificationManager.FromContext(context),
+            Context.UsbService => Android.Hardware.Usb.UsbManager.Instance,
+            Context.InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+            Context.LayoutInflaterService => Android.Views.LayoutInflater.From(context),
+            Context.VibratorService => Vibrator.FromContext(context),
+            Context.ActivityService => new ActivityManager(),
+            _ => null,
+        };
     }
 }

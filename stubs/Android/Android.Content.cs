@@ -16,8 +16,6 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string ActivityService = "activity";
-        public const string AudioService = "audio";
-        public const string ConnectivityService = "connectivity";
         public const string InputMethodService = "input_method";
         public const string LayoutInflaterService = "layout_inflater";
         public const string NotificationService = "notification";
@@ -43,6 +41,11 @@ namespace Android.Content
 
         public virtual Resources Resources => Resources.System;
 
+        public virtual Resources.Theme Theme => Resources.Theme.Default;
+
+        /// <summary>The context this one wraps: on this device every component runs on the application.</summary>
+        public virtual Context BaseContext => ApplicationContext;
+
         public virtual object GetSystemService(string name) => ActivityThread.GetSystemService(this, name);
 
         public virtual void StartActivity(Intent intent) => ActivityThread.StartActivity(this, intent, -1);
@@ -59,6 +62,9 @@ namespace Android.Content
         public virtual void SendBroadcast(Intent intent) => ActivityThread.SendBroadcast(intent);
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) =>
+            ActivityThread.RegisterReceiver(this, receiver, filter);
+
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) =>
             ActivityThread.RegisterReceiver(this, receiver, filter);
 
         public virtual void UnregisterReceiver(BroadcastReceiver receiver) => ActivityThread.UnregisterReceiver(receiver);
@@ -86,8 +92,16 @@ namespace Android.Content
     }
 
     [Flags]
+    public enum ReceiverFlags
+    {
+        Exported = 2,
+        NotExported = 4,
+    }
+
+    [Flags]
     public enum ActivityFlags
     {
+        ReorderToFront = 0x00020000,
         ClearTop = 0x04000000,
         NewTask = 0x10000000,
         SingleTop = 0x20000000,
@@ -133,6 +147,7 @@ namespace Android.Content
             Component = other.Component;
             Flags = other.Flags;
             Data = other.Data;
+            Package = other.Package;
             if (other._extras != null)
             {
                 _extras = new Bundle(other._extras);
@@ -147,6 +162,8 @@ namespace Android.Content
 
         public Android.Net.Uri Data { get; set; }
 
+        public string Package { get; private set; }
+
         /// <summary>A copy of the extras, or null when there are none (as on Android).</summary>
         public Bundle Extras => _extras == null ? null : new Bundle(_extras);
 
@@ -159,6 +176,12 @@ namespace Android.Content
         public Intent SetAction(string action)
         {
             Action = action;
+            return this;
+        }
+
+        public Intent SetPackage(string packageName)
+        {
+            Package = packageName;
             return this;
         }
 
@@ -322,6 +345,18 @@ namespace Android.Content.Res
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
         public AssetManager Assets { get; } = new AssetManager();
+
+        public class Theme : Java.Lang.Object
+        {
+            internal static readonly Theme Default = new Theme();
+
+            /// <summary>The theme's value of the attribute: here the attribute's own resource.</summary>
+            public bool ResolveAttribute(int resid, Android.Util.TypedValue outValue, bool resolveRefs)
+            {
+                outValue.ResourceId = resid;
+                return true;
+            }
+        }
     }
 
     /// <summary>The app's assets: the files under Assets/ in the app's folder.</summary>

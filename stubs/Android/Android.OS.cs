@@ -75,12 +75,23 @@ namespace Android.OS
     {
     }
 
+    /// <summary>The vibration motor: each vibration is written to the device log.</summary>
+    public class Vibrator : Java.Lang.Object
+    {
+        static readonly Vibrator Instance = new Vibrator();
+
+        public static Vibrator FromContext(Android.Content.Context context) => Instance;
+
+        public void Vibrate(long milliseconds) => AndroidHost.Device.DeviceScreen.Log("Vibrator", $"vibrate {milliseconds} ms");
+    }
+
     public enum BuildVersionCodes
     {
         Lollipop = 21,
         M = 23,
         N = 24,
         O = 26,
+        OMr1 = 27,
         P = 28,
         Q = 29,
         R = 30,

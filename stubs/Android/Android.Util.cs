@@ -21,6 +21,11 @@ namespace Android.Util
         }
     }
 
+    public interface IAttributeSet : Android.Runtime.IJavaObject
+    {
+        string GetAttributeValue(string namespaceUri, string name);
+    }
+
     public class DisplayMetrics : Java.Lang.Object
     {
         /// <summary>A 420 dpi phone screen: 2.625 pixels per dip.</summary>

@@ -92,6 +92,30 @@ namespace Java.Lang
         }
     }
 
+    public class SecurityException : Exception
+    {
+        public SecurityException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    public class IllegalStateException : Exception
+    {
+        public IllegalStateException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    public class IndexOutOfBoundsException : Exception
+    {
+        public IndexOutOfBoundsException(string message)
+            : base(message)
+        {
+        }
+    }
+
     public static class Character
     {
         public static string ToString(char c) => c.ToString();
