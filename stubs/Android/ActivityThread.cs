@@ -13,6 +13,7 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
 
 namespace AndroidHost.Device
 {
@@ -110,6 +111,24 @@ namespace AndroidHost.Device
 
         /// <summary>The user pressed the back key.</summary>
         public static void Back() => Post(() => Current?.OnBackPressed());
+
+        /// <summary>The options menu of the current activity, as the action bar shows it (null when it shows none).</summary>
+        public static IMenu OptionsMenu()
+        {
+            var activity = Current;
+            if (activity != null && activity.OptionsMenu == null)
+            {
+                var menu = new Menu();
+                activity.OptionsMenu = activity.PerformCreateOptionsMenu(menu) ? menu : new Menu();
+            }
+            return activity?.OptionsMenu;
+        }
+
+        /// <summary>The user tapped an item of the options menu.</summary>
+        public static void SelectMenuItem(IMenuItem item) => Post(() => Current?.PerformOptionsItemSelected(item));
+
+        /// <summary>The user tapped the action bar's up (home) button.</summary>
+        public static void Up() => SelectMenuItem(new Menu().Add(0, Android.Resource.Id.Home, 0, "Up"));
 
         internal static void StartActivity(Context from, Intent intent, int requestCode)
         {

@@ -111,9 +111,14 @@ namespace Android.App
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
-        public void InvalidateOptionsMenu()
-        {
-        }
+        /// <summary>The options menu, made once and kept until invalidated, as Android keeps it.</summary>
+        internal IMenu OptionsMenu;
+
+        public void InvalidateOptionsMenu() => OptionsMenu = null;
+
+        internal virtual bool PerformCreateOptionsMenu(IMenu menu) => OnCreateOptionsMenu(menu);
+
+        internal virtual bool PerformOptionsItemSelected(IMenuItem item) => Menu.InvokeListener(item) || OnOptionsItemSelected(item);
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
