@@ -15,8 +15,6 @@ public class ModuleWeaver : BaseModuleWeaver
         yield return "ReactiveUI";
     }
 
-    public override bool ShouldCleanReference => false;
-
     public override void Execute()
     {
         var raiseAndSet = ModuleDefinition.ImportReference(FindTypeDefinition("ReactiveUI.IReactiveObjectExtensions").Methods
