@@ -21,6 +21,8 @@ namespace BradaRio.ViewModels
 		public AnimalListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
 			: base(parentViewModel, (model) => true)
 		{
+			Title = Translations.Translations.AllCows;
+			Icon = "List.png";
 		}
 
 		#endregion

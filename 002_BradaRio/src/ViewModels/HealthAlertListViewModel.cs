@@ -2,6 +2,7 @@ using AndroidX.Lifecycle;
 using BradaRio.Models;
 using BradaRio.Views;
 using ReactiveUI.Fody.Helpers;
+using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
 {
@@ -11,6 +12,17 @@ namespace BradaRio.ViewModels
     /// </summary>
     public class HealthAlertListViewModel : BaseGenericAnimalListViewModel
     {
+        /// <summary>
+        /// Animals with a health alert that is not snoozed.
+        /// </summary>
+        public HealthAlertListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => model.Alert?.HealthAlertDateTime != null)
+        {
+            Title = Translations.Translations.HealthAlerts;
+            Icon = "List.png";
+            ExplanationTextButtonCommand = new Command(HandleDemoMode);
+        }
+
         [Reactive]
         public override string Title { get; set; }
 

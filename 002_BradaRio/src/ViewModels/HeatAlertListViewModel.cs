@@ -2,19 +2,28 @@ using AndroidX.Lifecycle;
 using BradaRio.Models;
 using BradaRio.Views;
 using ReactiveUI.Fody.Helpers;
+using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Heat alert list on BaseAnimalListViewModel; the fourth column shows Flag rather than a queue
-    /// number.
+    /// Animals with a heat alert that is not snoozed; the fourth column shows the days since the
+    /// last insemination.
     /// </summary>
     public class HeatAlertListViewModel : BaseAnimalListViewModel
     {
-        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
-        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
-        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.HeatDate;
-        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.Flag;
+        public HeatAlertListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => model.Alert?.HeatAlertDateTime != null)
+        {
+            Title = Translations.Translations.HeatAlerts;
+            Icon = "List.png";
+            ExplanationTextButtonCommand = new Command(HandleDemoMode);
+        }
+
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.FertilityState;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.DaysInMilking;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.LactationNumber;
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.DaysSinceLastInseminationDate;
 
         [Reactive]
         public override string Title { get; set; }

@@ -14,6 +14,13 @@ namespace BradaRio.ViewModels
     /// </summary>
     public class NotLinkedCowListViewModel : BaseAnimalListViewModel
     {
+        public NotLinkedCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => string.IsNullOrWhiteSpace(model.DeviceId))
+        {
+            Title = Translations.Translations.NotLinked;
+            Icon = "List.png";
+        }
+
         [Reactive] public override string Title { get; set; }
         [Reactive] public override string Icon { get; set; }
         
@@ -21,11 +28,11 @@ namespace BradaRio.ViewModels
         /// The field slots and AlertType have protected setters, so only derived code can change
         /// which columns this list shows.
         /// </summary>
-        public override AnimalListFieldType FirstField { get; protected set; }
-        public override AnimalListFieldType SecondField { get; protected set; }
-        public override AnimalListFieldType ThirdField { get; protected set; }
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.FertilityState;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.DaysInMilking;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.LactationNumber;
 
         public override AnimalListFieldType FourthField { get; protected set; }
-        public override AlertType AlertType { get; protected set; }
+        public override AlertType AlertType { get; protected set; } = AlertType.Any;
     }
 }

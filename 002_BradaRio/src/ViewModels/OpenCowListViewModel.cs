@@ -51,5 +51,17 @@ namespace BradaRio.ViewModels
             double MaxDil = SettingsUtil.GetSetting(SettingsCategories.CowMgr, SettingsTypes.OpenKoeienMaxDil, defaultValue: 200d);
             return new OpenCowListViewModel(parent, openCowsMinDil: MinDil, openCowsMaxDil: MaxDil);
         }
+
+        /// <summary>
+        /// Open animals (IsOpen) whose days in milk lie within the window, both ends included.
+        /// </summary>
+        public OpenCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel, double openCowsMinDil, double openCowsMaxDil)
+            : base(parentViewModel, model => model.IsOpen()
+                                             && model.DaysInMilkClientCalc >= openCowsMinDil
+                                             && model.DaysInMilkClientCalc <= openCowsMaxDil)
+        {
+            Title = Translations.Translations.OpenCows;
+            Icon = "List.png";
+        }
     }
 }

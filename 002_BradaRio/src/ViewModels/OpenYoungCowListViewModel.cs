@@ -31,6 +31,16 @@ namespace BradaRio.ViewModels
             return new OpenYoungCowListViewModel(parent, minDatum);
         }
 
+        /// <summary>
+        /// Open young stock (IsYoung, IsOpen) born before the cutoff date.
+        /// </summary>
+        public OpenYoungCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel, DateTime minDatum)
+            : base(parentViewModel, model => model.IsYoung && model.IsOpen() && model.DateOfBirth < minDatum)
+        {
+            Title = Translations.Translations.OpenYoungStock;
+            Icon = "List.png";
+        }
+
         #region Bindable Properties
 
         #region MyTitle
@@ -59,32 +69,32 @@ namespace BradaRio.ViewModels
 
         #region FirstField
 
-        public override AnimalListFieldType FirstField { get; protected set; }
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.FertilityState;
 
         #endregion
 
         #region SecondField
 
-        public override AnimalListFieldType SecondField { get; protected set; }
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.Age;
 
         #endregion
 
 
         #region ThirdField
-        public override AnimalListFieldType ThirdField { get; protected set; }
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.NumberOfInseminations;
 
         #endregion
 
 
         #region FourthField
-        public override AnimalListFieldType FourthField { get; protected set; }
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.DaysSinceLastInseminationDate;
 
         #endregion
 
 
         #region Alert
 
-        public override AlertType AlertType { get; protected set; }
+        public override AlertType AlertType { get; protected set; } = AlertType.Any;
 
         #endregion
 

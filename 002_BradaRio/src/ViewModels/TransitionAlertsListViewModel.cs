@@ -2,25 +2,28 @@ using AndroidX.Lifecycle;
 using BradaRio.Models;
 using BradaRio.Views;
 using ReactiveUI.Fody.Helpers;
+using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Transition alert list, with the columns AnimalId, LactNr, TransitionAlertDate and
-    /// TransitionAlertQueueNr.
+    /// Animals with a transition alert that is not snoozed, with the generic columns.
     /// </summary>
     public class TransitionAlertsListViewModel : BaseGenericAnimalListViewModel
     {
+        public TransitionAlertsListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => model.TransitionAlert?.LastAlertDate != null)
+        {
+            Title = Translations.Translations.TransitionAlerts;
+            Icon = "List.png";
+            ExplanationTextButtonCommand = new Command(HandleDemoMode);
+        }
+
         [Reactive]
         public override string Title { get; set; }
 
         [Reactive]
         public override string Icon { get; set; }
-
-        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
-        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
-        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.TransitionAlertDate;
-        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.TransitionAlertQueueNr;
 
         public override AlertType AlertType { get; protected set; } = AlertType.TransitionAlert;
 

@@ -46,7 +46,7 @@ namespace BradaRio.Views
             _analyticsHelper = new PageAnalyticsHelper("ModuleCollectionCarouselPage");
 
             _analyticsHelper.StartViewModelConstructor();
-            ViewModel = new ModuleCollectionCarouselViewModel(null, null, navigateToAlerts: true);
+            ViewModel = new ModuleCollectionCarouselViewModel(null, null, excludeGroups: true);
 
             // Subscribed before InitializeCommand runs, so the animal count is already recorded
             // when OnDataReady reports it to analytics.
@@ -195,9 +195,9 @@ namespace BradaRio.Views
             // nothing under any other main page.
             if (Application.Current.MainPage is not MasterDetailHomePage masterdetail) return;
 
-            // A separate view model, sorted by animal number and not opening alerts, so sorting in
-            // the search list leaves this carousel's order untouched.
-            var newModuleCollectionCarouselViewModel = new ModuleCollectionCarouselViewModel(null, null, navigateToAlerts: false)
+            // A separate view model, sorted by animal number and not limited to the selected
+            // groups, so sorting in the search list leaves this carousel's order untouched.
+            var newModuleCollectionCarouselViewModel = new ModuleCollectionCarouselViewModel(null, null, excludeGroups: false)
             {
                 OrderProperty = OrderColumn.AnimalNr
             };
