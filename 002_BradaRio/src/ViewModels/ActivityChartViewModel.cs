@@ -77,6 +77,25 @@ namespace BradaRio.ViewModels
 
         #endregion
 
+        public ActivityChartViewModel(AnimalModel animalToShow) : base(TimeSpan.FromDays(31))
+        {
+            Title = Translations.Translations.Activity;
+            Icon = "combo_chart.png";
+            _cachingDuration = DateTimeOffset.Now.AddHours(AppConfig.ChartCachingDurationInHours);
+
+            LoadChart = ReactiveCommand.CreateFromTask(Load);
+            LoadChart.ThrownExceptions.Subscribe(OnLoadError);
+            FetchChart = ReactiveCommand.CreateFromTask(Fetch);
+            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnChartFetched);
+            FetchChart.ThrownExceptions.Subscribe(OnFetchError);
+            Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnChartLoaded);
+
+            this.WhenAnyValue(x => x.Animal).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
+            this.WhenAnyValue(x => x.ChartData).Where(x => x != null).Subscribe(OnChartDataChanged);
+
+            Animal = animalToShow;
+        }
+
         private string? ActivityCacheKey => Animal == null ? null : $"ActivityChart_Activity_{Animal.Id}";
 
         private static DateTime CalculateStartTime()

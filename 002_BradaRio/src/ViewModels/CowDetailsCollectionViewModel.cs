@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Reactive;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using BradaRio.Models;
 using ReactiveUI;
@@ -10,6 +12,24 @@ namespace BradaRio.ViewModels
     public class CowDetailsCollectionViewModel : ReactiveObject
     {
         private Subject<Unit> _collectionChanged;
+
+        /// <summary>
+        /// Previous and next are enabled only while a cow lies that way in the list; a new
+        /// position also announces the new current animal and title.
+        /// </summary>
+        public CowDetailsCollectionViewModel()
+        {
+            List = new List<AnimalModel>();
+            _collectionChanged = new Subject<Unit>();
+            PreviousCowCommand = ReactiveCommand.Create(Previous, this.WhenAnyValue(x => x.Position, i => i > 0));
+            NextCowCommand = ReactiveCommand.Create(Next, this.WhenAnyValue(x => x.Position)
+                .CombineLatest(_collectionChanged.StartWith(Unit.Default), CanMoveToNextAnimal));
+            this.WhenAnyValue(x => x.Position).Subscribe(_ =>
+            {
+                this.RaisePropertyChanged(nameof(CurrentAnimal));
+                this.RaisePropertyChanged(nameof(Title));
+            });
+        }
         
         public List<AnimalModel> List { get; private set; }
 

@@ -53,6 +53,26 @@ namespace BradaRio.ViewModels
         ICommand IChartViewModel.FetchChart => FetchChart;
         BaseChartModel IChartViewModel.ChartModel => ChartModel;
 
+        public CowNutritionChartViewModel(AnimalModel animalToShow) : base(TimeSpan.FromDays(30))
+        {
+            Title = Translations.Translations.Nutrition;
+            Icon = "nutrition.png";
+
+            LoadChart = ReactiveCommand.CreateFromTask(LoadCowNutritionChart);
+            LoadChart.ThrownExceptions.Subscribe(HandleException);
+            FetchChart = ReactiveCommand.CreateFromTask(FetchCowNutritionChart);
+            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnChartDataFetched);
+            FetchChart.ThrownExceptions.Subscribe(HandleFetchException);
+            var chartData = Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler);
+            chartData.Subscribe(UpdateViewModel);
+            chartData.Subscribe(UpdateViewModelD);
+
+            this.WhenAnyValue(x => x.Animal).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
+            this.WhenAnyValue(x => x.CowNutrition).Where(x => x != null).Subscribe(UpdateDashboardModel);
+
+            Animal = animalToShow;
+        }
+
         /// <summary>
         /// Null when no animal is set; the cache calls below then receive a null key.
         /// </summary>

@@ -35,6 +35,26 @@ namespace BradaRio.ViewModels
         System.Windows.Input.ICommand IChartViewModel.FetchChart => FetchChart;
         public ReactiveCommand<Unit, List<CowTransitionPeriodPageModel>> LoadChart { get; private set; }
         BaseChartModel IChartViewModel.ChartModel => ChartModel;
+        public CowTransitionPeriodChartViewModel(AnimalModel animalToShow) : base(TimeSpan.FromDays(_daysBack))
+        {
+            Title = Translations.Translations.TransitionPeriod;
+            Icon = "combo_chart.png";
+            _cachingDuration = DateTimeOffset.Now.AddHours(AppConfig.ChartCachingDurationInHours);
+
+            LoadChart = ReactiveCommand.CreateFromTask(LoadData);
+            LoadChart.ThrownExceptions.Subscribe(HandleLoadError);
+            FetchChart = ReactiveCommand.CreateFromTask(FetchData);
+            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(CacheResult);
+            FetchChart.ThrownExceptions.Subscribe(HandleFetchError);
+            Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(HandleFetchResult);
+
+            this.WhenAnyValue(x => x.Animal.TransitionAlert).Subscribe(UpdateExplanationText);
+            this.WhenAnyValue(x => x.Animal).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
+            this.WhenAnyValue(x => x.CowTransitionPeriodPageModel).Where(x => x != null).Subscribe(UpdateChart);
+
+            Animal = animalToShow;
+        }
+
         /// <summary>
         /// One cache entry per animal; null while no Animal is set, so loading requires Animal to
         /// be assigned.

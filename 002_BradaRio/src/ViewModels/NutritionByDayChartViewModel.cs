@@ -44,6 +44,30 @@ namespace BradaRio.ViewModels
         BaseChartModel IChartViewModel.ChartModel => ChartModel;
 
         /// <summary>
+        /// LoadChart reads the cache first (FetchObjectAsync); FetchChart always asks the API
+        /// (LoadObjectAsync).
+        /// </summary>
+        public NutritionByDayChartViewModel(GroupModel group) : base(TimeSpan.FromDays(25))
+        {
+            Title = Translations.Translations.Day;
+            Icon = "nutrition.png";
+            _cachingDuration = DateTimeOffset.Now.AddHours(AppConfig.ChartCachingDurationInHours);
+
+            LoadChart = ReactiveCommand.CreateFromTask(FetchObjectAsync);
+            LoadChart.ThrownExceptions.Subscribe(OnBeforeFailed);
+            FetchChart = ReactiveCommand.CreateFromTask(LoadObjectAsync);
+            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnObjectInserted);
+            FetchChart.ThrownExceptions.Subscribe(OnFetchFailed);
+            Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnNutritionProcessed);
+
+            this.WhenAnyValue(x => x.Group).Where(x => x != null).Subscribe(DetermineExplanationText());
+            this.WhenAnyValue(x => x.Group).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
+            this.WhenAnyValue(x => x.Nutrition).Where(x => x != null).Subscribe(OnLoadingNextData);
+
+            Group = group;
+        }
+
+        /// <summary>
         /// The key is per group, so switching groups never shows another group's cached chart. It
         /// is null when no group is set.
         /// </summary>

@@ -120,6 +120,26 @@ namespace BradaRio.ViewModels
 
         BaseChartModel IChartViewModel.ChartModel => this.ChartModel;
 
+        public NutritionByHourChartViewModel(GroupModel group) : base(TimeSpan.FromDays(2))
+        {
+            Title = Translations.Translations.Hour;
+            Icon = "nutrition.png";
+            _cachingDuration = DateTimeOffset.Now.AddHours(AppConfig.ChartCachingDurationInHours);
+
+            LoadChart = ReactiveCommand.CreateFromTask(LoadChartAsync);
+            LoadChart.ThrownExceptions.Subscribe(ShowLoadExceptionMessage);
+            FetchChart = ReactiveCommand.CreateFromTask(FetchChartAsync);
+            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(SetNutrition);
+            FetchChart.ThrownExceptions.Subscribe(ShowExceptionMessage);
+            Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(SetChartData);
+
+            this.WhenAnyValue(x => x.Group).Where(x => x != null).Subscribe(DetermineExplanationText());
+            this.WhenAnyValue(x => x.Group).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
+            this.WhenAnyValue(x => x.Nutrition).Where(x => x != null).Subscribe(SetChartModelData);
+
+            Group = group;
+        }
+
         /// <summary>
         /// Requests the last two days up to now, both ends in UTC and formatted with the invariant
         /// culture so the server string does not depend on the device locale.
@@ -130,8 +150,8 @@ namespace BradaRio.ViewModels
             var model = await (await apiServiceFactory.GetInstance())
                 .GetNutritionByHour(
                     groupId: this.Group.Id,
-                    fromDateServerTimeString: DateTime.UtcNow.AddDays(-2).ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture),
-                    toDateServerTimeString: DateTime.UtcNow.ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture)).ConfigureAwait(false);
+                    startDate: DateTime.UtcNow.AddDays(-2).ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture),
+                    endDate: DateTime.UtcNow.ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture)).ConfigureAwait(false);
 
             return model;
         }

@@ -9,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Linq;
+using Splat;
 
 namespace BradaRio.ViewModels
 {
@@ -27,6 +29,38 @@ namespace BradaRio.ViewModels
         [Reactive] public List<string> TemperatureOptions { get; set; }
         public List<KeyValuePair<string, List<KeyValuePair<string, string>>>> ManagementSettings { get; set; }
         public ReactiveCommand<Unit, Unit> NavigateToNotificationSettings { get; set; }
+
+        /// <summary>
+        /// The three switches are stored as soon as they change, under the keys the lists and
+        /// charts read.
+        /// </summary>
+        public SettingsPageViewModel(SecurityPageModel security)
+        {
+            Title = Translations.Settings;
+            Icon = "Settings.png";
+            ApiURL = Locator.Current.GetService<Core.Interfaces.IApiBaseUrlService>().CurrentBaseApiUrl;
+            LoggedInUser = Locator.Current.GetService<IAuthenticationService>().CurrentUsername;
+            Language = Translations.ThisLanguage;
+            TemperatureOptions = new List<string> { "°C", "°F" };
+
+            var settingsService = Locator.Current.GetService<SettingsService>();
+            FahrenheitEnabled = settingsService.GetSetting("SettingFahrenheitEnabled", false);
+            ShowAnimalName = settingsService.GetSetting("SettingShowAnimalName", false);
+            ShowActivityOnActivityChart = settingsService.GetSetting("SettingShowActivityOnActivityChart", true);
+            this.WhenAnyValue(x => x.FahrenheitEnabled).Skip(1).Subscribe(b => settingsService.SetSetting("SettingFahrenheitEnabled", b));
+            this.WhenAnyValue(x => x.ShowAnimalName).Skip(1).Subscribe(b => settingsService.SetSetting("SettingShowAnimalName", b));
+            this.WhenAnyValue(x => x.ShowActivityOnActivityChart).Skip(1).Subscribe(b => settingsService.SetSetting("SettingShowActivityOnActivityChart", b));
+
+            ManagementSettings = new List<KeyValuePair<string, List<KeyValuePair<string, string>>>>();
+            ManagementSettings_General();
+            ManagementSettings_Groups();
+            ManagementSettings_Heat();
+            ManagementSettings_Health();
+            ManagementSettings_FertilityInsights(security);
+            ManagementSettings_Nutrition(security);
+
+            NavigateToNotificationSettings = ReactiveCommand.Create(() => { });
+        }
 
         private static string DoubleToYesNo(double value)
         {

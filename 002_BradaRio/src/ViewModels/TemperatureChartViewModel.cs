@@ -47,6 +47,23 @@ namespace BradaRio.ViewModels
         public ReactiveCommand<Unit, TemperaturePageModel> LoadChart { get; private set; }
         BaseChartModel IChartViewModel.ChartModel => ChartModel;
 
+        public TemperatureChartViewModel(AnimalModel animalToShow) : base(TimeSpan.FromDays(30))
+        {
+            Title = Translations.Translations.Temperature;
+            Icon = "Temp_black.png";
+
+            LoadChart = ReactiveCommand.CreateFromTask(LoadData);
+            LoadChart.ThrownExceptions.Subscribe(OnLoadError);
+            FetchChart = ReactiveCommand.CreateFromTask(FetchData);
+            FetchChart.ThrownExceptions.Subscribe(OnFetchError);
+            Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnLoadData);
+
+            this.WhenAnyValue(x => x.Animal).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
+            this.WhenAnyValue(x => x.Temperature).Where(x => x != null).Subscribe(OnUpdateView);
+
+            Animal = animalToShow;
+        }
+
         /// <summary>
         /// Null when no animal is set; the cache lookup below relies on Animal being assigned
         /// first.
