@@ -19,6 +19,7 @@ namespace BradaRio.Views
             BindingContext = ViewModel;
 
             InitializeComponent();
+            groupsList.ItemTemplate = CreateItemTemplate();
 
             // scrollView exists only after InitializeComponent, so this subscription has to follow
             // it.
