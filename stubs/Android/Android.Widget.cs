@@ -343,6 +343,21 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>A search field: its query text and input type.</summary>
+    public class SearchView : LinearLayout
+    {
+        public SearchView(Context context)
+            : base(context)
+        {
+        }
+
+        public string Query { get; set; }
+
+        public InputTypes InputType { get; private set; }
+
+        public void SetInputType(InputTypes inputType) => InputType = inputType;
+    }
+
     public enum LayoutRules
     {
         AlignParentTop = 10,
