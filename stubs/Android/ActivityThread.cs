@@ -45,6 +45,10 @@ namespace AndroidHost.Device
                 ? dir
                 : Path.GetDirectoryName((_app ?? Assembly.GetEntryAssembly()).Location);
 
+        /// <summary>The app's private data folder (its files survive a restart of the app).</summary>
+        public static string DataDirectory =>
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "AndroidHost", Package.Name);
+
         /// <summary>The app's assembly (the one holding its Resource class and its components).</summary>
         public static Assembly AppAssembly => _app;
 
