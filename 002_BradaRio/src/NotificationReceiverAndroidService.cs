@@ -362,7 +362,7 @@ namespace BradaRio
 
             NotificationCompat.Builder notificationBuilder =
                 new NotificationCompat.Builder (this)
-                    .SetSmallIcon (Resources.Drawable.ic_bradario_notification_v5)
+                    .SetSmallIcon (Resource.Drawable.ic_bradario_notification_v5)
                     .SetContentTitle (Translations.Notifications.NOTIFICATION_TITLE)
                     .SetContentText (body)
                     .SetStyle (style)

@@ -211,6 +211,8 @@ namespace Android.Content
 
         public Intent PutExtra(string name, bool value) => Put(name, value);
 
+        public Intent PutExtra(string name, double value) => Put(name, value);
+
         public Intent PutExtra(string name, IParcelable value) => Put(name, value);
 
         public bool HasExtra(string name) => _extras?.ContainsKey(name) == true;

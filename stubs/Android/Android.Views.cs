@@ -138,6 +138,8 @@ namespace Android.Views
 
         public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : new Drawable(resid);
 
+        public static View Inflate(Context context, int resource, ViewGroup root) => LayoutInflater.From(context).Inflate(resource, root);
+
         public T FindViewById<T>(int id)
             where T : View => (T)FindViewTraversal(id);
 
@@ -608,5 +610,67 @@ namespace Android.Views.InputMethods
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => false;
 
         public bool HideSoftInputFromWindow(IBinder windowToken, int flags) => false;
+    }
+}
+
+namespace Android.InputMethodServices
+{
+    /// <summary>A keyboard layout read from the app's keyboard XML (Resources/xml): its keys' codes and labels.</summary>
+    public class Keyboard : Java.Lang.Object
+    {
+        static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        public Keyboard(Context context, int xmlLayoutResId)
+        {
+            Keys = AppResources.Load("xml", xmlLayoutResId).Root.Descendants("Key")
+                .Select(k => new Key(int.Parse(((string)k.Attribute(AndroidNs + "codes")).Split(',')[0]), (string)k.Attribute(AndroidNs + "keyLabel")))
+                .ToList();
+        }
+
+        public IList<Key> Keys { get; }
+
+        public class Key : Java.Lang.Object
+        {
+            public Key(int code, string label)
+            {
+                Codes = new[] { code };
+                Label = label;
+            }
+
+            public int[] Codes { get; }
+
+            public string Label { get; }
+        }
+    }
+
+    /// <summary>An on-screen keyboard: the device shows its keys and presses them.</summary>
+    public class KeyboardView : Android.Views.View
+    {
+        public KeyboardView(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+
+        public Keyboard Keyboard { get; set; }
+
+        public bool PreviewEnabled { get; set; }
+
+        public event EventHandler<KeyEventArgs> Key;
+
+        /// <summary>The user pressed the key with the code.</summary>
+        public void Press(int primaryCode) => Key?.Invoke(this, new KeyEventArgs(primaryCode, new[] { primaryCode }));
+
+        public class KeyEventArgs : EventArgs
+        {
+            public KeyEventArgs(int primaryCode, int[] keyCodes)
+            {
+                PrimaryCode = primaryCode;
+                KeyCodes = keyCodes;
+            }
+
+            public int PrimaryCode { get; }
+
+            public int[] KeyCodes { get; }
+        }
     }
 }

@@ -117,14 +117,13 @@ namespace Xamarin.Essentials
 
     public static class Browser
     {
-        public static Task<bool> OpenAsync(string uri) => OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
+        public static Task OpenAsync(string uri) => OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
 
         /// <summary>The browser opens the page, shown on the device screen until the user goes back.</summary>
-        public static Task<bool> OpenAsync(string uri, BrowserLaunchMode launchMode)
+        public static Task OpenAsync(string uri, BrowserLaunchMode launchMode)
         {
-            var page = new Uri(uri);
-            OtherApp.Show("Browser", page.ToString());
-            return Task.FromResult(true);
+            OtherApp.Show("Browser", new Uri(uri).ToString());
+            return Task.CompletedTask;
         }
     }
 

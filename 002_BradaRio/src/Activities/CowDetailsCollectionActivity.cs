@@ -220,9 +220,9 @@ namespace BradaRio.Activities
             public void Register()
             {
                 var filter = new IntentFilter();
-                filter.AddAction(FmcLocatorBackgroundService.IntentConnectedAction);
-                filter.AddAction(FmcLocatorBackgroundService.IntentDisconnectedAction);
-                filter.AddAction(FmcLocatorBackgroundService.IntentFmcPingAction);
+                filter.AddAction(FmcLocatorBackgroundService.ConnectedAction);
+                filter.AddAction(FmcLocatorBackgroundService.DisconnectedAction);
+                filter.AddAction(FmcLocatorBackgroundService.FmcPingAction);
                 LocalBroadcastManager.GetInstance(_parent).RegisterReceiver(this, filter);
                 this.Log().Debug("Registered");
             }
@@ -231,20 +231,20 @@ namespace BradaRio.Activities
             {
                 switch (intent!.Action)
                 {
-                    case FmcLocatorBackgroundService.IntentConnectedAction:
+                    case FmcLocatorBackgroundService.ConnectedAction:
                         this.Log().Debug("Received connected");
                         break;
-                    case FmcLocatorBackgroundService.IntentDisconnectedAction:
+                    case FmcLocatorBackgroundService.DisconnectedAction:
                         this.Log().Debug("Received disconnected");
                         break;
-                    case FmcLocatorBackgroundService.IntentFmcPingAction:
-                        var address = intent.GetStringExtra(FmcLocatorBackgroundService.IntentExtraMacAddress);
+                    case FmcLocatorBackgroundService.FmcPingAction:
+                        var address = intent.GetStringExtra(FmcLocatorBackgroundService.MacAddressExtra);
                         // Only pings from the collar of the cow currently shown are passed on; a
                         // missing LQI or power extra is read as 0.
                         if (address == _parent.ViewModel.CurrentAnimal.DeviceId)
                             _parent._fmcRowViewModel?.AddPing(
-                                intent.GetIntExtra(FmcLocatorBackgroundService.IntentExtraLqi, 0),
-                                intent.GetIntExtra(FmcLocatorBackgroundService.IntentExtraPowertxlevel, 0)
+                                intent.GetIntExtra(FmcLocatorBackgroundService.LqiExtra, 0),
+                                intent.GetIntExtra(FmcLocatorBackgroundService.PowerTxLevelExtra, 0)
                             );
                         break;
                 }

@@ -113,8 +113,8 @@ namespace BradaRio.Activities
 				// After the reason list changes, the spinner selection is moved back to the
 				// selected reason; IndexOf gives -1 if it is null or was removed.
 				Observable.FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
-						h => ViewModel.Reasons.CollectionChanged += h,
-						h => ViewModel.Reasons.CollectionChanged -= h)
+						h => ((INotifyCollectionChanged)ViewModel.Reasons).CollectionChanged += h,
+						h => ((INotifyCollectionChanged)ViewModel.Reasons).CollectionChanged -= h)
 					.Subscribe(count => ReasonSpinner.SetSelection(ViewModel.Reasons.IndexOf(ViewModel.SelectedReason)))
 					.DisposeWith(_viewDisposables);
 

@@ -42,14 +42,14 @@ namespace BradaRio.Views
             // Keeps up to 10 neighbouring tabs alive so they are not rebuilt on every tab switch.
             // This screen has at most 8 tabs, so all of them stay loaded. Raise this value if tabs
             // are added.
-            On<Android>().SetOffscreenPageLimit(_numberOfPagesKeepingInIdleState);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetOffscreenPageLimit(_numberOfPagesKeepingInIdleState);
             _pageAnalyticsHelper.StartViewModelConstructor();
             ViewModel = new CowDetailsCollectionViewModel();
             ViewModel.SetAnimals(animalList, intialAnimal);
             _pageAnalyticsHelper.FinishedViewModelConstructor();
             SetTitle();
             // Tabs change only by tapping or through the navigate commands. Swiping is turned off.
-            On<Android>().SetIsSwipePagingEnabled(false);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetIsSwipePagingEnabled(false);
             SelectedTabColor = Color.Black;
             UnselectedTabColor = Color.Gray;
 
