@@ -7,11 +7,16 @@ using BradaRio.Data;
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Animal list for dry cows showing fertility state, days before calving and lactation, with
-    /// no fourth column.
+    /// Animal list for dry cows showing ear tag, breed and dry-period start, with no fourth column.
     /// </summary>
     public class DryCowListViewModel : BaseAnimalListViewModel
     {
+        [Reactive]
+        public override string Title { get; set; }
+
+        [Reactive]
+        public override string Icon { get; set; }
+
         public DryCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
             : base(parentViewModel, model => model.IsDry)
         {
@@ -19,24 +24,17 @@ namespace BradaRio.ViewModels
             Icon = "List.png";
         }
 
-        [Reactive]
-        public override string Title { get; set; }
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.EarTagNumber;
 
-        [Reactive]
-        public override string Icon { get; set; }
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.Breed;
 
-
-        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.FertilityState;
-
-        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.DaysBeforeCalving;
-
-        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.LactationNumber;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.InDryPeriodSince;
 
         public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.None;
 
         /// <summary>
         /// Alerts of every type are included.
         /// </summary>
-        public override AlertType AlertType { get; protected set; } = AlertType.Any;
+        public override AlertType AlertType { get; protected set; } = AlertType.All;
     }
 }

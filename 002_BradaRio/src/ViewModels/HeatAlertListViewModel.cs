@@ -7,23 +7,15 @@ using Xamarin.Forms;
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Animals with a heat alert that is not snoozed; the fourth column shows the days since the
-    /// last insemination.
+    /// Heat alert list on BaseAnimalListViewModel; the fourth column shows Flag rather than a queue
+    /// number.
     /// </summary>
     public class HeatAlertListViewModel : BaseAnimalListViewModel
     {
-        public HeatAlertListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
-            : base(parentViewModel, model => model.Alert?.HeatAlertDateTime != null)
-        {
-            Title = Translations.Translations.HeatAlerts;
-            Icon = "List.png";
-            ExplanationTextButtonCommand = new Command(HandleDemoMode);
-        }
-
-        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.FertilityState;
-        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.DaysInMilking;
-        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.LactationNumber;
-        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.DaysSinceLastInseminationDate;
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.HeatDate;
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.Flag;
 
         [Reactive]
         public override string Title { get; set; }
@@ -32,6 +24,17 @@ namespace BradaRio.ViewModels
         public override string Icon { get; set; }
 
         public override AlertType AlertType { get; protected set; } = AlertType.Heat;
+
+        /// <summary>
+        /// Animals whose alert is not snoozed: snoozing clears its date (ResetSnoozedAlerts).
+        /// </summary>
+        public HeatAlertListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => model.Alert?.HeatAlertDateTime != null)
+        {
+            Title = Translations.Translations.HeatAlerts;
+            Icon = "List.png";
+            ExplanationTextButtonCommand = new Command(HandleDemoMode);
+        }
 
         /// <summary>
         /// Marks the demo popup as a heat alert.

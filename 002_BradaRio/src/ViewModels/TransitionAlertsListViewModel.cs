@@ -7,10 +7,27 @@ using Xamarin.Forms;
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Animals with a transition alert that is not snoozed, with the generic columns.
+    /// Transition alert list, with the columns AnimalId, LactNr, TransitionAlertDate and
+    /// TransitionAlertQueueNr.
     /// </summary>
     public class TransitionAlertsListViewModel : BaseGenericAnimalListViewModel
     {
+        [Reactive]
+        public override string Title { get; set; }
+
+        [Reactive]
+        public override string Icon { get; set; }
+
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.TransitionAlertDate;
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.TransitionAlertQueueNr;
+
+        public override AlertType AlertType { get; protected set; } = AlertType.TransitionAlert;
+
+        /// <summary>
+        /// Animals whose alert is not snoozed: snoozing clears its date (ResetSnoozedAlerts).
+        /// </summary>
         public TransitionAlertsListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
             : base(parentViewModel, model => model.TransitionAlert?.LastAlertDate != null)
         {
@@ -18,14 +35,6 @@ namespace BradaRio.ViewModels
             Icon = "List.png";
             ExplanationTextButtonCommand = new Command(HandleDemoMode);
         }
-
-        [Reactive]
-        public override string Title { get; set; }
-
-        [Reactive]
-        public override string Icon { get; set; }
-
-        public override AlertType AlertType { get; protected set; } = AlertType.TransitionAlert;
 
         /// <summary>
         /// Marks the demo popup as a transition alert.
