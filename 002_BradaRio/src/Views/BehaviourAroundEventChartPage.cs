@@ -7,7 +7,6 @@ using BradaRio.Enums;
 using BradaRio.Translations;
 using BradaRio.ViewModels;
 using Xamarin.Forms.Shapes;
-using BradaRio.CameraControl;
 using BradaRio.Demo;
 
 namespace BradaRio.Views

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using BradaRio.Api;
 using BradaRio.Helpers;
 using BradaRio.Models;
 using BradaRio.Utilities;

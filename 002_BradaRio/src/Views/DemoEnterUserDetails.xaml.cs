@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using BradaRio.Extensions;
 using BradaRio.Services;
 using BradaRio.ViewModels;
 using BradaRio.Views;

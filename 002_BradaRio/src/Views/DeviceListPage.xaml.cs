@@ -1,4 +1,3 @@
-using IServiceProvider = BradaRio.Services.IServiceProvider;
 using System;
 using System.Linq;
 using System.Reactive.Linq;
@@ -8,7 +7,6 @@ using BradaRio.Services;
 using BradaRio.ViewModels;
 using ReactiveUI;
 using System.Runtime.CompilerServices;
-using Translations = BradaRio.Translations.Translations;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -16,6 +14,8 @@ using Xamarin.Forms.Xaml;
 
 
 namespace BradaRio.Views;
+
+using Translations = BradaRio.Translations.Translations;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class DeviceListPage : ContentPage

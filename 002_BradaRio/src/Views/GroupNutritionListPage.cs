@@ -1,5 +1,4 @@
 using System;
-using BradaRio.DB;
 using BradaRio.Helpers;
 using BradaRio.Models;
 using BradaRio.Translations;

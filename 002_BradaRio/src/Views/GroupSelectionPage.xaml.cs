@@ -5,9 +5,10 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Translations = BradaRio.Translations.Translations;
 
 namespace BradaRio.Views;
+
+using Translations = BradaRio.Translations.Translations;
 
 public partial class GroupSelectionPage
 {
