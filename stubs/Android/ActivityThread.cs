@@ -54,25 +54,44 @@ namespace AndroidHost.Device
 
         public static Application Application { get; private set; }
 
-        public static PackageManager Package { get; private set; } = new PackageManager("app", "1.0", 1);
+        public static PackageManager Package { get; private set; } = new PackageManager("app", null, "1.0", 1);
 
         /// <summary>The activity on top of the back stack (the one on the screen).</summary>
-        public static Activity Current => _activities.LastOrDefault();
+        public static Activity Current
+        {
+            get
+            {
+                lock (_activities)
+                {
+                    return _activities.LastOrDefault();
+                }
+            }
+        }
 
-        public static IReadOnlyList<Activity> Activities => _activities.ToArray();
+        public static IReadOnlyList<Activity> Activities
+        {
+            get
+            {
+                lock (_activities)
+                {
+                    return _activities.ToArray();
+                }
+            }
+        }
 
         /// <summary>Installs and starts the app as Android does: its Application class through the
         /// (IntPtr, JniHandleOwnership) constructor and OnCreate, then the launcher activity of its manifest.</summary>
-        public static void Start(Assembly app)
+        public static void Start(Assembly app) => UiThread.Invoke(() =>
         {
             _app = app;
             string manifestFile = Path.Combine(AppDirectory, "AndroidManifest.xml");
             _manifest = XDocument.Load(manifestFile).Root;
+            var application = _manifest.Element("application");
             Package = new PackageManager(
                 (string)_manifest.Attribute("package"),
+                (string)application?.Attribute(AndroidNs + "label"),
                 (string)_manifest.Attribute(AndroidNs + "versionName"),
                 (int?)_manifest.Attribute(AndroidNs + "versionCode") ?? 1);
-            var application = _manifest.Element("application");
             Type appType = ComponentType((string)application?.Attribute(AndroidNs + "name"))
                 ?? app.GetTypes().FirstOrDefault(t => t.IsDefined(typeof(ApplicationAttribute)))
                 ?? typeof(Application);
@@ -84,7 +103,7 @@ namespace AndroidHost.Device
             Type launcherType = ComponentType((string)launcher?.Attribute(AndroidNs + "name"))
                 ?? throw new InvalidOperationException("The manifest names no launcher activity.");
             Post(() => Launch(Application, new Intent(Application, launcherType) { Action = "android.intent.action.MAIN" }, -1));
-        }
+        });
 
         /// <summary>The app's class for a manifest name: its [Activity(Name=...)], its full name, or a name starting with '.'.</summary>
         static Type ComponentType(string name)
@@ -117,7 +136,7 @@ namespace AndroidHost.Device
         public static void Back() => Post(() => Current?.OnBackPressed());
 
         /// <summary>The options menu of the current activity, as the action bar shows it (null when it shows none).</summary>
-        public static IMenu OptionsMenu()
+        public static IMenu OptionsMenu() => UiThread.Invoke(() =>
         {
             var activity = Current;
             if (activity != null && activity.OptionsMenu == null)
@@ -126,7 +145,7 @@ namespace AndroidHost.Device
                 activity.OptionsMenu = activity.PerformCreateOptionsMenu(menu) ? menu : new Menu();
             }
             return activity?.OptionsMenu;
-        }
+        });
 
         /// <summary>The user tapped an item of the options menu.</summary>
         public static void SelectMenuItem(IMenuItem item) => Post(() => Current?.PerformOptionsItemSelected(item));
@@ -155,11 +174,27 @@ namespace AndroidHost.Device
                 DeviceScreen.Show(dialog);
                 return;
             }
-            var existing = _activities.LastOrDefault(a => a.GetType() == type);
+            var existing = Activities.LastOrDefault(a => a.GetType() == type);
+            var previous = Current;
+            if (existing != null && existing != previous && intent.Flags.HasFlag(ActivityFlags.ReorderToFront))
+            {
+                previous.PerformPause();
+                lock (_activities)
+                {
+                    _activities.Remove(existing);
+                    _activities.Add(existing);
+                }
+                existing.Intent = intent;
+                existing.PerformNewIntent(intent);
+                existing.PerformStart();
+                existing.PerformResume();
+                previous.PerformStop();
+                return;
+            }
             bool singleTop = intent.Flags.HasFlag(ActivityFlags.SingleTop);
             if (existing != null && (intent.Flags.HasFlag(ActivityFlags.ClearTop) || (singleTop && existing == Current)))
             {
-                foreach (var above in _activities.SkipWhile(a => a != existing).Skip(1).Reverse().ToList())
+                foreach (var above in Activities.SkipWhile(a => a != existing).Skip(1).Reverse().ToList())
                 {
                     Remove(above);
                 }
@@ -171,13 +206,16 @@ namespace AndroidHost.Device
                 }
                 Remove(existing);
             }
-            var previous = Current;
+            previous = Current;
             previous?.PerformPause();
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             activity.RequestCode = requestCode;
             activity.Caller = from as Activity;
-            _activities.Add(activity);
+            lock (_activities)
+            {
+                _activities.Add(activity);
+            }
             activity.PerformCreate(null);
             activity.PerformStart();
             activity.PerformResume();
@@ -188,7 +226,7 @@ namespace AndroidHost.Device
 
         static void Remove(Activity activity)
         {
-            if (!_activities.Contains(activity))
+            if (!Activities.Contains(activity))
             {
                 return;
             }
@@ -197,7 +235,10 @@ namespace AndroidHost.Device
             {
                 activity.PerformPause();
             }
-            _activities.Remove(activity);
+            lock (_activities)
+            {
+                _activities.Remove(activity);
+            }
             if (top && Current != null)
             {
                 Current.PerformStart();
@@ -228,7 +269,7 @@ namespace AndroidHost.Device
                 }
                 var dialog = new DeviceDialog
                 {
-                    Title = $"Allow {Package.Name} to use {asked[index].Substring(asked[index].LastIndexOf('.') + 1)}?",
+                    Title = $"Allow {Package.Label} to use {asked[index].Substring(asked[index].LastIndexOf('.') + 1)}?",
                 };
                 dialog.Buttons.Add("Allow");
                 dialog.Buttons.Add("Don't allow");
@@ -325,15 +366,21 @@ namespace AndroidHost.Device
 
         internal static Intent RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
         {
-            _receivers.Add((context, receiver, filter));
+            lock (_receivers)
+            {
+                _receivers.Add((context, receiver, filter));
+            }
             return null;
         }
 
         internal static void UnregisterReceiver(BroadcastReceiver receiver)
         {
-            if (_receivers.RemoveAll(r => r.Receiver == receiver) == 0)
+            lock (_receivers)
             {
-                throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+                if (_receivers.RemoveAll(r => r.Receiver == receiver) == 0)
+                {
+                    throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+                }
             }
         }
 
@@ -343,7 +390,12 @@ namespace AndroidHost.Device
             intent = new Intent(intent);
             Post(() =>
             {
-                foreach (var (context, receiver, _) in _receivers.Where(r => r.Filter.HasAction(intent.Action)).ToList())
+                List<(Context Context, BroadcastReceiver Receiver, IntentFilter Filter)> receivers;
+                lock (_receivers)
+                {
+                    receivers = _receivers.Where(r => r.Filter.HasAction(intent.Action)).ToList();
+                }
+                foreach (var (context, receiver, _) in receivers)
                 {
                     receiver.OnReceive(context, intent);
                 }

@@ -307,15 +307,19 @@ namespace Android.Content.PM
     /// <summary>The installed app's package, read from its AndroidManifest.xml.</summary>
     public class PackageManager : Java.Lang.Object
     {
-        internal PackageManager(string name, string versionName, int versionCode)
+        internal PackageManager(string name, string label, string versionName, int versionCode)
         {
             Name = name;
+            Label = label ?? name;
             _info = new PackageInfo { PackageName = name, VersionName = versionName, VersionCode = versionCode };
         }
 
         readonly PackageInfo _info;
 
         internal string Name { get; }
+
+        /// <summary>The app's name as the launcher shows it.</summary>
+        internal string Label { get; }
 
         internal ApplicationInfo ApplicationInfo { get; } = new ApplicationInfo { Uid = 10123 };
 

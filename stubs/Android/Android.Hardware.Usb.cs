@@ -104,7 +104,7 @@ namespace Android.Hardware.Usb
                 Reply(true);
                 return;
             }
-            var dialog = new DeviceDialog { Title = $"Allow {ActivityThread.Package.Name} to access {device.ProductName}?" };
+            var dialog = new DeviceDialog { Title = $"Allow {ActivityThread.Package.Label} to access {device.ProductName}?" };
             dialog.Buttons.AddRange(new[] { "OK", "Cancel" });
             dialog.Answered = answer =>
             {

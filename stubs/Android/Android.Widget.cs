@@ -255,6 +255,19 @@ namespace Android.Widget
         }
     }
 
+    public class ProgressBar : View
+    {
+        public ProgressBar(Context context)
+            : base(context)
+        {
+        }
+
+        public ProgressBar(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+    }
+
     public class SeekBar : View
     {
         int _progress;

@@ -79,7 +79,7 @@ namespace Xamarin.Forms.Platform.Android
         readonly List<Page> _modals = new List<Page>();
         readonly Dictionary<Element, IVisualElementRenderer> _renderers = new Dictionary<Element, IVisualElementRenderer>();
         Application _application;
-        Page _shown;
+        List<Page> _shown = new List<Page>();
         bool _started;
         bool _stopped;
 
@@ -103,28 +103,46 @@ namespace Xamarin.Forms.Platform.Android
                 }
             };
             _application.DescendantAdded += (sender, e) => Enable(e.Element);
+            Enable(_application);
             SetContentView(new PlatformRenderer(this, () => Top));
             Show();
         }
 
-        /// <summary>Makes the top page the one shown: the old one disappears, the new one appears.</summary>
+        /// <summary>The pages on the screen: the top page and, within it, the current page of each
+        /// navigation or tabbed page and a flyout page's flyout and detail.</summary>
+        static IEnumerable<Page> Visible(Page page)
+        {
+            if (page == null)
+            {
+                yield break;
+            }
+            yield return page;
+            var children = page switch
+            {
+                FlyoutPage flyout => new[] { flyout.Flyout, flyout.Detail },
+                IPageContainer<Page> container => new[] { container.CurrentPage },
+                _ => new Page[0],
+            };
+            foreach (var visible in children.SelectMany(Visible))
+            {
+                yield return visible;
+            }
+        }
+
+        /// <summary>Pages that left the screen disappear, pages that came on it appear (while the activity is resumed).</summary>
         void Show()
         {
-            var top = Top;
-            if (top == _shown)
+            var visible = IsResumed ? Visible(Top).ToList() : new List<Page>();
+            foreach (var page in _shown.Except(visible).Reverse().ToList())
             {
-                return;
+                page.SendDisappearing();
             }
-            if (top != null)
+            foreach (var page in visible.Except(_shown).ToList())
             {
-                Enable(top);
+                Enable(page);
+                page.SendAppearing();
             }
-            if (IsResumed)
-            {
-                _shown?.SendDisappearing();
-                top?.SendAppearing();
-            }
-            _shown = top;
+            _shown = visible;
         }
 
         /// <summary>Marks the element and all below it as shown by the platform, giving each its exported renderer.</summary>
@@ -135,6 +153,16 @@ namespace Xamarin.Forms.Platform.Android
                 if (item is VisualElement visual && !visual.IsPlatformEnabled)
                 {
                     visual.IsPlatformEnabled = true;
+                    if (item is Page page)
+                    {
+                        page.PropertyChanged += (sender, e) =>
+                        {
+                            if (e.PropertyName is "CurrentPage" or "Detail" or "Flyout")
+                            {
+                                Show();
+                            }
+                        };
+                    }
                     if (!_renderers.ContainsKey(item)
                         && Registrar.Registered.GetHandlerTypeForObject(item) is Type handler
                         && typeof(IVisualElementRenderer).IsAssignableFrom(handler))
@@ -165,14 +193,13 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnResume()
         {
             base.OnResume();
-            _shown = Top;
-            _shown?.SendAppearing();
+            Show();
         }
 
         protected override void OnPause()
         {
-            _shown?.SendDisappearing();
             base.OnPause();
+            Show();
         }
 
         protected override void OnStop()
