@@ -549,8 +549,6 @@ namespace Android.App
 
         public event EventHandler DismissEvent;
 
-        public bool IsShowing => _shown != null;
-
         /// <summary>What the device shows; Answered is called with the button the user chose.</summary>
         protected virtual DeviceDialog CreateScreen() => new DeviceDialog();
 
@@ -590,14 +588,13 @@ namespace Android.App
     public class AlertDialog : Dialog
     {
         string _title;
-        string _message;
         View _view;
         readonly List<(string Text, int Which, EventHandler<DialogClickEventArgs> Handler)> _buttons =
             new List<(string, int, EventHandler<DialogClickEventArgs>)>();
 
         protected override DeviceDialog CreateScreen()
         {
-            var dialog = new DeviceDialog { Title = _title, Message = _message, View = _view };
+            var dialog = new DeviceDialog { Title = _title, View = _view };
             dialog.Buttons.AddRange(_buttons.Select(b => b.Text));
             return dialog;
         }
@@ -622,21 +619,9 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetMessage(string message)
-            {
-                _dialog._message = message;
-                return this;
-            }
-
             public Builder SetView(View view)
             {
                 _dialog._view = view;
-                return this;
-            }
-
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                _dialog._buttons.Add((text, -1, handler));
                 return this;
             }
 

@@ -105,7 +105,6 @@ namespace Android.Content
         ClearTop = 0x04000000,
         NewTask = 0x10000000,
         SingleTop = 0x20000000,
-        ClearTask = 0x00008000,
     }
 
     public class ComponentName : Java.Lang.Object
@@ -147,7 +146,6 @@ namespace Android.Content
             Component = other.Component;
             Flags = other.Flags;
             Data = other.Data;
-            Package = other.Package;
             if (other._extras != null)
             {
                 _extras = new Bundle(other._extras);
@@ -161,8 +159,6 @@ namespace Android.Content
         public ActivityFlags Flags { get; set; }
 
         public Android.Net.Uri Data { get; set; }
-
-        public string Package { get; private set; }
 
         /// <summary>A copy of the extras, or null when there are none (as on Android).</summary>
         public Bundle Extras => _extras == null ? null : new Bundle(_extras);
@@ -179,11 +175,8 @@ namespace Android.Content
             return this;
         }
 
-        public Intent SetPackage(string packageName)
-        {
-            Package = packageName;
-            return this;
-        }
+        /// <summary>Limits the intent to the package: every intent here stays within the app.</summary>
+        public Intent SetPackage(string packageName) => this;
 
         public Intent SetFlags(ActivityFlags flags)
         {
@@ -207,21 +200,15 @@ namespace Android.Content
 
         public Intent PutExtra(string name, int value) => Put(name, value);
 
-        public Intent PutExtra(string name, long value) => Put(name, value);
-
         public Intent PutExtra(string name, bool value) => Put(name, value);
 
         public Intent PutExtra(string name, double value) => Put(name, value);
 
         public Intent PutExtra(string name, IParcelable value) => Put(name, value);
 
-        public bool HasExtra(string name) => _extras?.ContainsKey(name) == true;
-
         public string GetStringExtra(string name) => _extras?.GetString(name);
 
         public int GetIntExtra(string name, int defaultValue) => _extras == null ? defaultValue : _extras.GetInt(name, defaultValue);
-
-        public long GetLongExtra(string name, long defaultValue) => _extras == null ? defaultValue : _extras.GetLong(name, defaultValue);
 
         public bool GetBooleanExtra(string name, bool defaultValue) => _extras == null ? defaultValue : _extras.GetBoolean(name, defaultValue);
 
@@ -272,16 +259,6 @@ namespace Android.Content.PM
     {
         Orientation = 0x80,
         ScreenSize = 0x400,
-        UiMode = 0x200,
-        ScreenLayout = 0x100,
-        SmallestScreenSize = 0x800,
-    }
-
-    public enum ScreenOrientation
-    {
-        Unspecified = -1,
-        Landscape = 0,
-        Portrait = 1,
     }
 
     [Flags]

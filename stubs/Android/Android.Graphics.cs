@@ -27,8 +27,6 @@ namespace Android.Graphics
 
         public int B => _argb & 0xFF;
 
-        public int ToArgb() => _argb;
-
         public static implicit operator int(Color color) => color._argb;
 
         /// <summary>#RRGGBB or #AARRGGBB; anything else throws, as on Android.</summary>
@@ -136,11 +134,11 @@ namespace Android.Graphics.Drawables
     {
         public int Color { get; private set; }
 
-        public int StrokeWidth { get; private set; }
-
         public void SetColor(int argb) => Color = argb;
 
-        public void SetStroke(int width, Color color) => StrokeWidth = width;
+        public void SetStroke(int width, Color color)
+        {
+        }
     }
 
     public class LevelListDrawable : Drawable

@@ -22,8 +22,6 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => _values.ContainsKey(key);
 
-        public bool IsEmpty => _values.Count == 0;
-
         public void PutAll(Bundle other)
         {
             foreach (var pair in other._values)
@@ -42,8 +40,6 @@ namespace Android.OS
 
         public void PutInt(string key, int value) => Put(key, value);
 
-        public void PutLong(string key, long value) => Put(key, value);
-
         public void PutBoolean(string key, bool value) => Put(key, value);
 
         public void PutIntArray(string key, int[] value) => Put(key, value);
@@ -54,11 +50,7 @@ namespace Android.OS
 
         public int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
 
-        public long GetLong(string key, long defaultValue = 0) => Get(key, defaultValue);
-
         public bool GetBoolean(string key, bool defaultValue = false) => Get(key, defaultValue);
-
-        public int[] GetIntArray(string key) => Get<int[]>(key, null);
 
         public Java.Lang.Object GetParcelable(string key) => Get<Java.Lang.Object>(key, null);
     }

@@ -96,8 +96,6 @@ namespace Android.Views
 
         public IBinder WindowToken => Window?.Token;
 
-        public bool IsFocused => Window?.CurrentFocus == this;
-
         /// <summary>The window of the activity the view belongs to.</summary>
         internal Window Window => (Context as Activity)?.Window;
 
@@ -420,15 +418,9 @@ namespace Android.Views
 
         bool IsEnabled { get; }
 
-        bool IsVisible { get; }
-
         IMenuItem SetTitle(string title);
 
         IMenuItem SetEnabled(bool enabled);
-
-        IMenuItem SetVisible(bool visible);
-
-        IMenuItem SetIcon(Drawable icon);
 
         IMenuItem SetOnMenuItemClickListener(IMenuItemOnMenuItemClickListener menuItemClickListener);
     }
@@ -450,7 +442,6 @@ namespace Android.Views
 
         IMenuItem FindItem(int id);
 
-        void Clear();
     }
 
     /// <summary>An options or popup menu: its items, which the device shows and taps.</summary>
@@ -473,8 +464,6 @@ namespace Android.Views
 
         public IMenuItem FindItem(int id) => _items.FirstOrDefault(i => i.ItemId == id);
 
-        public void Clear() => _items.Clear();
-
         /// <summary>The item's own click listener handles the tap first, as on Android.</summary>
         internal static bool InvokeListener(IMenuItem item) => ((Item)item).Listener?.OnMenuItemClick(item) == true;
 
@@ -492,10 +481,6 @@ namespace Android.Views
 
             public bool IsEnabled { get; private set; } = true;
 
-            public bool IsVisible { get; private set; } = true;
-
-            public Drawable Icon { get; private set; }
-
             public IMenuItemOnMenuItemClickListener Listener { get; private set; }
 
             public IMenuItem SetTitle(string title)
@@ -507,18 +492,6 @@ namespace Android.Views
             public IMenuItem SetEnabled(bool enabled)
             {
                 IsEnabled = enabled;
-                return this;
-            }
-
-            public IMenuItem SetVisible(bool visible)
-            {
-                IsVisible = visible;
-                return this;
-            }
-
-            public IMenuItem SetIcon(Drawable icon)
-            {
-                Icon = icon;
                 return this;
             }
 

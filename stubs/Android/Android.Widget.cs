@@ -364,8 +364,6 @@ namespace Android.Widget
         {
         }
 
-        public string Query { get; set; }
-
         public InputTypes InputType { get; private set; }
 
         public void SetInputType(InputTypes inputType) => InputType = inputType;
@@ -657,8 +655,6 @@ namespace Android.Widget
 
         public int Height { get; set; }
 
-        public bool IsShowing => _dialog != null;
-
         public void SetAdapter(IListAdapter adapter) => _list.Adapter = adapter;
 
         public void SetOnItemClickListener(AdapterView.IOnItemClickListener clickListener) => _listener = clickListener;
@@ -698,7 +694,7 @@ namespace Android.Widget
 
         public void Show()
         {
-            var items = Enumerable.Range(0, Menu.Size()).Select(Menu.GetItem).Where(i => i.IsVisible).ToList();
+            var items = Enumerable.Range(0, Menu.Size()).Select(Menu.GetItem).ToList();
             _dialog = new DeviceDialog();
             _dialog.Buttons.AddRange(items.Select(i => i.TitleFormatted));
             _dialog.Answered = answer =>

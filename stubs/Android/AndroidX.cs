@@ -84,31 +84,19 @@ namespace AndroidX.Fragment.App
 
         public View View { get; private set; }
 
-        public Bundle Arguments { get; set; }
-
         public bool HasOptionsMenu { get; set; }
 
         public bool IsAdded => _manager != null;
 
-        public bool IsVisible => State >= Started && View != null;
-
         public string Tag => FragmentTag;
 
-        public int Id => ContainerId;
-
         public FragmentManager FragmentManager => _manager;
-
-        public FragmentManager ParentFragmentManager => _manager;
 
         public FragmentManager ChildFragmentManager => _child ??= new FragmentManager(this);
 
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
         public ViewModelStore ViewModelStore { get; } = new ViewModelStore();
-
-        public virtual void OnAttach(Context context)
-        {
-        }
 
         public virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -144,10 +132,6 @@ namespace AndroidX.Fragment.App
         {
         }
 
-        public virtual void OnDetach()
-        {
-        }
-
         public virtual void OnSaveInstanceState(Bundle outState)
         {
         }
@@ -169,7 +153,6 @@ namespace AndroidX.Fragment.App
             }
             if (State < Created && target >= Created)
             {
-                OnAttach(Context);
                 OnCreate(null);
                 State = Created;
             }
@@ -219,7 +202,6 @@ namespace AndroidX.Fragment.App
             {
                 OnDestroy();
                 ViewModelStore.Clear();
-                OnDetach();
                 State = Initial;
             }
         }
@@ -258,15 +240,9 @@ namespace AndroidX.Fragment.App
 
         public IList<Fragment> Fragments => _added.ToList();
 
-        public int BackStackEntryCount => _backStack.Count;
-
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
-        public Fragment FindFragmentById(int id) => _added.LastOrDefault(f => f.ContainerId == id);
-
         public Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.FragmentTag == tag);
-
-        public void PopBackStack() => UiThread.Post(() => PopBackStackImmediate());
 
         public bool PopBackStackImmediate()
         {
@@ -361,8 +337,6 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) =>
             Do(new Op(OpKind.Replace, containerViewId, fragment, tag));
 
-        public FragmentTransaction Remove(Fragment fragment) => Do(new Op(OpKind.Remove, 0, fragment, null));
-
         public FragmentTransaction Attach(Fragment fragment) => Do(new Op(OpKind.Attach, 0, fragment, null));
 
         public FragmentTransaction Detach(Fragment fragment) => Do(new Op(OpKind.Detach, 0, fragment, null));
@@ -389,8 +363,6 @@ namespace AndroidX.Fragment.App
             return 0;
         }
 
-        public int CommitAllowingStateLoss() => Commit();
-
         public void CommitNow()
         {
             CheckCommitted();
@@ -410,7 +382,6 @@ namespace AndroidX.Fragment.App
         {
             Add,
             Replace,
-            Remove,
             Attach,
             Detach,
         }
@@ -447,9 +418,6 @@ namespace AndroidX.Fragment.App
                         _fragment.FragmentTag = _tag ?? _fragment.FragmentTag;
                         manager.Add(_fragment);
                         break;
-                    case OpKind.Remove:
-                        manager.Remove(_fragment, keep);
-                        break;
                     case OpKind.Attach:
                     case OpKind.Detach:
                         _fragment.Detached = _kind == OpKind.Detach;
@@ -470,9 +438,6 @@ namespace AndroidX.Fragment.App
                         {
                             manager.Add(old);
                         }
-                        break;
-                    case OpKind.Remove:
-                        manager.Add(_fragment);
                         break;
                     case OpKind.Attach:
                     case OpKind.Detach:
@@ -798,16 +763,12 @@ namespace AndroidX.RecyclerView.Widget
             int count = _adapter.ItemCount;
             for (int position = 0; position < count; position++)
             {
-                int viewType = _adapter.GetItemViewType(position);
-                if (position == _holders.Count || _holders[position].ItemViewType != viewType)
+                if (position == _holders.Count)
                 {
-                    var holder = _adapter.OnCreateViewHolder(this, viewType);
-                    holder.ItemViewType = viewType;
-                    _holders.Insert(position, holder);
-                    AddView(holder.ItemView, position);
+                    var holder = _adapter.OnCreateViewHolder(this, 0);
+                    _holders.Add(holder);
+                    AddView(holder.ItemView);
                 }
-                _holders[position].AdapterPosition = position;
-                _holders[position].ItemId = _adapter.HasStableIds ? _adapter.GetItemId(position) : -1;
                 _adapter.OnBindViewHolder(_holders[position], position);
             }
             while (_holders.Count > count)
@@ -831,23 +792,9 @@ namespace AndroidX.RecyclerView.Widget
 
             public virtual long GetItemId(int position) => -1;
 
-            public virtual int GetItemViewType(int position) => 0;
-
             public void NotifyDataSetChanged() => Notify();
 
             public void NotifyItemChanged(int position) => Notify();
-
-            public void NotifyItemInserted(int position) => Notify();
-
-            public void NotifyItemRemoved(int position) => Notify();
-
-            public void NotifyItemMoved(int fromPosition, int toPosition) => Notify();
-
-            public void NotifyItemRangeInserted(int positionStart, int itemCount) => Notify();
-
-            public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Notify();
-
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => Notify();
 
             void Notify()
             {
@@ -863,14 +810,6 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(View itemView) => ItemView = itemView;
 
             public View ItemView { get; }
-
-            public int AdapterPosition { get; internal set; } = -1;
-
-            public int LayoutPosition => AdapterPosition;
-
-            public long ItemId { get; internal set; } = -1;
-
-            public int ItemViewType { get; internal set; }
         }
 
         public abstract class LayoutManager : Java.Lang.Object
@@ -937,8 +876,6 @@ namespace AndroidX.LocalBroadcastManager.Content
             UiThread.Post(() => Deliver(intent, receivers));
             return true;
         }
-
-        public void SendBroadcastSync(Intent intent) => Deliver(intent, Matching(intent));
 
         List<BroadcastReceiver> Matching(Intent intent)
         {

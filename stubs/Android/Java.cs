@@ -121,23 +121,8 @@ namespace Java.Lang
         public static string ToString(char c) => c.ToString();
     }
 
-    public interface IRunnable : IJavaObject
-    {
-        void Run();
-    }
-
-    public class Runnable : Object, IRunnable
-    {
-        readonly Action _action;
-
-        public Runnable(Action action) => _action = action;
-
-        public void Run() => _action();
-    }
-
     public class Thread : Object
     {
-        public static void Sleep(long millis) => System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(millis));
     }
 }
 
