@@ -84,6 +84,8 @@ namespace AndroidHost.Device
         public static void Start(Assembly app) => UiThread.Invoke(() =>
         {
             _app = app;
+            // As ReactiveUI's Android platform registration: its main thread scheduler is the UI thread.
+            ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(UiThread.Context);
             string manifestFile = Path.Combine(AppDirectory, "AndroidManifest.xml");
             _manifest = XDocument.Load(manifestFile).Root;
             var application = _manifest.Element("application");
@@ -239,6 +241,7 @@ namespace AndroidHost.Device
             {
                 _activities.Remove(activity);
             }
+            activity.DeliverResult();
             if (top && Current != null)
             {
                 Current.PerformStart();

@@ -212,6 +212,11 @@ namespace Android.App
         {
             OnDestroy();
             IsDestroyed = true;
+        }
+
+        /// <summary>A finishing activity started for a result hands it to the activity that started it.</summary>
+        internal void DeliverResult()
+        {
             if (Caller != null && RequestCode >= 0)
             {
                 Caller.OnActivityResult(RequestCode, _resultCode, _resultData);
