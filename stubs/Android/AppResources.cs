@@ -18,7 +18,19 @@ namespace AndroidHost.Device
         static IEnumerable<Type> ResourceClasses =>
             (ActivityThread.AppAssembly is Assembly app ? new[] { app } : AppDomain.CurrentDomain.GetAssemblies())
             .Where(a => a != typeof(AppResources).Assembly && !a.IsDynamic)
-            .SelectMany(a => a.GetTypes().Where(t => t.Name == "Resource" && t.GetNestedType("Layout") != null));
+            .SelectMany(a => Types(a).Where(t => t.Name == "Resource" && t.GetNestedType("Layout") != null));
+
+        static IEnumerable<Type> Types(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
 
         static IEnumerable<FieldInfo> Fields(string kind) =>
             ResourceClasses.Select(r => r.GetNestedType(kind)).Where(k => k != null).SelectMany(k => k.GetFields());
@@ -64,7 +76,7 @@ namespace AndroidHost.Device
                     var own = typeof(AppResources).Assembly;
                     type = name.Contains('.')
                         ? AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
-                            .SelectMany(a => a.GetTypes()).FirstOrDefault(t => string.Equals(t.FullName, full, StringComparison.OrdinalIgnoreCase))
+                            .SelectMany(Types).FirstOrDefault(t => string.Equals(t.FullName, full, StringComparison.OrdinalIgnoreCase))
                         : own.GetType("Android.Widget." + name) ?? own.GetType("Android.Views." + name);
                     _viewTypes[name] = type ?? throw new InvalidOperationException($"Error inflating class {name}");
                 }
