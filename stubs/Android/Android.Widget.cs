@@ -600,10 +600,14 @@ namespace Android.Widget
 
         public int SelectedItemPosition { get; private set; } = -1;
 
+        /// <summary>Selects the item; a position outside the items leaves the selection as it is.</summary>
         public void SetSelection(int position)
         {
-            SelectedItemPosition = position;
-            CheckSelection();
+            if (position >= 0 && position < (Adapter?.Count ?? 0))
+            {
+                SelectedItemPosition = position;
+                CheckSelection();
+            }
         }
 
         protected override void OnDataSetChanged()
