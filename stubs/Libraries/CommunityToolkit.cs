@@ -20,6 +20,7 @@ namespace Xamarin.CommunityToolkit.Helpers
 
 namespace Xamarin.CommunityToolkit.Extensions
 {
+    // The app imports this namespace but calls none of its extensions.
     static class Extensions { }
 }
 
