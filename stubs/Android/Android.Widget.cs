@@ -255,6 +255,19 @@ namespace Android.Widget
         }
     }
 
+    public class ProgressBar : View
+    {
+        public ProgressBar(Context context)
+            : base(context)
+        {
+        }
+
+        public ProgressBar(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+    }
+
     public class SeekBar : View
     {
         int _progress;
@@ -350,8 +363,6 @@ namespace Android.Widget
             : base(context)
         {
         }
-
-        public string Query { get; set; }
 
         public InputTypes InputType { get; private set; }
 
@@ -589,10 +600,14 @@ namespace Android.Widget
 
         public int SelectedItemPosition { get; private set; } = -1;
 
+        /// <summary>Selects the item; a position outside the items leaves the selection as it is.</summary>
         public void SetSelection(int position)
         {
-            SelectedItemPosition = position;
-            CheckSelection();
+            if (position >= 0 && position < (Adapter?.Count ?? 0))
+            {
+                SelectedItemPosition = position;
+                CheckSelection();
+            }
         }
 
         protected override void OnDataSetChanged()
@@ -644,8 +659,6 @@ namespace Android.Widget
 
         public int Height { get; set; }
 
-        public bool IsShowing => _dialog != null;
-
         public void SetAdapter(IListAdapter adapter) => _list.Adapter = adapter;
 
         public void SetOnItemClickListener(AdapterView.IOnItemClickListener clickListener) => _listener = clickListener;
@@ -685,7 +698,7 @@ namespace Android.Widget
 
         public void Show()
         {
-            var items = Enumerable.Range(0, Menu.Size()).Select(Menu.GetItem).Where(i => i.IsVisible).ToList();
+            var items = Enumerable.Range(0, Menu.Size()).Select(Menu.GetItem).ToList();
             _dialog = new DeviceDialog();
             _dialog.Buttons.AddRange(items.Select(i => i.TitleFormatted));
             _dialog.Answered = answer =>
