@@ -63,6 +63,44 @@ namespace BradaRio.Activities
             animal.TransitionAlert = transitions.GetValue(animal.Id);
         }
 
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.activity_cow_details);
+            SetSupportActionBar(FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar));
+            SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+
+            _viewDisposable = new CompositeDisposable();
+            _withFindMyCowRow = Intent.GetBooleanExtra(WithFindMyCowRowExtra, false);
+
+            if (ViewModel == null)
+            {
+                // The animals keep the order of the ids they were given in; unknown ids are skipped.
+                var animals = Intent.GetIntArrayExtra(AnimalNumbersExtra)
+                    .Select(id => Database.Connection.Find<AnimalModel>(id))
+                    .Where(model => model != null)
+                    .ToList();
+                animals.ForEach(EnrichAnimal);
+                var animalId = Intent.GetIntExtra(AnimalNumberExtra, 0);
+
+                ViewModel = new CowDetailsCollectionViewModel();
+                ViewModel.SetAnimals(animals, animals.FirstOrDefault(model => model.Id == animalId));
+            }
+
+            this.WhenAnyValue(activity => activity.ViewModel.Title)
+                .Subscribe(SetActionBarTitle)
+                .DisposeWith(_viewDisposable);
+
+            if (savedInstanceState == null)
+            {
+                SupportFragmentManager.BeginTransaction()
+                    .Replace(Resource.Id.fragmentView, new CowDetailsTabsFragment { ViewModel = ViewModel })
+                    .Commit();
+            }
+
+            SetupFindMyCowRow();
+        }
+
         protected override void OnDestroy()
         {
             base.OnDestroy();
