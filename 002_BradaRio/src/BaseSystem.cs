@@ -15,7 +15,7 @@ using BradaRio.Infrastructure.Shared;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Utilities;
-using Database;
+using static BradaRio.Database;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.FileProviders;
 using Newtonsoft.Json.Linq;

@@ -91,5 +91,7 @@ namespace BradaRio.Core
         public const string OrderPropertyAnimals = "OrderPropertyAnimals";
         public const string OrderPropertyGroupAlerts = "OrderPropertyGroupAlerts";
         public const string OrderPropertyRemovedAlerts = "OrderPropertyRemovedAlerts";
+
+        public const int DashboardExpirationMinute = 15;
     }
 }

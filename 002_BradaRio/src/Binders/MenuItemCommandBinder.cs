@@ -37,7 +37,6 @@ namespace BradaRio.Binders
         /// <typeparam name="TEventArgs">TEventArgs parameter.</typeparam>
         /// <returns>An IDisposable object that removes the command binding.</returns>
         public IDisposable BindCommandToObject<TEventArgs>(ICommand command, object target, IObservable<object> commandParameter, string eventName)
-            where TEventArgs : EventArgs
         {
             // The cast throws for any target that is not an IMenuItem; GetAffinityForObject makes
             // this binder win only for menu items.

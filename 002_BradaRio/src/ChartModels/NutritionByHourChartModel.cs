@@ -96,7 +96,7 @@ namespace BradaRio.ChartModels
                 _temperatureSeries.Points.Add(_fahrenheitEnabled
                     ? new DataPoint(
                         DateTimeAxis.ToDouble(value.Time.ToLocalTimeWrapper()),
-                        value.Temperature.CelsiusToFahrenheit())
+                        TemperatureConverter.CelsiusToFahrenheit(value.Temperature))
                     : new DataPoint(
                         DateTimeAxis.ToDouble(value.Time.ToLocalTimeWrapper()),
                         value.Temperature));
@@ -230,8 +230,8 @@ namespace BradaRio.ChartModels
             var max = 40;
             if (_fahrenheitEnabled)
             {
-                min = (int)min.CelsiusToFahrenheit();
-                max = (int)max.CelsiusToFahrenheit();
+                min = (int)TemperatureConverter.CelsiusToFahrenheit(min);
+                max = (int)TemperatureConverter.CelsiusToFahrenheit(max);
             }
 
             _temperatureAxis = new LinearAxis

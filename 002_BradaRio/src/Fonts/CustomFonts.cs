@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Fonts
+namespace BradaRio.Fonts
 {
     public static class CustomFonts
     {

@@ -6,7 +6,6 @@ using BradaRio.Enums;
 using ReactiveUI;
 using BradaRio.Utilities;
 using BradaRio.Translations;
-using BradaRio.Rest;
 
 namespace BradaRio.Models
 {

@@ -155,7 +155,7 @@ namespace BradaRio.Models
                     case SensorSyncStatus.NoCommunication:
                         d.StatusImage = "icon_greycross.png";
                         break;
-                    case SensorSyncStatus.Unknown:
+                    case SensorSyncStatus.None:
                     default:
                         d.StatusImage = "";
                         break;

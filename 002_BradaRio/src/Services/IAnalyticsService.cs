@@ -1,8 +1,5 @@
-using Evvazo.Common.Utilities;
-using BradaRio.SharedModels;
 using BradaRio.Utilities;
 using Xamarin.Forms;
-using ISharedAnalyticsService = BradaRio.SharedServices.IAnalyticsService;
 
 namespace BradaRio.Services
 {
@@ -11,7 +8,7 @@ namespace BradaRio.Services
     /// </summary>
     public interface IAnalyticsService
     {
-        void Track(string name, params (string, string)[] fields);
+        void Track(string name, params (string key, string value)[] fields);
 
         /// <summary>
         /// Takes no argument, so the user identity must come from state held elsewhere.

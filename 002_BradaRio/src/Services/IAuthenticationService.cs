@@ -1,5 +1,3 @@
-using Evvazo.Common;
-using Evvazo.Common.Utilities;
 using BradaRio.Models;
 using BradaRio.Translations;
 using Newtonsoft.Json;
@@ -11,7 +9,6 @@ using System.Threading.Tasks;
 using System.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using ISharedAuthenticationService = BradaRio.SharedServices.ISharedDependencyServices.IAuthenticationService;
 using AuthenticationResult = Microsoft.Identity.Client.AuthenticationResult;
 using Uri = System.Uri;
 

@@ -3,7 +3,6 @@ using BradaRio.Utilities;
 using BradaRio.Enums;
 using System;
 using System.Threading.Tasks;
-using Evvazo.Common.Utilities;
 
 namespace BradaRio.Services
 {

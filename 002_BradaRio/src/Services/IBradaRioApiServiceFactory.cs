@@ -1,10 +1,8 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Evvazo.Common.Utilities;
 using System.Threading.Tasks;
 using BradaRio.Utilities;
 using Refit;
-using ResultOfIEnumerable = BradaRio.Models.ResultOfIEnumerable;
 using Xamarin.Essentials;
 
 namespace BradaRio.Services

@@ -12,6 +12,7 @@ using BradaRio.Utilities;
 using Splat;
 using SQLite;
 using Xamarin.Forms;
+using Akavache;
 using Services;
 using Exception = System.Exception;
 using System.Reactive;

@@ -129,7 +129,7 @@ namespace BradaRio.Services
 
                 await authorizationService.UpdateSecurity(securityResult).ConfigureAwait(false);
 
-                if (securityResult.Permissions.Contains(Permissions.FindMyCow.ToString()))
+                if (securityResult.Permissions.Contains(Enums.Permissions.FindMyCow.ToString()))
                 {
                     await SyncFindMyCowCommands(database, service).ConfigureAwait(false);
                 }

@@ -2,6 +2,16 @@ using System;
 
 namespace BradaRio.Utilities
 {
+	public class EventArgs<T> : EventArgs
+	{
+		public EventArgs(T value)
+		{
+			Value = value;
+		}
+
+		public T Value { get; }
+	}
+
 	public static class EventExtensions
 	{
 		/// <summary>

@@ -43,7 +43,7 @@ namespace BradaRio.Utilities
 		/// <summary>
 		/// Enum names are used as the category and type strings.
 		/// </summary>
-		public static double GetSetting(SettingsCategories category, SettingsTypes type, double @default) => GetSetting(category.ToString(), type.ToString(), @default);
+		public static double GetSetting(SettingsCategories category, SettingsTypes type, double defaultValue) => GetSetting(category.ToString(), type.ToString(), defaultValue);
 
 		public static string GetSetting(SettingsCategories category, SettingsTypes type, string @default) => GetSetting(category.ToString(), type.ToString(), @default);
 

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using Akavache;
 using BradaRio.ChartModels;
-using BradaRio.Extensions;
 using BradaRio.Helpers;
 
 using Splat;

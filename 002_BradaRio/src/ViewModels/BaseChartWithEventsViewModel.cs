@@ -24,6 +24,9 @@ namespace BradaRio.ViewModels
         private readonly IBradaRioApiServiceFactory _service;
         private readonly TimeSpan _daysHistory;
 
+        private string CowEventsCacheKey => $"CowEvents_{Animal.Id}_{_daysHistory.TotalDays}";
+        private string GroupEventsCacheKey => $"AnimalGroupEvents_{Animal.Id}_{_daysHistory.TotalDays}";
+
         [Reactive]
         public AnimalModel Animal { get; set; }
 

@@ -23,6 +23,8 @@ namespace BradaRio.ViewModels
 
         private readonly TimeSpan _daysHistory;
 
+        private string GroupEventsCacheKey => $"GroupEvents_{Group.Id}_{_daysHistory.TotalDays}";
+
         [Reactive]
         public GroupModel Group { get; set; }
 

@@ -13,7 +13,7 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Splat;
 using Xamarin.Forms;
-using AlertType = BradaRio.Models.AlertTypeEnum;
+using AlertType = BradaRio.Enums.AlertLevel;
 
 namespace BradaRio.ViewModels
 {
@@ -100,10 +100,10 @@ namespace BradaRio.ViewModels
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(x => Behaviour = x);
 
-            // A missing alert is treated like AlertNone and gets the normal explanation.
+            // A missing alert is treated like a Normal level and gets the normal explanation.
             this.WhenAnyValue(x => x.Animal.Alert)
                 .Subscribe(et =>
-                    ExplanationText = (et == null || et.HealthLevel == AlertType.AlertNone)
+                    ExplanationText = (et == null || et.HealthLevel == AlertType.Normal)
                         ? Translations.Translations.DemoExplanationCowBehaviorHourly
                         : Translations.Translations.DemoExplanationCowBehaviorHourlyHealthAlert);
 

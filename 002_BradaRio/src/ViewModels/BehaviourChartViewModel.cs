@@ -126,9 +126,9 @@ namespace BradaRio.ViewModels
 			LoadChart.Merge(FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(x => Behaviour = x);
 
 			// The health-alert explanation is shown only when an alert exists and its level is not
-			// Unknown.
+			// Normal.
 			this.WhenAnyValue(x => x.Animal.Alert)
-				.Subscribe(a => ExplanationText = !(a != null && a.HealthLevel != Enums.AlertLevelTypes.Unknown) ? Translations.Translations.DemoExplanationCowBehaviorDaily : Translations.Translations.DemoExplanationCowBehaviorDailyHealthAlert);
+				.Subscribe(a => ExplanationText = !(a != null && a.HealthLevel != Enums.AlertLevel.Normal) ? Translations.Translations.DemoExplanationCowBehaviorDaily : Translations.Translations.DemoExplanationCowBehaviorDailyHealthAlert);
 
 			// when the animal changes, load the chart
 			this.WhenAnyValue(x => x.Animal)

@@ -16,7 +16,7 @@ using Splat;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Globalization;
-using BradaRio.Extensions;
+using BradaRio.Core;
 
 namespace BradaRio.ViewModels
 {

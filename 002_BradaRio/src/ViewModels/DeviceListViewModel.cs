@@ -14,7 +14,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
-using BradaRio.Data;
 using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
@@ -167,7 +166,7 @@ namespace BradaRio.ViewModels
 
             // Search edits and sync notifications are throttled to 300 ms; a trigger is dropped
             // while a fetch is still executing.
-            this.WhenAnyValue(model => model.SearchTerm, value => true)
+            this.WhenAnyValue(model => model.SearchTerm).Select(value => true)
                 .Merge(webserviceCall.RecentlyUpdated.Select(arg => true))
                 .Throttle(TimeSpan.FromMilliseconds(300))
                 .Select(b => Observable.FromAsync(async () => await this.DeviceDatabaseFetchCommand.IsExecuting.FirstAsync()))

@@ -2,12 +2,11 @@ using BradaRio.Helpers;
 using BradaRio.Models;
 using BradaRio.Views;
 using ReactiveUI.Fody.Helpers;
-using BradaRio.Data;
 
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Animal list for dry cows showing ear tag, breed and dry-period start, with no fourth column.
+    /// Animal list for dry cows showing the days before calving.
     /// </summary>
     public class DryCowListViewModel : BaseAnimalListViewModel
     {
@@ -18,17 +17,17 @@ namespace BradaRio.ViewModels
         public override string Icon { get; set; }
 
 
-        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.EarTagNumber;
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.None;
 
-        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.Breed;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.None;
 
-        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.InDryPeriodSince;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.DaysBeforeCalving;
 
         public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.None;
 
         /// <summary>
         /// Alerts of every type are included.
         /// </summary>
-        public override AlertType AlertType { get; protected set; } = AlertType.All;
+        public override AlertType AlertType { get; protected set; } = AlertType.Any;
     }
 }

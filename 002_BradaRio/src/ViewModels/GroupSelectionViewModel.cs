@@ -68,7 +68,7 @@ namespace BradaRio.ViewModels
 
 			// Sorted by name before binding, so the UI list order is independent of load order.
 			_allGroupsSourceList.Connect()
-				.Sort(new PhysicalGroupModelNameComparer(), maximumBatchSize: 100)
+				.Sort(new PhysicalGroupModelNameComparer(), resetThreshold: 100)
 				.ObserveOn(RxApp.MainThreadScheduler)
 				.Bind(AllGroupsList)
 				.Subscribe()

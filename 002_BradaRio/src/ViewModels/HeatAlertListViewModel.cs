@@ -6,15 +6,15 @@ using ReactiveUI.Fody.Helpers;
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Heat alert list on BaseAnimalListViewModel; the fourth column shows Flag rather than a queue
-    /// number.
+    /// Heat alert list on BaseAnimalListViewModel, showing the lactation number and the last
+    /// fertility event.
     /// </summary>
     public class HeatAlertListViewModel : BaseAnimalListViewModel
     {
-        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
-        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
-        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.HeatDate;
-        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.Flag;
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.None;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactationNumber;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.FertilityState;
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.None;
 
         [Reactive]
         public override string Title { get; set; }

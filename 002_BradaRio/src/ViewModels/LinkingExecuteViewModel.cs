@@ -32,7 +32,7 @@ namespace BradaRio.ViewModels
                 ErrorMessage = null;
 
                 IBradaRioApiServiceFactory serviceFactory = Locator.Current.GetService<IBradaRioApiServiceFactory>();
-                IBradaRioApiService service = await serviceFactory.GetInstance();
+                IIBradaRioService service = await serviceFactory.GetInstance();
 
                 // The result handler below returns to the main thread itself through ObserveOn.
                 await service.LinkCowToSensor(CowId, DeviceId).ConfigureAwait(false);

@@ -192,7 +192,7 @@ namespace BradaRio.ViewModels
 		/// <summary>
 		/// Throws if AvailableApiUrls is empty.
 		/// </summary>
-		bool IsAlternativeServerUsed() => _baseApiService.CurrentBaseApiUrl != _baseApiService.AvailableApiUrls[0].url;
+		bool IsAlternativeServerUsed() => _baseApiService.CurrentBaseApiUrl != _baseApiService.AvailableApiUrls[0].apiUrl;
 
 		private async Task ChangeApiUrl_ExecuteAsync(string url)
 		{

@@ -26,13 +26,13 @@ namespace BradaRio.ViewModels
 			SelectedCompany = authService.CurrentCompany?.Name;
 
 			// The menu asks the service to deselect without forcing the selection screen.
-			ChangeSelectedCompany = ReactiveCommand.CreateFromTask(() => authService.DeselectCompany(kickToSelectionScreen: false));
+			ChangeSelectedCompany = ReactiveCommand.CreateFromTask(() => authService.DeselectCompany(force: false));
 			// Errors are only written to the console, so a failed switch leaves the menu
 			// unchanged.
 			ChangeSelectedCompany.ThrownExceptions.Subscribe(Console.WriteLine);
 
 			// The logout does not force navigation to login through the service.
-			LogoutCommand = ReactiveCommand.CreateFromTask(() => authService.Logout(kickToLogin: false));
+			LogoutCommand = ReactiveCommand.CreateFromTask(() => authService.Logout(force: false));
 			LogoutCommand.ThrownExceptions.Subscribe(Console.WriteLine);
 		}
 	}

@@ -8,7 +8,6 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using BradaRio.Enums;
 using BradaRio.Helpers;
-using BradaRio.Interfaces;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Utilities;

@@ -1,5 +1,4 @@
 using BradaRio.Enums;
-using BradaRio.Landing;
 using BradaRio.Models;
 using BradaRio.Translations;
 using BradaRio.Utilities;

@@ -5,7 +5,6 @@ using BradaRio.Helpers;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Translations;
-using BradaRio.Validation;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using System;

@@ -130,8 +130,8 @@ namespace BradaRio.ViewModels
             var model = await (await apiServiceFactory.GetInstance())
                 .GetNutritionByHour(
                     groupId: this.Group.Id,
-                    fromDateServerTimeString: DateTime.UtcNow.AddDays(-2).ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture),
-                    toDateServerTimeString: DateTime.UtcNow.ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture)).ConfigureAwait(false);
+                    startDate: DateTime.UtcNow.AddDays(-2).ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture),
+                    endDate: DateTime.UtcNow.ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture)).ConfigureAwait(false);
 
             return model;
         }

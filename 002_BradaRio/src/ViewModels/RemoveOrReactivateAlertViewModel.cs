@@ -12,7 +12,6 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using BradaRio.Helpers;
-using BradaRio.Data;
 using BradaRio.Demo;
 using BradaRio.Enums;
 

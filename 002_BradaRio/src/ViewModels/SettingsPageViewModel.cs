@@ -1,4 +1,3 @@
-using BradaRio.Auth;
 using BradaRio.Enums;
 using BradaRio.Models;
 using BradaRio.Services;

@@ -6,8 +6,7 @@ using ReactiveUI.Fody.Helpers;
 namespace BradaRio.ViewModels
 {
     /// <summary>
-    /// Transition alert list, with the columns AnimalId, LactNr, TransitionAlertDate and
-    /// TransitionAlertQueueNr.
+    /// Transition alert list, showing the lactation number and the days in milk.
     /// </summary>
     public class TransitionAlertsListViewModel : BaseGenericAnimalListViewModel
     {
@@ -17,10 +16,10 @@ namespace BradaRio.ViewModels
         [Reactive]
         public override string Icon { get; set; }
 
-        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.AnimalId;
-        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactNr;
-        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.TransitionAlertDate;
-        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.TransitionAlertQueueNr;
+        public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.None;
+        public override AnimalListFieldType SecondField { get; protected set; } = AnimalListFieldType.LactationNumber;
+        public override AnimalListFieldType ThirdField { get; protected set; } = AnimalListFieldType.DaysInMilking;
+        public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.None;
 
         public override AlertType AlertType { get; protected set; } = AlertType.TransitionAlert;
 

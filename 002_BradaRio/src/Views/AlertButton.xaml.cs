@@ -123,7 +123,7 @@ namespace BradaRio.Views
 				// and AlertId.
 				if (Command != null && Command.CanExecute(this))
 				{
-					System.Diagnostics.Debug.WriteLine($"CowIU:{Animal.Id} FarmId:{Animal.AreaId} executed button command");
+					System.Diagnostics.Debug.WriteLine($"CowIU:{Animal.Id} FarmId:{Animal.Group} executed button command");
 					Command.Execute(this);
 				}
 			});
@@ -141,7 +141,7 @@ namespace BradaRio.Views
 		{
 			return new Command(() =>
 			{
-				System.Diagnostics.Debug.WriteLine($"CowIU:{Animal.Id} FarmId:{Animal.AreaId} executed navigate to {action} command");
+				System.Diagnostics.Debug.WriteLine($"CowIU:{Animal.Id} FarmId:{Animal.Group} executed navigate to {action} command");
 
 				Device.BeginInvokeOnMainThread(async () =>
 				{
@@ -189,7 +189,6 @@ namespace BradaRio.Views
 			var alertAction = ActionAlert;
 			switch (alertAction)
 			{
-				case ActionAlerts.None:
 				case ActionAlerts.Delete:
 					ActionAlertImageSource = "snooze.png";
 					ActionAlertButtonCommand = NavigateToRemoveOrReactivateAlertPage(ActionAlerts.Delete);

@@ -45,8 +45,8 @@ public partial class AnimalListPage : ContentPage, IEnableLogger
         // that list by the view model is not observed.
         Observable.FromEventPattern<System.Collections.Specialized.NotifyCollectionChangedEventHandler,
                 System.Collections.Specialized.NotifyCollectionChangedEventArgs>(
-                h => ViewModel.AnimalsList.CollectionChanged += h,
-                h => ViewModel.AnimalsList.CollectionChanged -= h)
+                h => ((System.Collections.Specialized.INotifyCollectionChanged)ViewModel.AnimalsList).CollectionChanged += h,
+                h => ((System.Collections.Specialized.INotifyCollectionChanged)ViewModel.AnimalsList).CollectionChanged -= h)
             .Subscribe(_ =>
             {
                 // Clearing ItemsSource before reassigning it makes the ListView rebuild its rows

@@ -28,7 +28,7 @@ namespace BradaRio.Views
             // first load.
             InitializeComponent();
 
-            ViewModel.AnimalsList.CollectionChanged += (sender, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)ViewModel.AnimalsList).CollectionChanged += (sender, e) =>
             {
                 // Clearing ItemsSource before reassigning the same collection makes the ListView
                 // rebuild its rows on every change to AnimalsList.

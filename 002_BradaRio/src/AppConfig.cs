@@ -1,0 +1,7 @@
+namespace BradaRio
+{
+    public static class AppConfig
+    {
+        public const int ChartCachingDurationInHours = 1;
+    }
+}
