@@ -24,7 +24,7 @@ namespace BradaRio.Activities
     /// Hosts the locate list, the done list and the locator settings. It binds the locator service,
     /// passes its pings on to the view model and keeps the locator's versions for the settings.
     /// </summary>
-    [Activity(Label = "FindMyCowLocateActivity")]
+    [Activity]
     public class FindMyCowLocateActivity : ViewModelAwareActivity<FindMyCowLocateViewModel>, IReplacesFragment, IServiceConnection
     {
         private const int MenuConnect = 1;

@@ -13,7 +13,7 @@ namespace BradaRio.Activities
     /// <summary>
     /// Hosts the new commands screens: selecting the animals, then the send page on the back stack.
     /// </summary>
-    [Activity(Label = "FindMyCowNewCommandsActivity")]
+    [Activity]
     public class FindMyCowNewCommandsActivity : ViewModelAwareActivity<FindMyCowNewCommandsViewModel>
     {
         private IDisposable _errorSubscription;
