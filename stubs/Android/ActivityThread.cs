@@ -29,15 +29,10 @@ namespace AndroidHost.Device
             new List<(Context, BroadcastReceiver, IntentFilter)>();
         static readonly HashSet<string> _granted = new HashSet<string>();
         static Assembly _app;
-        static XElement _manifest;
         static int _startId;
 
         /// <summary>Permissions Android asks the user for at run time; the others are granted at install.</summary>
-        static readonly string[] RuntimePermissions =
-        {
-            "android.permission.POST_NOTIFICATIONS", "android.permission.CAMERA",
-            "android.permission.ACCESS_FINE_LOCATION", "android.permission.ACCESS_COARSE_LOCATION",
-        };
+        static readonly string[] RuntimePermissions = { "android.permission.POST_NOTIFICATIONS", "android.permission.CAMERA" };
 
         /// <summary>The folder of the installed app: BRADARIO_APP_DIR, else the app assembly's folder.</summary>
         public static string AppDirectory =>
@@ -87,13 +82,13 @@ namespace AndroidHost.Device
             // As ReactiveUI's Android platform registration: its main thread scheduler is the UI thread.
             ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(UiThread.Context);
             string manifestFile = Path.Combine(AppDirectory, "AndroidManifest.xml");
-            _manifest = XDocument.Load(manifestFile).Root;
-            var application = _manifest.Element("application");
+            var manifest = XDocument.Load(manifestFile).Root;
+            var application = manifest.Element("application");
             Package = new PackageManager(
-                (string)_manifest.Attribute("package"),
+                (string)manifest.Attribute("package"),
                 (string)application?.Attribute(AndroidNs + "label"),
-                (string)_manifest.Attribute(AndroidNs + "versionName"),
-                (int?)_manifest.Attribute(AndroidNs + "versionCode") ?? 1);
+                (string)manifest.Attribute(AndroidNs + "versionName"),
+                (int?)manifest.Attribute(AndroidNs + "versionCode") ?? 1);
             Type appType = ComponentType((string)application?.Attribute(AndroidNs + "name"))
                 ?? app.GetTypes().FirstOrDefault(t => t.IsDefined(typeof(ApplicationAttribute)))
                 ?? typeof(Application);

@@ -23,10 +23,6 @@ namespace Android.App
 
     public class Application : ContextWrapper
     {
-        public Application()
-        {
-        }
-
         protected Application(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {
@@ -53,15 +49,6 @@ namespace Android.App
         internal Activity Caller;
         Result _resultCode = Result.Canceled;
         Intent _resultData;
-
-        public Activity()
-        {
-        }
-
-        protected Activity(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
 
         public Intent Intent { get; set; }
 
@@ -248,15 +235,6 @@ namespace Android.App
 
     public abstract class Service : ContextWrapper
     {
-        protected Service()
-        {
-        }
-
-        protected Service(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public virtual Application Application => ActivityThread.Application;
 
         public virtual void OnCreate()
