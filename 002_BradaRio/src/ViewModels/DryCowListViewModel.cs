@@ -17,6 +17,12 @@ namespace BradaRio.ViewModels
         [Reactive]
         public override string Icon { get; set; }
 
+        public DryCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => model.IsDry)
+        {
+            Title = Translations.Translations.DryCows;
+            Icon = "List.png";
+        }
 
         public override AnimalListFieldType FirstField { get; protected set; } = AnimalListFieldType.EarTagNumber;
 

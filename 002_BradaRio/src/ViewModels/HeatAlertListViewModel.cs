@@ -2,6 +2,7 @@ using AndroidX.Lifecycle;
 using BradaRio.Models;
 using BradaRio.Views;
 using ReactiveUI.Fody.Helpers;
+using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
 {
@@ -23,6 +24,17 @@ namespace BradaRio.ViewModels
         public override string Icon { get; set; }
 
         public override AlertType AlertType { get; protected set; } = AlertType.Heat;
+
+        /// <summary>
+        /// Animals whose alert is not snoozed: snoozing clears its date (ResetSnoozedAlerts).
+        /// </summary>
+        public HeatAlertListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => model.Alert?.HeatAlertDateTime != null)
+        {
+            Title = Translations.Translations.HeatAlerts;
+            Icon = "List.png";
+            ExplanationTextButtonCommand = new Command(HandleDemoMode);
+        }
 
         /// <summary>
         /// Marks the demo popup as a heat alert.
