@@ -42,7 +42,8 @@ namespace BradaRio.Activities
         {
             _layoutManager = layoutManager;
 
-            _target = new ObservableCollectionExtended<TViewModel>();
+            // Starts with the items already in the backing list; later changes are applied below.
+            _target = new ObservableCollectionExtended<TViewModel>(backingList);
             _result = new ReadOnlyObservableCollection<TViewModel>(_target);
             _innerlist= backingList;
             ((INotifyCollectionChanged)_innerlist).CollectionChanged += HandleInnerChanges;
