@@ -13,6 +13,7 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
 
 namespace AndroidHost.Device
 {
@@ -27,7 +28,6 @@ namespace AndroidHost.Device
         static readonly List<(Context Context, BroadcastReceiver Receiver, IntentFilter Filter)> _receivers =
             new List<(Context, BroadcastReceiver, IntentFilter)>();
         static readonly HashSet<string> _granted = new HashSet<string>();
-        static readonly Dictionary<string, object> _systemServices = new Dictionary<string, object>();
         static Assembly _app;
         static XElement _manifest;
         static int _startId;
@@ -97,18 +97,38 @@ namespace AndroidHost.Device
         /// <summary>Runs the action on the UI thread, now when already on it.</summary>
         public static void RunOnUiThread(Action action)
         {
-            // TODO: run at once on the UI thread, else UiThread.Post (androidres).
-            action();
+            if (UiThread.IsMainThread)
+            {
+                action();
+            }
+            else
+            {
+                UiThread.Post(action);
+            }
         }
 
-        static void Post(Action action)
-        {
-            // TODO: UiThread.Post (androidres).
-            action();
-        }
+        static void Post(Action action) => UiThread.Post(action);
 
         /// <summary>The user pressed the back key.</summary>
         public static void Back() => Post(() => Current?.OnBackPressed());
+
+        /// <summary>The options menu of the current activity, as the action bar shows it (null when it shows none).</summary>
+        public static IMenu OptionsMenu()
+        {
+            var activity = Current;
+            if (activity != null && activity.OptionsMenu == null)
+            {
+                var menu = new Menu();
+                activity.OptionsMenu = activity.PerformCreateOptionsMenu(menu) ? menu : new Menu();
+            }
+            return activity?.OptionsMenu;
+        }
+
+        /// <summary>The user tapped an item of the options menu.</summary>
+        public static void SelectMenuItem(IMenuItem item) => Post(() => Current?.PerformOptionsItemSelected(item));
+
+        /// <summary>The user tapped the action bar's up (home) button.</summary>
+        public static void Up() => SelectMenuItem(new Menu().Add(0, Android.Resource.Id.Home, 0, "Up"));
 
         internal static void StartActivity(Context from, Intent intent, int requestCode)
         {
@@ -326,21 +346,15 @@ namespace AndroidHost.Device
             });
         }
 
-        internal static object GetSystemService(Context context, string name)
+        internal static object GetSystemService(Context context, string name) => name switch
         {
-            lock (_systemServices)
-            {
-                return _systemServices.TryGetValue(name, out var service) ? service : null;
-            }
-        }
-
-        /// <summary>Installs a system service (the notification manager, the USB manager, ...).</summary>
-        internal static void AddSystemService(string name, object service)
-        {
-            lock (_systemServices)
-            {
-                _systemServices[name] = service;
-            }
-        }
+            Context.NotificationService => NotificationManager.FromContext(context),
+            Context.UsbService => Android.Hardware.Usb.UsbManager.Instance,
+            Context.InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+            Context.LayoutInflaterService => Android.Views.LayoutInflater.From(context),
+            Context.VibratorService => Vibrator.FromContext(context),
+            Context.ActivityService => new ActivityManager(),
+            _ => null,
+        };
     }
 }
