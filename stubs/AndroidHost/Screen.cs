@@ -1,0 +1,576 @@
+// The device's display: what the app shows (its activity's views, Forms pages on them), the open
+// dialogs, notifications and toasts, written as plain text. What can be touched gets a number.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Android.Views;
+using Android.Widget;
+using AndroidHost.Device;
+using AndroidX.AppCompat.App;
+using AndroidX.RecyclerView.Widget;
+using Google.Android.Material.Tabs;
+using OxyPlot;
+using OxyPlot.Series;
+using Xamarin.CommunityToolkit.Effects;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using AView = Android.Views.View;
+using Element = Xamarin.Forms.Element;
+using FButton = Xamarin.Forms.Button;
+using FImageButton = Xamarin.Forms.ImageButton;
+using FListView = Xamarin.Forms.ListView;
+using FSwitch = Xamarin.Forms.Switch;
+using Page = Xamarin.Forms.Page;
+using View = Xamarin.Forms.View;
+
+namespace AndroidHost
+{
+    /// <summary>Something on the screen the user can touch: Tap for tap and pick, Type for type, LongPress, Pull.</summary>
+    public class Touchable
+    {
+        public string Name;
+        public Action Tap;
+        public Action<string> Type;
+        public Action LongPress;
+        public Action Pull;
+    }
+
+    public class Screen
+    {
+        static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        readonly StringBuilder _text = new StringBuilder();
+        int _depth;
+        List<string> _row;
+        bool _blocked;
+
+        public List<Touchable> Touchables { get; } = new List<Touchable>();
+
+        public string Text => _text.ToString();
+
+        /// <summary>Reads the screen; call on the UI thread.</summary>
+        public static Screen Read()
+        {
+            var screen = new Screen();
+            var dialogs = DeviceScreen.Dialogs;
+            screen._blocked = dialogs.Count > 0;
+            var activity = ActivityThread.Current;
+            if (activity == null)
+            {
+                screen.Line("(home screen)");
+            }
+            else
+            {
+                screen.Activity(activity);
+            }
+            for (int i = 0; i < dialogs.Count; i++)
+            {
+                screen._blocked = i < dialogs.Count - 1;
+                screen.Dialog(dialogs[i]);
+            }
+            screen._blocked = false;
+            foreach (var n in DeviceScreen.Notifications)
+            {
+                screen.Line($"Notification {screen.Touch($"{n.Title}: {n.Text}", () => n.Tapped(null))} ({n.Channel})"
+                    + string.Concat(n.Actions.Select(a => " " + screen.Touch(a, () => n.Tapped(a)))));
+            }
+            return screen;
+        }
+
+        void Line(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return;
+            }
+            if (_row != null)
+            {
+                _row.Add(text);
+            }
+            else
+            {
+                _text.Append(' ', 2 * _depth).AppendLine(text);
+            }
+        }
+
+        string Touch(string name, Action tap, Action<string> type = null, Action longPress = null, Action pull = null)
+        {
+            if (_blocked)
+            {
+                return name;
+            }
+            Touchables.Add(new Touchable { Name = name, Tap = tap, Type = type, LongPress = longPress, Pull = pull });
+            return $"[{Touchables.Count}] {name}";
+        }
+
+        /// <summary>Writes what the action writes on one line, its parts joined (a list row).</summary>
+        void Row(Action<List<string>> fill, Func<string, string> line)
+        {
+            var outer = _row;
+            var parts = _row = new List<string>();
+            fill(parts);
+            _row = outer;
+            Line(line(string.Join(" | ", parts)));
+        }
+
+        void Nested(Action action)
+        {
+            _depth++;
+            action();
+            _depth--;
+        }
+
+        void Dialog(DeviceDialog dialog)
+        {
+            Line("+-- " + (dialog.Title ?? "Dialog"));
+            Nested(() =>
+            {
+                Line(dialog.Message);
+                foreach (var field in dialog.Fields)
+                {
+                    dialog.Values.TryGetValue(field, out var value);
+                    Line(Touch(field, null, text => dialog.Values[field] = text) + ": " + value);
+                }
+                if (dialog.View is AView view)
+                {
+                    Native(view);
+                }
+                Line(string.Join("  ", dialog.Buttons.Select(b => Touch(b, () => DeviceScreen.Answer(dialog, b)))));
+            });
+        }
+
+        // Native views.
+
+        void Activity(Android.App.Activity activity)
+        {
+            var root = activity.Window.DecorView;
+            if (root.ChildCount == 1 && FormsPage(root.GetChildAt(0)) is Page page)
+            {
+                Forms(page);
+                return;
+            }
+            var up = activity is AppCompatActivity compat && compat.SupportActionBar.DisplayHomeAsUp ? Touch("<- Up", ActivityThread.Up) + " " : "";
+            Line($"== {up}{activity.Title} ==");
+            var menu = ActivityThread.OptionsMenu();
+            var items = Enumerable.Range(0, menu?.Size() ?? 0).Select(menu.GetItem).Where(i => i.IsVisible).ToList();
+            if (items.Count > 0)
+            {
+                Line("Menu: " + string.Join("  ", items.Select(i => i.IsEnabled ? Touch(i.ToString(), () => ActivityThread.SelectMenuItem(i)) : i.ToString())));
+            }
+            Native(root);
+        }
+
+        /// <summary>The Forms page a native view shows (the platform's page host has a Page property).</summary>
+        internal static Page FormsPage(AView view) => view.GetType().GetProperty("Page")?.GetValue(view) as Page;
+
+        static bool Has(AView view, string eventName) =>
+            typeof(AView).GetField(eventName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(view) != null;
+
+        void Native(AView view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+            {
+                return;
+            }
+            if (FormsPage(view) is Page page)
+            {
+                Forms(page);
+                return;
+            }
+            Action longPress = Has(view, "LongClick") ? () => view.PerformLongClick() : null;
+            Action click = view.Enabled && Has(view, "Click") ? () => view.PerformClick() : null;
+            switch (view)
+            {
+                case EditText edit:
+                    Line(Touch(edit.Hint ?? "text", () => edit.RequestFocus(), text => { edit.RequestFocus(); edit.Text = text; }, longPress) + ": " + edit.Text);
+                    return;
+                case CompoundButton check:
+                    Line(Touch((check.Checked ? "[x] " : "[ ] ") + check.Text, view.Enabled ? () => check.PerformClick() : null, null, longPress));
+                    return;
+                case Android.Widget.Button button:
+                    Line(click != null ? Touch($"({button.Text})", click, null, longPress) : $"({button.Text})");
+                    return;
+                case TextView text:
+                    Line(click != null || longPress != null ? Touch(text.Text, click, null, longPress) : text.Text);
+                    return;
+                case ImageView image:
+                    if (click != null || longPress != null)
+                    {
+                        Line(Touch(image.ContentDescription ?? Name(image.Id) ?? "image", click, null, longPress));
+                    }
+                    return;
+                case SeekBar seek:
+                    Line(Touch(Name(seek.Id) ?? "seek bar", null, text => seek.Drag(int.Parse(text))) + $": {seek.Progress} of {seek.Max}");
+                    return;
+                case Spinner spinner:
+                    Row(_ => Native(spinner.GetChildAt(spinner.SelectedItemPosition) ?? spinner), t => Touch("v " + t, () => Choose(spinner)));
+                    return;
+                case TabLayout tabs:
+                    Line("Tabs: " + string.Join("  ", Enumerable.Range(0, tabs.TabCount).Select(i => tabs.GetTabAt(i))
+                        .Select(t => Touch(t.Position == tabs.SelectedTabPosition ? $"*{t.Text}*" : t.Text, t.Select))));
+                    return;
+                case AdapterView list:
+                    for (int i = 0; i < list.ChildCount; i++)
+                    {
+                        var item = list.GetChildAt(i);
+                        int position = i;
+                        Row(_ => Native(item), t => Touch(t, () => list.PerformItemClick(item, position, position)));
+                    }
+                    return;
+                case RecyclerView recycler:
+                    for (int i = 0; i < recycler.ChildCount; i++)
+                    {
+                        var item = recycler.GetChildAt(i);
+                        Row(_ => Native(item), t => t);
+                    }
+                    return;
+                case ViewGroup group:
+                    if (click != null || longPress != null)
+                    {
+                        Row(_ => Children(group), t => Touch(t, click, null, longPress));
+                    }
+                    else
+                    {
+                        Children(group);
+                    }
+                    return;
+            }
+        }
+
+        void Children(ViewGroup group)
+        {
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                Native(group.GetChildAt(i));
+            }
+        }
+
+        void Choose(Spinner spinner)
+        {
+            var dialog = new DeviceDialog();
+            var adapter = spinner.Adapter;
+            for (int i = 0; i < adapter.Count; i++)
+            {
+                dialog.Buttons.Add(adapter.GetView(i, null, spinner) is TextView t ? t.Text : adapter.GetItem(i)?.ToString());
+            }
+            dialog.Answered = b => { if (b != null) spinner.SetSelection(dialog.Buttons.IndexOf(b)); };
+            DeviceScreen.Show(dialog);
+        }
+
+        /// <summary>The name of the app's resource id (e.g. an image view's id), if it has one.</summary>
+        static string Name(int id) =>
+            ActivityThread.AppAssembly?.GetTypes().Where(t => t.Name == "Id" && t.DeclaringType?.Name == "Resource")
+                .SelectMany(t => t.GetFields()).FirstOrDefault(f => f.IsLiteral && (int)f.GetRawConstantValue() == id)?.Name;
+
+        // Forms pages.
+
+        /// <summary>The pages shown, from the root to the one whose content is on the screen.</summary>
+        internal static List<Page> Chain(Page root)
+        {
+            var chain = new List<Page>();
+            for (var page = root; page != null; )
+            {
+                chain.Add(page);
+                page = page switch
+                {
+                    FlyoutPage flyout => flyout.IsPresented ? flyout.Flyout : flyout.Detail,
+                    NavigationPage navigation => navigation.CurrentPage,
+                    TabbedPage tabbed => tabbed.CurrentPage,
+                    CarouselPage carousel => carousel.CurrentPage,
+                    _ => null,
+                };
+            }
+            return chain;
+        }
+
+        void Forms(Page root)
+        {
+            var chain = Chain(root);
+            var leaf = chain.Last();
+            var titled = chain.LastOrDefault(p => p.Parent is NavigationPage) ?? leaf;
+            Line(string.IsNullOrEmpty(titled.Title) ? null : $"== {titled.Title} ==");
+            var tools = chain.SelectMany(p => p.ToolbarItems).ToList();
+            if (tools.Count > 0)
+            {
+                Line("Toolbar: " + string.Join("  ", tools.Select(t => (t.Order == ToolbarItemOrder.Secondary ? "... " : "")
+                    + (t.IsEnabled ? Touch(t.Text, ((IMenuItemController)t).Activate) : t.Text))));
+            }
+            foreach (var page in chain)
+            {
+                if (page is TabbedPage tabbed)
+                {
+                    Tabs(tabbed);
+                }
+                else if (page is CarouselPage carousel)
+                {
+                    Tabs(carousel);
+                }
+            }
+            if (leaf is ContentPage content)
+            {
+                Element(content.Content);
+            }
+        }
+
+        void Tabs<T>(MultiPage<T> pages)
+            where T : Page
+        {
+            Line("Tabs: " + string.Join("  ", pages.Children.Select(c => Touch(c == pages.CurrentPage ? $"*{c.Title}*" : c.Title, () => pages.CurrentPage = c))));
+        }
+
+        void Element(Element element)
+        {
+            if (element == null || element is VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+            var view = element as View;
+            var taps = view?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
+            var touch = view == null ? null : TouchEffect.GetCommand(view);
+            Action tap = taps.Count > 0 || touch != null
+                ? () =>
+                {
+                    taps.ForEach(t => t.SendTapped(view));
+                    TouchEffect.Tap(view);
+                }
+                : (Action)null;
+            if (tap != null && !(element is FButton || element is FImageButton || element is InputView))
+            {
+                Row(_ => Content(element), t => Touch(t.Length > 0 ? t : "(tap)", tap));
+                return;
+            }
+            Content(element);
+        }
+
+        void Content(Element element)
+        {
+            string disabled = element is VisualElement v && !v.IsEnabled ? " (disabled)" : "";
+            switch (element)
+            {
+                case Label label:
+                    Line(label.FormattedText?.ToString() ?? label.Text);
+                    return;
+                case FButton button:
+                    string text = button.TextTransform switch
+                    {
+                        TextTransform.None => button.Text,
+                        TextTransform.Lowercase => button.Text?.ToLowerInvariant(),
+                        _ => button.Text?.ToUpperInvariant(),
+                    };
+                    Line(button.IsEnabled ? Touch($"({text})", ((IButtonController)button).SendClicked) : $"({text}){disabled}");
+                    return;
+                case FImageButton image:
+                    Line(image.IsEnabled ? Touch($"({Image(image.Source)})", image.SendClicked) : $"({Image(image.Source)}){disabled}");
+                    return;
+                case Entry entry:
+                    Line(Field(entry, entry.Placeholder, entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text, t => entry.Text = t));
+                    return;
+                case Editor editor:
+                    Line(Field(editor, editor.Placeholder, editor.Text, t => editor.Text = t));
+                    return;
+                case SearchBar search:
+                    Line(Field(search, search.Placeholder ?? "search", search.Text, t =>
+                    {
+                        search.Text = t;
+                        ((ISearchBarController)search).OnSearchButtonPressed();
+                    }));
+                    return;
+                case FSwitch toggle:
+                    Line(Switch(toggle, toggle.IsToggled ? "[on]" : "[off]", () => toggle.IsToggled = !toggle.IsToggled));
+                    return;
+                case Xamarin.Forms.CheckBox check:
+                    Line(Switch(check, check.IsChecked ? "[x]" : "[ ]", () => check.IsChecked = !check.IsChecked));
+                    return;
+                case Picker picker:
+                    Line(Switch(picker, $"v {picker.Title}: {picker.SelectedItem ?? (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}", () =>
+                    {
+                        var dialog = new DeviceDialog { Title = picker.Title };
+                        dialog.Buttons.AddRange(picker.Items);
+                        dialog.Answered = b => { if (b != null) picker.SelectedIndex = picker.Items.IndexOf(b); };
+                        DeviceScreen.Show(dialog);
+                    }));
+                    return;
+                case DatePicker date:
+                    Line(Value(date, $"date {date.Date:yyyy-MM-dd}", t => date.Date = DateTime.Parse(t)));
+                    return;
+                case TimePicker time:
+                    Line(Value(time, $"time {time.Time:hh\\:mm}", t => time.Time = TimeSpan.Parse(t)));
+                    return;
+                case Slider slider:
+                    Line(Value(slider, $"slider {slider.Value}", t => slider.Value = double.Parse(t)));
+                    return;
+                case Stepper stepper:
+                    Line(Value(stepper, $"stepper {stepper.Value}", t => stepper.Value = double.Parse(t)));
+                    return;
+                case ActivityIndicator busy:
+                    Line(busy.IsRunning ? "(busy...)" : null);
+                    return;
+                case Xamarin.Forms.Image image:
+                    Line("Image " + Image(image.Source));
+                    return;
+                case FListView list:
+                    List(list);
+                    return;
+                case ItemsView items:
+                    Items(items);
+                    return;
+                case RefreshView refresh:
+                    Line(refresh.IsRefreshing ? "(refreshing...)" : null);
+                    Nested(() => Element(refresh.Content));
+                    return;
+            }
+            if (element.GetType().GetProperty("Model")?.GetValue(element) is PlotModel plot)
+            {
+                Plot(plot);
+                return;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                Element(child);
+            }
+        }
+
+        string Field(InputView input, string placeholder, string text, Action<string> type) =>
+            (input.IsEnabled && !input.IsReadOnly ? Touch(placeholder ?? "text", null, type) : placeholder) + ": " + text;
+
+        string Switch(VisualElement element, string text, Action tap) => element.IsEnabled ? Touch(text, tap) : text + " (disabled)";
+
+        string Value(VisualElement element, string text, Action<string> type) => element.IsEnabled ? Touch(text, null, type) : text + " (disabled)";
+
+        static string Image(ImageSource source) => source switch
+        {
+            FileImageSource file => file.File,
+            UriImageSource uri => uri.Uri?.ToString(),
+            FontImageSource font => font.Glyph,
+            _ => source?.GetType().Name ?? "",
+        };
+
+        void List(FListView list)
+        {
+            Element(list.HeaderElement);
+            if (list.IsRefreshing)
+            {
+                Line("(refreshing...)");
+            }
+            Action pull = list.IsPullToRefreshEnabled && list.IsEnabled ? list.BeginRefresh : (Action)null;
+            if (pull != null)
+            {
+                Line(Touch("(pull to refresh)", null, null, null, pull));
+            }
+            var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (list.IsGroupingEnabled)
+            {
+                for (int g = 0; g < items.Count; g++)
+                {
+                    var group = items.GetGroup(g);
+                    Row(_ => Cell(group.HeaderContent), t => t);
+                    for (int i = 0; i < group.Count; i++)
+                    {
+                        int groupIndex = g, inGroup = i;
+                        var cell = group[i];
+                        Nested(() => Row(_ => Cell(cell), t => Touch(t, () => list.NotifyRowTapped(groupIndex, inGroup, cell), null, ContextActions(cell))));
+                    }
+                }
+            }
+            else
+            {
+                for (int i = 0; i < items.Count; i++)
+                {
+                    int index = i;
+                    var cell = items[i];
+                    Row(_ => Cell(cell), t => Touch(t, () => list.NotifyRowTapped(index, cell), null, ContextActions(cell)));
+                }
+            }
+            Element(list.FooterElement);
+        }
+
+        static Action ContextActions(Cell cell)
+        {
+            if (cell.ContextActions.Count == 0)
+            {
+                return null;
+            }
+            return () =>
+            {
+                var dialog = new DeviceDialog();
+                dialog.Buttons.AddRange(cell.ContextActions.Select(a => a.Text));
+                dialog.Answered = b => (cell.ContextActions.FirstOrDefault(a => a.Text == b) as IMenuItemController)?.Activate();
+                DeviceScreen.Show(dialog);
+            };
+        }
+
+        void Cell(Cell cell)
+        {
+            switch (cell)
+            {
+                case TextCell text:
+                    Line(text.Text);
+                    Line(text.Detail);
+                    break;
+                case SwitchCell toggle:
+                    Line(toggle.Text + " " + Touch(toggle.On ? "[on]" : "[off]", () => toggle.On = !toggle.On));
+                    break;
+                case EntryCell entry:
+                    Line(entry.Label + " " + Touch(entry.Placeholder ?? "text", null, t => entry.Text = t) + ": " + entry.Text);
+                    break;
+                case ViewCell view:
+                    Element(view.View);
+                    break;
+            }
+        }
+
+        void Items(ItemsView items)
+        {
+            var views = ItemViews.GetOrCreateValue(items);
+            var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            if (source.Count == 0)
+            {
+                Element(items.EmptyView as View);
+                if (items.EmptyView is string empty)
+                {
+                    Line(empty);
+                }
+            }
+            foreach (var item in source)
+            {
+                if (!views.TryGetValue(item, out var view))
+                {
+                    var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+                    view = template?.CreateContent() as View ?? new Label { Text = item.ToString() };
+                    view.BindingContext = item;
+                    view.Parent = items;
+                    views[item] = view;
+                }
+                Action select = items is SelectableItemsView selectable && selectable.SelectionMode != Xamarin.Forms.SelectionMode.None
+                    ? () => selectable.SelectedItem = item
+                    : (Action)null;
+                Row(_ => Element(view), t => select != null ? Touch(t, select) : t);
+            }
+        }
+
+        void Plot(PlotModel model)
+        {
+            Line($"Chart: {model.Title}");
+            Nested(() =>
+            {
+                foreach (var axis in model.Axes)
+                {
+                    Line($"{axis.Position} axis: {axis.Title}" + (double.IsNaN(axis.ActualMinimum) ? "" : $" {axis.FormatValue(axis.ActualMinimum)} .. {axis.FormatValue(axis.ActualMaximum)}"));
+                }
+                foreach (var series in model.Series.Where(s => s.IsVisible))
+                {
+                    Line($"{series.GetType().Name} {series.Title}: {Points(series)} points");
+                }
+            });
+        }
+
+        static int Points(Series series) => series switch
+        {
+            ItemsSeries items when items.ItemsSource != null => items.ItemsSource.Cast<object>().Count(),
+            DataPointSeries points => points.Points.Count,
+            _ => (series.GetType().GetProperty("Items")?.GetValue(series) as ICollection)?.Count ?? 0,
+        };
+    }
+}
