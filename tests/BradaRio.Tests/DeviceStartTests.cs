@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+using AndroidHost;
+using Xunit;
+
+namespace BradaRio.Tests
+{
+    public class DeviceStartTests
+    {
+        [Fact]
+        public void BootsFromTheLauncherIntoTheLoginPage()
+        {
+            Phone.Out = TextWriter.Null;
+            Phone.Start(Path.Combine(Path.GetTempPath(), "bradario-device-" + Guid.NewGuid().ToString("N")));
+
+            string screen = Phone.Print(true).Text;
+
+            Assert.Contains($"({Translations.Translations.Login.ToUpperInvariant()})", screen);
+            Assert.Contains($"({Translations.Translations.Demo.ToUpperInvariant()})", screen);
+            Assert.Contains("Image bradariologoWhite.png", screen);
+        }
+    }
+}
