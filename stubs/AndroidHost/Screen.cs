@@ -205,7 +205,7 @@ namespace AndroidHost
                     Line(Touch(Name(seek.Id) ?? "seek bar", null, text => seek.Drag(int.Parse(text))) + $": {seek.Progress} of {seek.Max}");
                     return;
                 case Spinner spinner:
-                    Row(_ => Native(spinner.GetChildAt(spinner.SelectedItemPosition) ?? spinner), t => Touch("v " + t, () => Choose(spinner)));
+                    Line(Touch("v " + TextOf(spinner.GetChildAt(spinner.SelectedItemPosition)), () => Choose(spinner)));
                     return;
                 case TabLayout tabs:
                     Line("Tabs: " + string.Join("  ", Enumerable.Range(0, tabs.TabCount).Select(i => tabs.GetTabAt(i))
@@ -247,13 +247,23 @@ namespace AndroidHost
             }
         }
 
-        void Choose(Spinner spinner)
+        /// <summary>What the view shows, on one line.</summary>
+        static string TextOf(AView view)
+        {
+            var screen = new Screen { _blocked = true, _row = new List<string>() };
+            if (view != null)
+            {
+                screen.Native(view);
+            }
+            return string.Join(" | ", screen._row);
+        }
+
+        static void Choose(Spinner spinner)
         {
             var dialog = new DeviceDialog();
-            var adapter = spinner.Adapter;
-            for (int i = 0; i < adapter.Count; i++)
+            for (int i = 0; i < spinner.ChildCount; i++)
             {
-                dialog.Buttons.Add(adapter.GetView(i, null, spinner) is TextView t ? t.Text : adapter.GetItem(i)?.ToString());
+                dialog.Buttons.Add(TextOf(spinner.GetChildAt(i)));
             }
             dialog.Answered = b => { if (b != null) spinner.SetSelection(dialog.Buttons.IndexOf(b)); };
             DeviceScreen.Show(dialog);
@@ -262,7 +272,7 @@ namespace AndroidHost
         /// <summary>The name of the app's resource id (e.g. an image view's id), if it has one.</summary>
         static string Name(int id) =>
             ActivityThread.AppAssembly?.GetTypes().Where(t => t.Name == "Id" && t.DeclaringType?.Name == "Resource")
-                .SelectMany(t => t.GetFields()).FirstOrDefault(f => f.IsLiteral && (int)f.GetRawConstantValue() == id)?.Name;
+                .SelectMany(t => t.GetFields()).FirstOrDefault(f => f.GetValue(null) is int value && value == id)?.Name;
 
         // Forms pages.
 
