@@ -255,6 +255,19 @@ namespace Android.Widget
         }
     }
 
+    public class ProgressBar : View
+    {
+        public ProgressBar(Context context)
+            : base(context)
+        {
+        }
+
+        public ProgressBar(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+        }
+    }
+
     public class SeekBar : View
     {
         int _progress;
@@ -341,6 +354,21 @@ namespace Android.Widget
             : base(context, attrs)
         {
         }
+    }
+
+    /// <summary>A search field: its query text and input type.</summary>
+    public class SearchView : LinearLayout
+    {
+        public SearchView(Context context)
+            : base(context)
+        {
+        }
+
+        public string Query { get; set; }
+
+        public InputTypes InputType { get; private set; }
+
+        public void SetInputType(InputTypes inputType) => InputType = inputType;
     }
 
     public enum LayoutRules
