@@ -33,7 +33,7 @@ namespace AndroidHost
             Directory.CreateDirectory(dataFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
             RxApp.MainThreadScheduler = new SynchronizationContextScheduler(UiThread.Context);
-            UiThread.Invoke(() => ActivityThread.Start(Assembly.Load("BradaRio")));
+            ActivityThread.Start(Assembly.Load("BradaRio"));
             Settle();
         }
 

@@ -1,10 +1,7 @@
 // The user's touches and the device's events, one command a line, passed to what the screen shows.
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
-using System.Xml.Linq;
-using Android.Content;
 using AndroidHost.Device;
 using Xamarin.Forms;
 
@@ -12,8 +9,6 @@ namespace AndroidHost
 {
     static class Touches
     {
-        const string MessagingEvent = "com.google.firebase.MESSAGING_EVENT";
-
         /// <summary>Runs the command on the screen the user sees; false for quit.</summary>
         public static bool Run(string line, Screen screen)
         {
@@ -136,34 +131,13 @@ namespace AndroidHost
             Say($"Nothing to type into: \"{rest}\".");
         }
 
-        /// <summary>A Firebase message as FCM delivers it: an intent to the app's messaging service, the
-        /// message's data as extras (notification fields as gcm.notification.*).</summary>
+        /// <summary>A Firebase data message: {"data": {...}} or the data's fields alone.</summary>
         static void Push(string json)
         {
-            XNamespace android = "http://schemas.android.com/apk/res/android";
-            string service = (string)XDocument.Load(Path.Combine(ActivityThread.AppDirectory, "AndroidManifest.xml")).Descendants("service")
-                .FirstOrDefault(s => s.Descendants("action").Any(a => (string)a.Attribute(android + "name") == MessagingEvent))
-                ?.Attribute(android + "name");
-            var type = service == null ? null : ActivityThread.AppAssembly.GetType(service);
-            if (type == null)
-            {
-                Say("The app has no messaging service.");
-                return;
-            }
-            var intent = new Intent(ActivityThread.Application, type) { Action = MessagingEvent };
-            foreach (var field in JsonDocument.Parse(json).RootElement.EnumerateObject())
-            {
-                if (field.Value.ValueKind != JsonValueKind.Object)
-                {
-                    intent.PutExtra(field.Name, field.Value.ToString());
-                    continue;
-                }
-                foreach (var inner in field.Value.EnumerateObject())
-                {
-                    intent.PutExtra(field.Name == "data" ? inner.Name : $"gcm.{field.Name}.{inner.Name}", inner.Value.ToString());
-                }
-            }
-            UiThread.Post(() => ActivityThread.Application.StartService(intent));
+            var root = JsonDocument.Parse(json).RootElement;
+            var data = root.TryGetProperty("data", out var inner) ? inner : root;
+            Device.Push.Deliver(data.EnumerateObject().ToDictionary(f => f.Name, f => f.Value.ToString()),
+                root.TryGetProperty("from", out var from) ? from.GetString() : "sender");
         }
     }
 }
