@@ -154,7 +154,7 @@ namespace AndroidHost
             var up = activity is AppCompatActivity compat && compat.SupportActionBar.DisplayHomeAsUp ? Touch("<- Up", ActivityThread.Up) + " " : "";
             Line($"== {up}{activity.Title} ==");
             var menu = ActivityThread.OptionsMenu();
-            var items = Enumerable.Range(0, menu?.Size() ?? 0).Select(menu.GetItem).Where(i => i.IsVisible).ToList();
+            var items = Enumerable.Range(0, menu?.Size() ?? 0).Select(menu.GetItem).ToList();
             if (items.Count > 0)
             {
                 Line("Menu: " + string.Join("  ", items.Select(i => i.IsEnabled ? Touch(i.ToString(), () => ActivityThread.SelectMenuItem(i)) : i.ToString())));
