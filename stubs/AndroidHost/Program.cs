@@ -60,6 +60,19 @@ namespace AndroidHost
             return true;
         }
 
+        /// <summary>Waits until the screen shows the text, or the seconds have passed; returns the screen then.</summary>
+        public static Screen WaitFor(string text, double seconds = 30)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            var screen = Print(false);
+            while (!screen.Text.Contains(text, StringComparison.OrdinalIgnoreCase) && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(100);
+                screen = Print(false);
+            }
+            return screen;
+        }
+
         /// <summary>Waits until the UI thread has run what the last touch started.</summary>
         static void Settle()
         {

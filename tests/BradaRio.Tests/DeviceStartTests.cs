@@ -13,9 +13,10 @@ namespace BradaRio.Tests
             Phone.Out = TextWriter.Null;
             Phone.Start(Path.Combine(Path.GetTempPath(), "bradario-device-" + Guid.NewGuid().ToString("N")));
 
-            string screen = Phone.Print(true).Text;
+            string login = $"({Translations.Translations.Login.ToUpperInvariant()})";
+            string screen = Phone.WaitFor(login).Text;
 
-            Assert.Contains($"({Translations.Translations.Login.ToUpperInvariant()})", screen);
+            Assert.Contains(login, screen);
             Assert.Contains($"({Translations.Translations.Demo.ToUpperInvariant()})", screen);
             Assert.Contains("Image bradariologoWhite.png", screen);
         }
