@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.Views;
 using Android.Widget;
 using AndroidHost.Device;
@@ -420,6 +421,23 @@ namespace AndroidHost
                 case Xamarin.Forms.Image image:
                     Line("Image " + Image(image.Source));
                     return;
+                case RadioButton radio:
+                    Line(Switch(radio, (radio.IsChecked ? "(o) " : "( ) ") + radio.Content, () => radio.IsChecked = true));
+                    return;
+                case WebView web:
+                    Line("Web page: " + (web.Source is UrlWebViewSource url ? url.Url
+                        : Regex.Replace(Regex.Replace((web.Source as HtmlWebViewSource)?.Html ?? "", "<[^>]*>", " "), @"\s+", " ").Trim()));
+                    return;
+                case TableView table:
+                    foreach (var section in table.Root)
+                    {
+                        Line(section.Title);
+                        foreach (var cell in section)
+                        {
+                            Row(_ => Cell(cell), t => cell.IsEnabled && !(cell is SwitchCell || cell is EntryCell) ? Touch(t, () => ((ITableViewController)table).Model.RowSelected(cell)) : t);
+                        }
+                    }
+                    return;
                 case FListView list:
                     List(list);
                     return;
@@ -520,7 +538,7 @@ namespace AndroidHost
                     Line(text.Detail);
                     break;
                 case SwitchCell toggle:
-                    Line(toggle.Text + " " + Touch(toggle.On ? "[on]" : "[off]", () => toggle.On = !toggle.On));
+                    Line(Touch(toggle.Text + (toggle.On ? " [on]" : " [off]"), () => toggle.On = !toggle.On));
                     break;
                 case EntryCell entry:
                     Line(entry.Label + " " + Touch(entry.Placeholder ?? "text", null, t => entry.Text = t) + ": " + entry.Text);
