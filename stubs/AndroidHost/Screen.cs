@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using Android.Views;
@@ -41,7 +40,6 @@ namespace AndroidHost
 
     public class Screen
     {
-        static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         readonly StringBuilder _text = new StringBuilder();
         int _depth;
         List<string> _row;
@@ -107,11 +105,11 @@ namespace AndroidHost
         }
 
         /// <summary>Writes what the action writes on one line, its parts joined (a list row).</summary>
-        void Row(Action<List<string>> fill, Func<string, string> line)
+        void Row(Action fill, Func<string, string> line)
         {
             var outer = _row;
             var parts = _row = new List<string>();
-            fill(parts);
+            fill();
             _row = outer;
             Line(line(string.Join(" | ", parts)));
         }
@@ -217,20 +215,20 @@ namespace AndroidHost
                     {
                         var item = list.GetChildAt(i);
                         int position = i;
-                        Row(_ => Native(item), t => Touch(t, () => list.PerformItemClick(item, position, position)));
+                        Row(() => Native(item), t => Touch(t, () => list.PerformItemClick(item, position, position)));
                     }
                     return;
                 case RecyclerView recycler:
                     for (int i = 0; i < recycler.ChildCount; i++)
                     {
                         var item = recycler.GetChildAt(i);
-                        Row(_ => Native(item), t => t);
+                        Row(() => Native(item), t => t);
                     }
                     return;
                 case ViewGroup group:
                     if (click != null || longPress != null)
                     {
-                        Row(_ => Children(group), t => Touch(t, click, null, longPress));
+                        Row(() => Children(group), t => Touch(t, click, null, longPress));
                     }
                     else
                     {
@@ -349,7 +347,7 @@ namespace AndroidHost
                 : (Action)null;
             if (tap != null && !(element is FButton || element is FImageButton || element is InputView))
             {
-                Row(_ => Content(element), t => Touch(t.Length > 0 ? t : "(tap)", tap));
+                Row(() => Content(element), t => Touch(t.Length > 0 ? t : "(tap)", tap));
                 return;
             }
             Content(element);
@@ -378,9 +376,6 @@ namespace AndroidHost
                 case Entry entry:
                     Line(Field(entry, entry.Placeholder, entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text, t => entry.Text = t));
                     return;
-                case Editor editor:
-                    Line(Field(editor, editor.Placeholder, editor.Text, t => editor.Text = t));
-                    return;
                 case SearchBar search:
                     Line(Field(search, search.Placeholder ?? "search", search.Text, t =>
                     {
@@ -391,29 +386,14 @@ namespace AndroidHost
                 case FSwitch toggle:
                     Line(Switch(toggle, toggle.IsToggled ? "[on]" : "[off]", () => toggle.IsToggled = !toggle.IsToggled));
                     return;
-                case Xamarin.Forms.CheckBox check:
-                    Line(Switch(check, check.IsChecked ? "[x]" : "[ ]", () => check.IsChecked = !check.IsChecked));
-                    return;
                 case Picker picker:
-                    Line(Switch(picker, $"v {picker.Title}: {picker.SelectedItem ?? (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}", () =>
+                    Line(Switch(picker, $"v {picker.Title}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}", () =>
                     {
                         var dialog = new DeviceDialog { Title = picker.Title };
                         dialog.Buttons.AddRange(picker.Items);
                         dialog.Answered = b => { if (b != null) picker.SelectedIndex = picker.Items.IndexOf(b); };
                         DeviceScreen.Show(dialog);
                     }));
-                    return;
-                case DatePicker date:
-                    Line(Value(date, $"date {date.Date:yyyy-MM-dd}", t => date.Date = DateTime.Parse(t)));
-                    return;
-                case TimePicker time:
-                    Line(Value(time, $"time {time.Time:hh\\:mm}", t => time.Time = TimeSpan.Parse(t)));
-                    return;
-                case Slider slider:
-                    Line(Value(slider, $"slider {slider.Value}", t => slider.Value = double.Parse(t)));
-                    return;
-                case Stepper stepper:
-                    Line(Value(stepper, $"stepper {stepper.Value}", t => stepper.Value = double.Parse(t)));
                     return;
                 case ActivityIndicator busy:
                     Line(busy.IsRunning ? "(busy...)" : null);
@@ -434,19 +414,12 @@ namespace AndroidHost
                         Line(section.Title);
                         foreach (var cell in section)
                         {
-                            Row(_ => Cell(cell), t => cell.IsEnabled && !(cell is SwitchCell || cell is EntryCell) ? Touch(t, () => ((ITableViewController)table).Model.RowSelected(cell)) : t);
+                            Row(() => Cell(cell), t => cell.IsEnabled && !(cell is SwitchCell || cell is EntryCell) ? Touch(t, () => ((ITableViewController)table).Model.RowSelected(cell)) : t);
                         }
                     }
                     return;
                 case FListView list:
                     List(list);
-                    return;
-                case ItemsView items:
-                    Items(items);
-                    return;
-                case RefreshView refresh:
-                    Line(refresh.IsRefreshing ? "(refreshing...)" : null);
-                    Nested(() => Element(refresh.Content));
                     return;
             }
             if (element.GetType().GetProperty("Model")?.GetValue(element) is PlotModel plot)
@@ -464,8 +437,6 @@ namespace AndroidHost
             (input.IsEnabled && !input.IsReadOnly ? Touch(placeholder ?? "text", null, type) : placeholder) + ": " + text;
 
         string Switch(VisualElement element, string text, Action tap) => element.IsEnabled ? Touch(text, tap) : text + " (disabled)";
-
-        string Value(VisualElement element, string text, Action<string> type) => element.IsEnabled ? Touch(text, null, type) : text + " (disabled)";
 
         static string Image(ImageSource source) => source switch
         {
@@ -488,45 +459,13 @@ namespace AndroidHost
                 Line(Touch("(pull to refresh)", null, null, null, pull));
             }
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            if (list.IsGroupingEnabled)
+            for (int i = 0; i < items.Count; i++)
             {
-                for (int g = 0; g < items.Count; g++)
-                {
-                    var group = items.GetGroup(g);
-                    Row(_ => Cell(group.HeaderContent), t => t);
-                    for (int i = 0; i < group.Count; i++)
-                    {
-                        int groupIndex = g, inGroup = i;
-                        var cell = group[i];
-                        Nested(() => Row(_ => Cell(cell), t => Touch(t, () => list.NotifyRowTapped(groupIndex, inGroup, cell), null, ContextActions(cell))));
-                    }
-                }
-            }
-            else
-            {
-                for (int i = 0; i < items.Count; i++)
-                {
-                    int index = i;
-                    var cell = items[i];
-                    Row(_ => Cell(cell), t => Touch(t, () => list.NotifyRowTapped(index, cell), null, ContextActions(cell)));
-                }
+                int index = i;
+                var cell = items[i];
+                Row(() => Cell(cell), t => Touch(t, () => list.NotifyRowTapped(index, cell)));
             }
             Element(list.FooterElement);
-        }
-
-        static Action ContextActions(Cell cell)
-        {
-            if (cell.ContextActions.Count == 0)
-            {
-                return null;
-            }
-            return () =>
-            {
-                var dialog = new DeviceDialog();
-                dialog.Buttons.AddRange(cell.ContextActions.Select(a => a.Text));
-                dialog.Answered = b => (cell.ContextActions.FirstOrDefault(a => a.Text == b) as IMenuItemController)?.Activate();
-                DeviceScreen.Show(dialog);
-            };
         }
 
         void Cell(Cell cell)
@@ -546,35 +485,6 @@ namespace AndroidHost
                 case ViewCell view:
                     Element(view.View);
                     break;
-            }
-        }
-
-        void Items(ItemsView items)
-        {
-            var views = ItemViews.GetOrCreateValue(items);
-            var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (source.Count == 0)
-            {
-                Element(items.EmptyView as View);
-                if (items.EmptyView is string empty)
-                {
-                    Line(empty);
-                }
-            }
-            foreach (var item in source)
-            {
-                if (!views.TryGetValue(item, out var view))
-                {
-                    var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
-                    view = template?.CreateContent() as View ?? new Label { Text = item.ToString() };
-                    view.BindingContext = item;
-                    view.Parent = items;
-                    views[item] = view;
-                }
-                Action select = items is SelectableItemsView selectable && selectable.SelectionMode != Xamarin.Forms.SelectionMode.None
-                    ? () => selectable.SelectedItem = item
-                    : (Action)null;
-                Row(_ => Element(view), t => select != null ? Touch(t, select) : t);
             }
         }
 
