@@ -155,9 +155,16 @@ namespace AndroidHost
                 {
                     Out.WriteLine("> " + line);
                 }
-                if (!Do(line))
+                try
                 {
-                    break;
+                    if (!Do(line))
+                    {
+                        break;
+                    }
+                }
+                catch (Exception e) when (e is FormatException || e is System.Text.Json.JsonException)
+                {
+                    Out.WriteLine("! " + e.Message);
                 }
                 if (ActivityThread.Current == null)
                 {
