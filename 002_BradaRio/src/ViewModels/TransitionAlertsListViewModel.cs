@@ -2,6 +2,7 @@ using AndroidX.Lifecycle;
 using BradaRio.Models;
 using BradaRio.Views;
 using ReactiveUI.Fody.Helpers;
+using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
 {
@@ -23,6 +24,17 @@ namespace BradaRio.ViewModels
         public override AnimalListFieldType FourthField { get; protected set; } = AnimalListFieldType.TransitionAlertQueueNr;
 
         public override AlertType AlertType { get; protected set; } = AlertType.TransitionAlert;
+
+        /// <summary>
+        /// Animals whose alert is not snoozed: snoozing clears its date (ResetSnoozedAlerts).
+        /// </summary>
+        public TransitionAlertsListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, model => model.TransitionAlert?.LastAlertDate != null)
+        {
+            Title = Translations.Translations.TransitionAlerts;
+            Icon = "List.png";
+            ExplanationTextButtonCommand = new Command(HandleDemoMode);
+        }
 
         /// <summary>
         /// Marks the demo popup as a transition alert.
