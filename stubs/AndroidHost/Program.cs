@@ -32,7 +32,8 @@ namespace AndroidHost
             dataFolder = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(dataFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
-            RxApp.MainThreadScheduler = new SynchronizationContextScheduler(UiThread.Context);
+            // Set on the UI thread: under a test runner ReactiveUI keeps the scheduler per thread.
+            UiThread.Invoke(() => RxApp.MainThreadScheduler = new SynchronizationContextScheduler(UiThread.Context));
             ActivityThread.Start(Assembly.Load("BradaRio"));
             Settle();
         }
