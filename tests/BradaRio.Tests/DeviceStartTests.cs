@@ -5,6 +5,13 @@ using Xunit;
 
 namespace BradaRio.Tests
 {
+    /// <summary>The booted phone is one per process and changes process-wide state: its tests run alone.</summary>
+    [CollectionDefinition("Device", DisableParallelization = true)]
+    public class DeviceCollection
+    {
+    }
+
+    [Collection("Device")]
     public class DeviceStartTests
     {
         [Fact]
