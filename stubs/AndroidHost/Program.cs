@@ -50,7 +50,7 @@ namespace AndroidHost
             {
                 lock (Gate)
                 {
-                    if (!Touches.Run(line, Shown))
+                    if (!Touches.Run(line))
                     {
                         return false;
                     }

@@ -104,14 +104,28 @@ namespace AndroidHost
             return $"[{Touchables.Count}] {name}";
         }
 
-        /// <summary>Writes what the action writes on one line, its parts joined (a list row).</summary>
-        void Row(Action fill, Func<string, string> line)
+        /// <summary>Writes what fill writes on one line, its parts joined (a list row); touchable as a whole
+        /// when given a tap or long press, numbered before the touchables inside it.</summary>
+        void Row(Action fill, Action tap = null, Action longPress = null)
         {
             var outer = _row;
             var parts = _row = new List<string>();
+            bool whole = !_blocked && (tap != null || longPress != null);
+            if (whole)
+            {
+                Touchables.Add(null);
+            }
+            int slot = Touchables.Count;
             fill();
             _row = outer;
-            Line(line(string.Join(" | ", parts)));
+            string text = string.Join(" | ", parts);
+            if (whole)
+            {
+                text = text.Length > 0 ? text : "(tap)";
+                Touchables[slot - 1] = new Touchable { Name = text, Tap = tap, LongPress = longPress };
+                text = $"[{slot}] {text}";
+            }
+            Line(text);
         }
 
         void Nested(Action action)
@@ -215,20 +229,20 @@ namespace AndroidHost
                     {
                         var item = list.GetChildAt(i);
                         int position = i;
-                        Row(() => Native(item), t => Touch(t, () => list.PerformItemClick(item, position, position)));
+                        Row(() => Native(item), () => list.PerformItemClick(item, position, position));
                     }
                     return;
                 case RecyclerView recycler:
                     for (int i = 0; i < recycler.ChildCount; i++)
                     {
                         var item = recycler.GetChildAt(i);
-                        Row(() => Native(item), t => t);
+                        Row(() => Native(item));
                     }
                     return;
                 case ViewGroup group:
                     if (click != null || longPress != null)
                     {
-                        Row(() => Children(group), t => Touch(t, click, null, longPress));
+                        Row(() => Children(group), click, longPress);
                     }
                     else
                     {
@@ -347,7 +361,7 @@ namespace AndroidHost
                 : (Action)null;
             if (tap != null && !(element is FButton || element is FImageButton || element is InputView))
             {
-                Row(() => Content(element), t => Touch(t.Length > 0 ? t : "(tap)", tap));
+                Row(() => Content(element), tap);
                 return;
             }
             Content(element);
@@ -414,7 +428,7 @@ namespace AndroidHost
                         Line(section.Title);
                         foreach (var cell in section)
                         {
-                            Row(() => Cell(cell), t => cell.IsEnabled && !(cell is SwitchCell || cell is EntryCell) ? Touch(t, () => ((ITableViewController)table).Model.RowSelected(cell)) : t);
+                            Row(() => Cell(cell), cell.IsEnabled && !(cell is SwitchCell || cell is EntryCell) ? () => ((ITableViewController)table).Model.RowSelected(cell) : (Action)null);
                         }
                     }
                     return;
@@ -463,7 +477,7 @@ namespace AndroidHost
             {
                 int index = i;
                 var cell = items[i];
-                Row(() => Cell(cell), t => Touch(t, () => list.NotifyRowTapped(index, cell)));
+                Row(() => Cell(cell), () => list.NotifyRowTapped(index, cell));
             }
             Element(list.FooterElement);
         }

@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Text.Json;
+using System.Threading;
 using AndroidHost.Device;
 using Xamarin.Forms;
 
@@ -10,7 +11,7 @@ namespace AndroidHost
     static class Touches
     {
         /// <summary>Runs the command on the screen the user sees; false for quit.</summary>
-        public static bool Run(string line, Screen screen)
+        public static bool Run(string line)
         {
             int space = line.IndexOf(' ');
             string verb = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
@@ -19,23 +20,28 @@ namespace AndroidHost
             {
                 case "tap":
                 case "pick":
-                    Touch(screen, rest, t => t.Tap);
+                    Touch(rest, t => t.Tap);
                     break;
                 case "longpress":
-                    Touch(screen, rest, t => t.LongPress);
+                    Touch(rest, t => t.LongPress);
                     break;
                 case "pull":
-                    Touch(screen, rest, t => t.Pull);
+                    Touch(rest, t => t.Pull);
                     break;
                 case "type":
-                    Type(screen, rest);
+                    Type(rest);
                     break;
                 case "back":
                     UiThread.Post(() =>
                     {
+                        // The key goes to what is on top: a dialog, an open drawer (the flyout), then the activity.
                         if (DeviceScreen.Dialogs.LastOrDefault() is DeviceDialog dialog)
                         {
                             DeviceScreen.Answer(dialog, null);
+                        }
+                        else if (Flyout() is FlyoutPage flyout && flyout.IsPresented)
+                        {
+                            flyout.IsPresented = false;
                         }
                         else
                         {
@@ -46,25 +52,19 @@ namespace AndroidHost
                 case "menu":
                     UiThread.Post(() =>
                     {
-                        var root = ActivityThread.Current?.Window.DecorView;
-                        var page = root?.ChildCount == 1 ? Screen.FormsPage(root.GetChildAt(0)) : null;
-                        if (page != null && Screen.Chain(page).OfType<FlyoutPage>().FirstOrDefault() is FlyoutPage flyout)
+                        if (Flyout() is FlyoutPage flyout)
                         {
                             flyout.IsPresented = true;
                         }
                     });
                     break;
                 case "answer":
-                    var top = DeviceScreen.Dialogs.LastOrDefault();
-                    string button = top?.Buttons.FirstOrDefault(b => Same(b, rest)) ?? top?.Buttons.FirstOrDefault(b => Has(b, rest));
-                    if (button == null)
+                    Act(rest, "No dialog has the answer", _ =>
                     {
-                        Say(top == null ? "No dialog is open." : $"The dialog has no answer \"{rest}\".");
-                    }
-                    else
-                    {
-                        UiThread.Post(() => DeviceScreen.Answer(top, button));
-                    }
+                        var top = DeviceScreen.Dialogs.LastOrDefault();
+                        string button = top?.Buttons.FirstOrDefault(b => Same(b, rest)) ?? top?.Buttons.FirstOrDefault(b => Has(b, rest));
+                        return button == null ? null : () => DeviceScreen.Answer(top, button);
+                    });
                     break;
                 case "push":
                     Push(rest);
@@ -85,6 +85,14 @@ namespace AndroidHost
             return true;
         }
 
+        /// <summary>The flyout page on the screen, if any.</summary>
+        static FlyoutPage Flyout()
+        {
+            var root = ActivityThread.Current?.Window.DecorView;
+            var page = root?.ChildCount == 1 ? Screen.FormsPage(root.GetChildAt(0)) : null;
+            return page == null ? null : Screen.Chain(page).OfType<FlyoutPage>().FirstOrDefault();
+        }
+
         static void Say(string text) => Phone.Out.WriteLine("! " + text);
 
         static string Plain(string name) => name.Trim('(', ')', '*', ' ');
@@ -93,43 +101,55 @@ namespace AndroidHost
 
         static bool Has(string name, string text) => name.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase);
 
-        /// <summary>The touchable numbered n, else the first whose name is the text, else the first holding it.</summary>
+        /// <summary>The touchable numbered n, else the first whose name is the text, else the first holding it.
+        /// A text in quotes is a text even when it is a number.</summary>
         static Touchable Find(Screen screen, string what, Func<Touchable, Delegate> action)
         {
-            if (int.TryParse(what, out int n))
+            if (int.TryParse(what, out int n) && n >= 1 && n <= screen.Touchables.Count)
             {
-                return n >= 1 && n <= screen.Touchables.Count && action(screen.Touchables[n - 1]) != null ? screen.Touchables[n - 1] : null;
+                return action(screen.Touchables[n - 1]) != null ? screen.Touchables[n - 1] : null;
             }
+            what = what.Length > 1 && what[0] == '"' && what[what.Length - 1] == '"' ? what.Substring(1, what.Length - 2) : what;
             var able = screen.Touchables.Where(t => action(t) != null).ToList();
             return what.Length == 0 ? null : able.FirstOrDefault(t => Same(t.Name, what)) ?? able.FirstOrDefault(t => Has(t.Name, what));
         }
 
-        static void Touch(Screen screen, string what, Func<Touchable, Action> action)
+        /// <summary>Runs on the UI thread what the lookup finds on the screen. A text not shown yet is waited for
+        /// (up to 20 s: the app may still be bringing it up); a number names what the screen shows now.</summary>
+        static void Act(string what, string missing, Func<Screen, Action> find)
         {
-            var found = Find(screen, what, action);
-            if (found == null)
+            var end = DateTime.UtcNow.AddSeconds(20);
+            var screen = Phone.Shown;
+            Action action;
+            while ((action = find(screen)) == null && !int.TryParse(what, out _) && DateTime.UtcNow < end)
             {
-                Say($"Nothing to touch that way: \"{what}\".");
+                Thread.Sleep(200);
+                screen = Phone.Print(false);
+            }
+            if (action == null)
+            {
+                Say($"{missing} \"{what}\".");
                 return;
             }
-            UiThread.Post(action(found));
+            UiThread.Post(action);
         }
 
+        static void Touch(string what, Func<Touchable, Action> action) =>
+            Act(what, "Nothing to touch that way:", screen => Find(screen, what, action) is Touchable found ? action(found) : null);
+
         /// <summary>type n text, or type placeholder text (the longest placeholder that matches).</summary>
-        static void Type(Screen screen, string rest)
+        static void Type(string rest) => Act(rest, "Nothing to type into:", screen =>
         {
             for (int end = rest.LastIndexOf(' '); end > 0; end = rest.LastIndexOf(' ', end - 1))
             {
-                var found = Find(screen, rest.Substring(0, end), t => t.Type);
-                if (found != null)
+                if (Find(screen, rest.Substring(0, end), t => t.Type) is Touchable found)
                 {
                     string text = rest.Substring(end + 1);
-                    UiThread.Post(() => found.Type(text));
-                    return;
+                    return () => found.Type(text);
                 }
             }
-            Say($"Nothing to type into: \"{rest}\".");
-        }
+            return null;
+        });
 
         /// <summary>A Firebase data message: {"data": {...}} or the data's fields alone.</summary>
         static void Push(string json)
