@@ -84,12 +84,15 @@ namespace BradaRio.Tests
         }
     }
 
-    [CollectionDefinition("BradaRio app")]
-    public class AppCollection : ICollectionFixture<AppFixture>
+    /// <summary>
+    /// Tests that share the app's database run one after another, after the fixture.
+    /// </summary>
+    [CollectionDefinition("Database")]
+    public class DatabaseCollection : ICollectionFixture<AppFixture>
     {
     }
 
-    [Collection("BradaRio app")]
+    [Collection("Database")]
     public class SyncAndSettingsTests
     {
         private readonly FakeApi _api;
@@ -117,7 +120,7 @@ namespace BradaRio.Tests
             _api.Animals = new List<AnimalModel> { Cow(1), Cow(2), Cow(9, CowStatus.Verwijderd) };
             _api.Alerts = new List<AlertModel> { new AlertModel { AnimalId = 1, HealthLevel = AlertLevel.Ill } };
 
-            Assert.True(await SyncAfterCooldown());
+            Assert.True(await _sync.FullSyncCommand.Execute());
             Assert.Equal(new[] { 1, 2 }, Database.Connection.Table<AnimalModel>().ToList().Select(a => a.Id).OrderBy(id => id));
             Assert.Equal(AlertLevel.Ill, Database.Connection.Get<AlertModel>(1).HealthLevel);
 

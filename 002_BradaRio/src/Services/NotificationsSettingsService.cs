@@ -20,7 +20,6 @@ namespace BradaRio.Services
         private readonly ILegacyNotificationSettingService _legacySettings;
         private readonly IAuthenticationService _authenticationService;
         private readonly IBradaRioApiServiceFactory _apiServiceFactory;
-        private readonly IUserGuiService _userGuiService;
         private readonly IKeyValueStoreService _keyValueStore;
         private readonly IAnalyticsService _analyticsService;
         private readonly SemaphoreSlim _exclusiveAccess = new SemaphoreSlim(1, 1);
@@ -41,7 +40,6 @@ namespace BradaRio.Services
             _legacySettings = legacySettings;
             _authenticationService = authenticationService;
             _apiServiceFactory = apiServiceFactory;
-            _userGuiService = userGuiService;
             _keyValueStore = keyValueStore;
             _analyticsService = analyticsService;
 
@@ -83,10 +81,7 @@ namespace BradaRio.Services
         public async Task SaveSettings(NotificationSettingsDto settings)
         {
             await StoreAsync(settings).ConfigureAwait(false);
-            if (await RegisterAsync(settings).ConfigureAwait(false))
-            {
-                _userGuiService.Toast(Translations.Translations.Notification_settings_are_synchronized);
-            }
+            await RegisterAsync(settings).ConfigureAwait(false);
         }
 
         public async Task SetPlatformSettings(string platform, string token)
@@ -129,11 +124,11 @@ namespace BradaRio.Services
         /// Sends the settings to the API; needs a device token and a selected company. Failures
         /// are logged and leave the registration for the next sync.
         /// </summary>
-        private async Task<bool> RegisterAsync(NotificationSettingsDto settings)
+        private async Task RegisterAsync(NotificationSettingsDto settings)
         {
             if (string.IsNullOrEmpty(settings.DeviceToken) || !_authenticationService.IsCompanySelected)
             {
-                return false;
+                return;
             }
 
             try
@@ -151,13 +146,11 @@ namespace BradaRio.Services
                 }
 
                 await _keyValueStore.InsertAsync(Constants.CacheKeyLastNotificationSettingsSync, DateTime.UtcNow).ConfigureAwait(false);
-                return true;
             }
             catch (Exception ex)
             {
                 this.Log().Warn(ex, "Could not register the notification settings");
                 _analyticsService.Track("NotificationSettingsError", ("Exception", ex.GetType().Name), ("Message", ex.Message));
-                return false;
             }
         }
 
@@ -176,7 +169,6 @@ namespace BradaRio.Services
                 {
                     var api = await _apiServiceFactory.GetInstance().ConfigureAwait(false);
                     await api.DeleteNotificationSettings(settings.InstallationId).ConfigureAwait(false);
-                    _userGuiService.Toast(Translations.Translations.Unsubscribed_from_notifications);
                 }
                 catch (Exception ex)
                 {
