@@ -18,7 +18,6 @@ namespace BradaRio
         private static SQLiteConnection Open()
         {
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
-            Directory.CreateDirectory(folder);
             var connection = new SQLiteConnection(Path.Combine(folder, "BradaRio.db3"));
             connection.CreateTable<AnimalModel>();
             connection.CreateTable<AlertModel>();
