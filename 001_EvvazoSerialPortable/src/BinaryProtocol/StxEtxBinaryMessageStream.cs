@@ -3,9 +3,11 @@ using System.IO;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
+using Splat;
 
 namespace Evvazo.Serial.Portable.BinaryProtocol
 {
@@ -275,7 +277,7 @@ namespace Evvazo.Serial.Portable.BinaryProtocol
             // Subscribes for the ACK before writing, so a reply arriving quickly is not missed.
             // Any ACK counts; it is not tied to this frame.
             var ackObservable =
-                _ackReceived.Timeout(TimeSpan.FromMilliseconds(AckTimeout)).FirstOrDefaultAsync();
+                _ackReceived.Timeout(TimeSpan.FromMilliseconds(AckTimeout)).FirstOrDefaultAsync().ToTask();
 
             lock (_sendLock)
             {
@@ -309,7 +311,7 @@ namespace Evvazo.Serial.Portable.BinaryProtocol
             if (_closed) throw new Exception("Connection is closed");
             
             var ackObservable =
-                _ackReceived.Timeout(TimeSpan.FromMilliseconds(AckTimeout)).FirstOrDefaultAsync();
+                _ackReceived.Timeout(TimeSpan.FromMilliseconds(AckTimeout)).FirstOrDefaultAsync().ToTask();
             
             this.Log().Debug("Sending ENQ");
             lock (_sendLock)

@@ -310,7 +310,7 @@ namespace BradaRio.BackgroundServices
                     {
                         BinarySize = (uint)firmware.Length,
                         Crc = CrcHelper.CalculateCrc(firmware),
-                        ImageWriteType = Evvazo.Serial.Portable.Cws.Messages.OtapImageWriteType.OwerwriteApplication,
+                        ImageWriteType = Evvazo.Serial.Portable.Cws.Messages.OtapImageWriteType.RC_WriteType_WIB900,
                         MajorVersion = (byte)version.Major,
                         MinorVersion = (byte)version.Minor
                     }
@@ -426,7 +426,7 @@ namespace BradaRio.BackgroundServices
                     {
                         Role = DeviceRole.Locator,
                         NwkAddress = 0xEFFF,
-                        Channel = Evvazo.Serial.Portable.Coordinator.Messages.MacChannel.c16,
+                        Channel = Evvazo.Serial.Portable.Coordinator.Messages.MacChannel.Channel16,
                         PanID = panId,
                         TxPower = 0
                     }, 500).ConfigureAwait(false);

@@ -1,0 +1,8 @@
+namespace Evvazo.Serial.Portable.BinaryParser
+{
+    public enum Endiannes
+    {
+        BigEndian,
+        LittleEndian
+    }
+}

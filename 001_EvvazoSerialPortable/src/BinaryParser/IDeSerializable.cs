@@ -1,0 +1,7 @@
+namespace Evvazo.Serial.Portable.BinaryParser
+{
+    public interface IDeSerializable
+    {
+        void DeSerialize(DeSerializationStream stream);
+    }
+}

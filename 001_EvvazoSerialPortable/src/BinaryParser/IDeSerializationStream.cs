@@ -1,0 +1,6 @@
+namespace Evvazo.Serial.Portable.BinaryParser
+{
+    public interface IDeSerializationStream
+    {
+    }
+}
