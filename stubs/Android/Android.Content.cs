@@ -210,6 +210,10 @@ namespace Android.Content
 
         public int GetIntExtra(string name, int defaultValue) => _extras == null ? defaultValue : _extras.GetInt(name, defaultValue);
 
+        public double GetDoubleExtra(string name, double defaultValue) => _extras == null ? defaultValue : _extras.GetDouble(name, defaultValue);
+
+        public int[] GetIntArrayExtra(string name) => _extras?.GetIntArray(name);
+
         public bool GetBooleanExtra(string name, bool defaultValue) => _extras == null ? defaultValue : _extras.GetBoolean(name, defaultValue);
 
         public Java.Lang.Object GetParcelableExtra(string name) => _extras?.GetParcelable(name);

@@ -52,6 +52,10 @@ namespace Android.OS
 
         public bool GetBoolean(string key, bool defaultValue = false) => Get(key, defaultValue);
 
+        public double GetDouble(string key, double defaultValue = 0) => Get(key, defaultValue);
+
+        public int[] GetIntArray(string key) => Get<int[]>(key, null);
+
         public Java.Lang.Object GetParcelable(string key) => Get<Java.Lang.Object>(key, null);
     }
 
