@@ -14,11 +14,7 @@ using Android.Hardware.Usb;
 using Android.OS;
 using Android.Widget;
 using AndroidX.LocalBroadcastManager.Content;
-using BradaRio.GUI.Views;
-using BradaRio.GUI.Views.Base;
-using BradaRio.GUI.Views.Sheep;
 using BradaRio.Models;
-using BradaRio.Resources;
 using BradaRio.Services;
 using BradaRio.Translations;
 using BradaRio.Usb;
@@ -310,7 +306,7 @@ namespace BradaRio.BackgroundServices
                     {
                         BinarySize = (uint)firmware.Length,
                         Crc = CrcHelper.CalculateCrc(firmware),
-                        ImageWriteType = Evvazo.Serial.Portable.Cws.Messages.OtapImageWriteType.OwerwriteApplication,
+                        ImageWriteType = Evvazo.Serial.Portable.Cws.Messages.OtapImageWriteType.RC_WriteType_WIB900,
                         MajorVersion = (byte)version.Major,
                         MinorVersion = (byte)version.Minor
                     }
@@ -426,7 +422,7 @@ namespace BradaRio.BackgroundServices
                     {
                         Role = DeviceRole.Locator,
                         NwkAddress = 0xEFFF,
-                        Channel = Evvazo.Serial.Portable.Coordinator.Messages.MacChannel.c16,
+                        Channel = Evvazo.Serial.Portable.Coordinator.Messages.MacChannel.Channel16,
                         PanID = panId,
                         TxPower = 0
                     }, 500).ConfigureAwait(false);
