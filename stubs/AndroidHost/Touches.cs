@@ -137,14 +137,14 @@ namespace AndroidHost
         static void Touch(string what, Func<Touchable, Action> action) =>
             Act(what, "Nothing to touch that way:", screen => Find(screen, what, action) is Touchable found ? action(found) : null);
 
-        /// <summary>type n text, or type placeholder text (the longest placeholder that matches).</summary>
+        /// <summary>type n text, or type placeholder text (the longest placeholder that matches); "" clears the field.</summary>
         static void Type(string rest) => Act(rest, "Nothing to type into:", screen =>
         {
             for (int end = rest.LastIndexOf(' '); end > 0; end = rest.LastIndexOf(' ', end - 1))
             {
                 if (Find(screen, rest.Substring(0, end), t => t.Type) is Touchable found)
                 {
-                    string text = rest.Substring(end + 1);
+                    string text = rest.Substring(end + 1) is var typed && typed == "\"\"" ? "" : typed;
                     return () => found.Type(text);
                 }
             }
