@@ -29,6 +29,7 @@ namespace AndroidHost.Device
             new List<(Context, BroadcastReceiver, IntentFilter)>();
         static readonly HashSet<string> _granted = new HashSet<string>();
         static Assembly _app;
+        static string GrantsFile => Path.Combine(DataDirectory, "granted-permissions");
         static int _startId;
 
         /// <summary>Permissions Android asks the user for at run time; the others are granted at install.</summary>
@@ -92,6 +93,8 @@ namespace AndroidHost.Device
             Type appType = ComponentType((string)application?.Attribute(AndroidNs + "name"))
                 ?? app.GetTypes().FirstOrDefault(t => t.IsDefined(typeof(ApplicationAttribute)))
                 ?? typeof(Application);
+            // Android keeps what the user allowed from one start of the app to the next.
+            _granted.UnionWith(File.Exists(GrantsFile) ? File.ReadAllLines(GrantsFile) : Array.Empty<string>());
             Application = (Application)Activator.CreateInstance(appType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                 null, new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
             Application.OnCreate();
@@ -276,6 +279,8 @@ namespace AndroidHost.Device
                     if (button == "Allow")
                     {
                         _granted.Add(asked[index]);
+                        Directory.CreateDirectory(DataDirectory);
+                        File.WriteAllLines(GrantsFile, _granted);
                     }
                     Ask(index + 1);
                 };
