@@ -161,8 +161,8 @@ namespace BradaRio.ViewModels
             {
                 var utcNow = DateTime.UtcNow;
                 TableQuery<ActionAlertModel> removedAlerts = Database.Connection.Table<ActionAlertModel>();
-                // Keeps only alerts whose snooze end is set and already past, compared in UTC.
-                List<ActionAlertModel> aaList = removedAlerts.Where(aa => aa.SnoozeEnd != null && aa.SnoozeEnd < utcNow).ToList();
+                // Keeps only alerts whose snooze end is set and still to come, compared in UTC.
+                List<ActionAlertModel> aaList = removedAlerts.Where(aa => aa.SnoozeEnd != null && aa.SnoozeEnd > utcNow).ToList();
                 Dictionary<long, PhysicalGroupModel?> allGroups = Database.Connection.Table<PhysicalGroupModel>().ToDictionaryForgiving(model => model.Id);
 
                 var alertsToAdd = new List<ActionAlertModel>();
