@@ -161,7 +161,7 @@ namespace BradaRio.ViewModels
             {
                 var utcNow = DateTime.UtcNow;
                 TableQuery<ActionAlertModel> removedAlerts = Database.Connection.Table<ActionAlertModel>();
-                // Keeps only alerts whose snooze end is set and still to come, compared in UTC.
+                // Keeps only alerts removed or still snoozed: their snooze end is set and not yet past, compared in UTC.
                 List<ActionAlertModel> aaList = removedAlerts.Where(aa => aa.SnoozeEnd != null && aa.SnoozeEnd > utcNow).ToList();
                 Dictionary<long, PhysicalGroupModel?> allGroups = Database.Connection.Table<PhysicalGroupModel>().ToDictionaryForgiving(model => model.Id);
 
