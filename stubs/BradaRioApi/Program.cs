@@ -257,8 +257,8 @@ namespace BradaRioApi
                     .Where(p => a.Device != null && p.t >= from && p.t <= to && p.t <= Seed.Now)
                     .Select(p => new
                     {
-                        timestamp = p.t, daysAfterEvent = p.d, chewingCow = Math.Round(560 - 140 * Math.Exp(-Math.Abs(p.d) / 4.0) + 40 * (Noise(a.Id, p.t.Value, 5) - 0.5), 1),
-                        chewingGroup = Math.Round(570 - 110 * Math.Exp(-Math.Abs(p.d) / 5.0), 1), chewingSD = 45.0
+                        timestamp = p.t, daysAfterEvent = p.d, chewingCow = Math.Round((560 - 140 * Math.Exp(-Math.Abs(p.d) / 4.0) + 40 * (Noise(a.Id, p.t.Value, 5) - 0.5)) / 60, 2),
+                        chewingGroup = Math.Round((570 - 110 * Math.Exp(-Math.Abs(p.d) / 5.0)) / 60, 2), chewingSD = 0.75
                     }).ToList();
             });
 
@@ -566,7 +566,8 @@ namespace BradaRioApi
             var list = (members.Count == 0 ? new List<DateTime>() : Steps(null, from, to, hours)).Select(t =>
             {
                 var rows = members.Select(m => Behaviour(m, t.AddHours(hours / 2))).ToList();
-                double Avg(int i) => Math.Round(rows.Average(r => r[i]), 1);
+                // Percentages as minutes per hour, or hours per day.
+                double Avg(int i) => Math.Round(rows.Average(r => r[i]) * (hours == 1 ? 0.6 : 0.24), 1);
                 return new
                 {
                     time = t, ruminating = Avg(0), eating = Avg(1), notActive = Avg(2), active = Avg(3), highActive = Avg(4),
