@@ -333,7 +333,7 @@ namespace AndroidHost
             }
             if (leaf is ContentPage content)
             {
-                Element(content.Content);
+                Element(content.ControlTemplate == null ? content.Content : ((IElementController)content).LogicalChildren.FirstOrDefault());
             }
         }
 
@@ -421,6 +421,11 @@ namespace AndroidHost
                 case WebView web:
                     Line("Web page: " + (web.Source is UrlWebViewSource url ? url.Url
                         : Regex.Replace(Regex.Replace((web.Source as HtmlWebViewSource)?.Html ?? "", "<[^>]*>", " "), @"\s+", " ").Trim()));
+                    if (web.Source is UrlWebViewSource)
+                    {
+                        var page = Xamarin.Forms.Platform.Android.WebViewRenderer.Page(web);
+                        Line(page == null ? "(loading...)" : Regex.Replace(Regex.Replace(page, "<[^>]*>", " "), @"\s+", " ").Trim());
+                    }
                     return;
                 case TableView table:
                     foreach (var section in table.Root)
