@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android's WebViewRenderer: loads a web view's URL over HTTP,
-// raising Navigating before and Navigated after (Failure when the page cannot be reached), and keeps
-// the loaded page for the device screen.
+// raising Navigating before and Navigated after (Failure when the page cannot be reached, showing
+// "Webpage not available" as Android does), and keeps the loaded page for the device screen.
 using System;
 using System.ComponentModel;
 using System.Net.Http;
@@ -70,7 +70,7 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 UiThread.Post(() =>
                 {
-                    Pages.AddOrUpdate(web, html);
+                    Pages.AddOrUpdate(web, html ?? "Webpage not available");
                     ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url,
                         html == null ? WebNavigationResult.Failure : WebNavigationResult.Success));
                 });
