@@ -145,6 +145,7 @@ namespace AndroidHost
             Print(true);
             new Thread(Watch) { IsBackground = true, Name = "screen" }.Start();
             string line;
+            bool closed = false;
             while ((line = Console.ReadLine()) != null)
             {
                 line = line.Trim();
@@ -167,11 +168,12 @@ namespace AndroidHost
                 {
                     Out.WriteLine("! " + e.Message);
                 }
-                if (ActivityThread.Current == null)
+                // The phone stays on at its home screen, where notifications can still come and be tapped.
+                if (ActivityThread.Current == null && !closed)
                 {
                     Out.WriteLine("The app has closed.");
-                    break;
                 }
+                closed = ActivityThread.Current == null;
             }
         }
     }
