@@ -110,7 +110,7 @@ namespace BradaRio.Translations
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to There are multiple alerts for group {0} {1}.
+        ///   Looks up a localized string similar to There are multiple group alerts.
         /// </summary>
         public static string GROUP_ALERT_MULTIPLE
         {
@@ -121,7 +121,7 @@ namespace BradaRio.Translations
         }
 
         /// <summary>
-        ///   Looks up a localized string similar To group {0} {1}.
+        ///   Looks up a localized string similar to There is 1 group alert.
         /// </summary>
         public static string GROUP_ALERT_SINGLE
         {
@@ -374,7 +374,7 @@ namespace BradaRio.Translations
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to There are multiple transition alerts for group {0} {1}.
+        ///   Looks up a localized string similar to There are multiple transition alerts.
         /// </summary>
         public static string TRANSITION_ALERT_MULTIPLE
         {
@@ -385,7 +385,7 @@ namespace BradaRio.Translations
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to There is transition alert for group {0} {1}.
+        ///   Looks up a localized string similar to There is 1 transition alert.
         /// </summary>
         public static string TRANSITION_ALERT_SINGLE
         {
