@@ -239,6 +239,10 @@ namespace AndroidHost
                         Row(() => Native(item));
                     }
                     return;
+                case AView block when !(block is ViewGroup) && block.Background is Android.Graphics.Drawables.GradientDrawable { Color: int argb } && argb >> 24 != 0:
+                    // A coloured block (a Find My Cow signal ring).
+                    Line($"#{argb:X8}");
+                    return;
                 case ViewGroup group:
                     if (click != null || longPress != null)
                     {

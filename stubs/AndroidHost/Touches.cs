@@ -69,8 +69,14 @@ namespace AndroidHost
                 case "push":
                     Push(rest);
                     break;
-                case "usb":
-                    DeviceScreen.Log("usb", $"{rest}: no USB device is at hand on this phone");
+                case "usb" when rest == "attach":
+                    Locator.Stick.Attach();
+                    break;
+                case "usb" when rest == "detach":
+                    Locator.Stick.Detach();
+                    break;
+                case "ping":
+                    Ping(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
                     break;
                 case "scan":
                     DeviceScreen.Log("camera", $"\"{rest}\" held before the camera");
@@ -79,7 +85,7 @@ namespace AndroidHost
                     return false;
                 default:
                     Say("Commands: tap|pick|longpress|pull <n|text>, type <n|placeholder> <text>, back, menu, answer <text>, "
-                        + "wait <seconds>, push <json>, usb attach|detach, scan <text>, quit");
+                        + "wait <seconds>, push <json>, usb attach|detach, ping <sensor mac> <lqi> [seconds], scan <text>, quit");
                     break;
             }
             return true;
@@ -150,6 +156,30 @@ namespace AndroidHost
             }
             return null;
         });
+
+        /// <summary>The locator hears the sensor's ping (0..255; higher is nearer), or its pings three times a second for the seconds.</summary>
+        static void Ping(string[] args)
+        {
+            if (args.Length < 2 || !ulong.TryParse(args[0], System.Globalization.NumberStyles.HexNumber, null, out ulong mac) || !byte.TryParse(args[1], out byte lqi))
+            {
+                Say("ping <sensor mac> <lqi 0..255> [seconds]");
+                return;
+            }
+            var end = DateTime.UtcNow.AddSeconds(args.Length > 2 ? double.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture) : 0);
+            if (!Locator.Stick.Ping(mac, lqi))
+            {
+                Say("The locator is not receiving.");
+                return;
+            }
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (DateTime.UtcNow < end)
+                {
+                    await System.Threading.Tasks.Task.Delay(333);
+                    Locator.Stick.Ping(mac, lqi);
+                }
+            });
+        }
 
         /// <summary>A Firebase data message: {"data": {...}} or the data's fields alone.</summary>
         static void Push(string json)
