@@ -7,7 +7,7 @@ using BradaRio.Models;
 namespace BradaRio.Utilities
 {
     /// <summary>
-    /// The devices of the database by MAC address, each with its linked animal, read in one go so
+    /// The devices of the database by MAC address, each with its linked animal and parent, read in one go so
     /// lookups during a Find My Cow session need no queries.
     /// </summary>
     public class AnimalDataCache
@@ -30,6 +30,7 @@ namespace BradaRio.Utilities
             foreach (var device in devices.Values)
             {
                 device.Animal = animals.GetValue(device.MacAddress);
+                device.Parent = devices.GetValue(device.ParentMacAddress);
                 if (device.Animal?.Group != null)
                 {
                     device.Animal.PhysicalGroupName = groups.GetValue(device.Animal.Group.Value)?.Name;
