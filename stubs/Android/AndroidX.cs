@@ -281,6 +281,16 @@ namespace AndroidX.Fragment.App
                 fragment.Attach(this);
             }
             fragment.MoveTo(_state);
+            InvalidateMenu(fragment);
+        }
+
+        /// <summary>A fragment with an options menu coming or going changes the activity's menu.</summary>
+        void InvalidateMenu(Fragment fragment)
+        {
+            if (fragment.HasOptionsMenu)
+            {
+                Host?.InvalidateOptionsMenu();
+            }
         }
 
         /// <summary>Takes the fragment out; kept (without its view) when the back stack may bring it back.</summary>
@@ -288,6 +298,7 @@ namespace AndroidX.Fragment.App
         {
             _added.Remove(fragment);
             fragment.MoveTo(keep ? Fragment.Created : Fragment.Initial);
+            InvalidateMenu(fragment);
         }
 
         internal void MoveAllTo(int state)
