@@ -79,8 +79,9 @@ namespace AndroidHost.Device
         public static void Start(Assembly app) => UiThread.Invoke(() =>
         {
             _app = app;
-            // As ReactiveUI's Android platform registration: its main thread scheduler is the UI thread.
+            // As ReactiveUI's Android platform registration: its main thread scheduler is the UI thread, its command binder for views.
             ReactiveUI.RxApp.MainThreadScheduler = new System.Reactive.Concurrency.SynchronizationContextScheduler(UiThread.Context);
+            Splat.Locator.CurrentMutable.Register(() => new ReactiveUI.AndroidX.ViewCommandBinder(), typeof(ReactiveUI.ICreatesCommandBinding));
             string manifestFile = Path.Combine(AppDirectory, "AndroidManifest.xml");
             var manifest = XDocument.Load(manifestFile).Root;
             var application = manifest.Element("application");

@@ -1,5 +1,6 @@
 // Stand-in for ReactiveUI.AndroidX (reactive activity, fragment, recycler view adapter and view holder,
-// view host) and the ReactiveUI.Events Events() extensions of Android views that the app calls.
+// view host), the command binding of ReactiveUI's Android platform, and the ReactiveUI.Events Events()
+// extensions of Android views that the app calls.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -160,6 +161,41 @@ namespace ReactiveUI.AndroidX
         void IReactiveObject.RaisePropertyChanging(PropertyChangingEventArgs args) => PropertyChanging?.Invoke(this, args);
 
         void IReactiveObject.RaisePropertyChanged(PropertyChangedEventArgs args) => PropertyChanged?.Invoke(this, args);
+    }
+}
+
+namespace ReactiveUI.AndroidX
+{
+    /// <summary>As ReactiveUI binds a command to an Android view: a click runs it, the view is enabled while it can run.</summary>
+    public class ViewCommandBinder : ICreatesCommandBinding
+    {
+        public int GetAffinityForObject(Type type, bool hasEventTarget) => !hasEventTarget && typeof(View).IsAssignableFrom(type) ? 5 : 0;
+
+        public IDisposable BindCommandToObject(System.Windows.Input.ICommand command, object target, IObservable<object> commandParameter)
+        {
+            var view = (View)target;
+            object parameter = null;
+            var parameters = commandParameter.Subscribe(p => parameter = p);
+            void Enable(object sender, EventArgs e) => view.Enabled = command.CanExecute(parameter);
+            void Click(object sender, EventArgs e)
+            {
+                if (command.CanExecute(parameter))
+                {
+                    command.Execute(parameter);
+                }
+            }
+            view.Click += Click;
+            command.CanExecuteChanged += Enable;
+            Enable(null, null);
+            return System.Reactive.Disposables.Disposable.Create(() =>
+            {
+                view.Click -= Click;
+                command.CanExecuteChanged -= Enable;
+                parameters.Dispose();
+            });
+        }
+
+        public IDisposable BindCommandToObject<TEventArgs>(System.Windows.Input.ICommand command, object target, IObservable<object> commandParameter, string eventName) => null;
     }
 }
 
