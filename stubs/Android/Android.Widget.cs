@@ -505,6 +505,10 @@ namespace Android.Widget
             }
         }
 
+        /// <summary>Android lays the items out only when the view is first drawn: a lookup made while building the
+        /// screen does not find views inside them.</summary>
+        internal override View FindViewTraversal(int id) => id == Id ? this : null;
+
         /// <summary>A tap on the item at the position.</summary>
         public bool PerformItemClick(View view, int position, long id)
         {
