@@ -97,6 +97,9 @@ namespace BradaRio.Activities
             base.OnResume();
             // Activating the view model reloads the commands, e.g. after new ones were sent.
             ViewModel.Activator.Activate();
+            // Back in the foreground: the service may have dropped its locator meanwhile;
+            // Reconnect does nothing while connected. A service bound just now connects by itself.
+            _service?.Reconnect();
         }
 
         protected override void OnPause()
@@ -230,8 +233,6 @@ namespace BradaRio.Activities
         public void OnServiceConnected(ComponentName name, IBinder service)
         {
             _service = (service as FmcLocatorBackgroundServiceBinder)?.Service;
-            // A running service may have lost its locator; Reconnect does nothing while connected.
-            _service?.Reconnect();
             LoadVersionInfo();
         }
 
