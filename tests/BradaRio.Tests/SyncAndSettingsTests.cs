@@ -46,6 +46,7 @@ namespace BradaRio.Tests
                 "GetSecurity" => new SecurityPageModel(),
                 "GetEndOfLifeStatus" => new EndOfLifeDto(),
                 "PostNotificationSettings" => new NotificationSettingsDto { InstallationId = "installation-1" },
+                "GetFindMyCowCommandReasons" => new List<FmcReasonDto>(),
                 _ => null,
             };
             return method.ReturnType == typeof(Task)
