@@ -365,6 +365,10 @@ namespace Android.Views
                 text.Text = (string)element.Attribute(AndroidNs + "text") ?? "";
                 text.Hint = (string)element.Attribute(AndroidNs + "hint");
             }
+            if ((string)element.Attribute(AndroidNs + "background") is string color && color.StartsWith("#"))
+            {
+                view.Background = new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.ParseColor(color));
+            }
             view.Visibility = (string)element.Attribute(AndroidNs + "visibility") switch
             {
                 "gone" => ViewStates.Gone,

@@ -239,7 +239,7 @@ namespace AndroidHost
                         Row(() => Native(item));
                     }
                     return;
-                case AView block when !(block is ViewGroup) && block.Background is Android.Graphics.Drawables.GradientDrawable { Color: int argb } && argb >> 24 != 0:
+                case AView block when !(block is ViewGroup) && Argb(block.Background) is int argb && argb >> 24 != 0:
                     // A coloured block (a Find My Cow signal ring).
                     Line($"#{argb:X8}");
                     return;
@@ -255,6 +255,13 @@ namespace AndroidHost
                     return;
             }
         }
+
+        static int? Argb(Android.Graphics.Drawables.Drawable drawable) => drawable switch
+        {
+            Android.Graphics.Drawables.GradientDrawable gradient => gradient.Color,
+            Android.Graphics.Drawables.ColorDrawable color => color.Color,
+            _ => null,
+        };
 
         void Children(ViewGroup group)
         {
