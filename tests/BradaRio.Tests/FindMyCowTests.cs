@@ -158,4 +158,129 @@ namespace BradaRio.Tests
             }
         }
     }
+
+    /// <summary>Find My Cow on the device (its locator plugged into the phone's USB) against the API stand-in.</summary>
+    [Collection("Device")]
+    public class FindMyCowDeviceTests : IClassFixture<SessionFixture>
+    {
+        const string AllRings = "#FFFF0000 | #FFFF7F00 | #FFFF7F00 | #FFFFFF00 | #FFFFFF00 | #FF00FF00 | #FF00FF00";
+        readonly SessionFixture _fixture;
+
+        public FindMyCowDeviceTests(SessionFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        Device Device => _fixture.Device;
+
+        /// <summary>The Find My Cow screen of Greenfield Dairy (signed in as the farmer), from wherever the phone is.</summary>
+        string Locate()
+        {
+            if (Device.Screen.Contains("== Login =="))
+            {
+                for (int i = 0; i < 10; i++)
+                {
+                    Device.Send("tap bradariologoWhite");
+                }
+                Device.WaitFor("Are you sure you want to change the server?");
+                Device.Do("answer Yes", "DeveloperLocalEmulator");
+                Device.Do("answer DeveloperLocalEmulator", "alternative server");
+                Device.Do("tap Login", "Password:");
+                Device.Do("type Account farmer@bradario.test", "farmer@bradario.test");
+                Device.Do("type Password secret", "secret");
+                Device.Do("tap Sign in", "Greenfield Dairy");
+                Device.Do("tap Greenfield Dairy", "Heat alerts");
+            }
+            while (!Device.Screen.Contains("== Greenfield Dairy =="))
+            {
+                Device.Do("back", "");
+            }
+            Device.Do("menu", "Find My Cow");
+            return Device.Do("tap Find My Cow", "Hoof trimming");
+        }
+
+        /// <summary>The Find My Cow screen with the locator plugged in (again), allowed and connected.</summary>
+        string Connected()
+        {
+            Locate();
+            Device.Send("usb detach");
+            Device.Do("usb attach", "Allow BradaRio to access Locator?");
+            return Device.Do("answer OK", "Reload", "Please connect your locator");
+        }
+
+        [Fact]
+        public void TheMenuOpensFindMyCowWithTheCompanysCommands()
+        {
+            var screen = Locate();
+            Assert.Contains("== [1] <- Up Find My Cow ==", screen);
+            Assert.Contains("103  | Vet check", screen);
+            Assert.Contains("106  | Hoof trimming", screen);
+        }
+
+        [Fact]
+        public void TheLocatorGetsTheShippedFirmwareAndItsPingsLightTheRings()
+        {
+            Connected();
+            Assert.Contains("103  | Vet check | " + AllRings, Device.Do("ping 00158D0000000103 200 2", "103  | Vet check | #"));
+            // The locator ran 2.0 on hardware 9.30; the app brought it to the 2.1 it ships.
+            Assert.Contains("2.1\n9.30", Device.Do("tap Settings", "9.30"));
+            Device.Do("back", "Hoof trimming");
+            Assert.Contains("Please connect your locator", Device.Do("usb detach", "Please connect your locator"));
+        }
+
+        [Fact]
+        public void DoneMovesACowWithItsSignalToTheDoneListAndUndoBringsItBack()
+        {
+            Connected();
+            Device.Do("ping 00158D0000000106 160 2", "106  | Hoof trimming | #");
+            Device.Do("longpress 106", "Done");
+            Assert.DoesNotContain("Hoof trimming", Device.Do("answer Done", "Vet check", "Hoof trimming"));
+            var done = Device.Do("tap Done", "Done at");
+            Assert.Contains("106  | Hoof trimming | Done at ", done);
+            Assert.Contains("| #FFFF0000 | #FFFF7F00 | #FFFF7F00 | #FFFFFF00 | #FFFFFF00 | #FF00FF00\n", done);
+            Device.Do("longpress 106", "Undo");
+            Device.Do("answer Undo", "Long press animals");
+            Assert.Contains("106  | Hoof trimming", Device.Do("back", "Hoof trimming"));
+        }
+
+        [Fact]
+        public void TheConnectScreenAsksForUsbAccessAndSaysWhenItIsRefused()
+        {
+            Locate();
+            Device.Do("usb detach", "Please connect your locator");
+            Device.Do("tap Please connect your locator", "(Please connect your locator)");
+            Device.Do("usb attach", "(Continue)");
+            Device.Do("tap Continue", "Allow BradaRio to access Locator?");
+            Device.Do("answer Cancel", "(Continue)");
+            Assert.Contains("Toast: Find My Cow requires USB access", Device.Since);
+            Device.Do("tap Continue", "Allow BradaRio to access Locator?");
+            Assert.Contains("Find My Cow ==", Device.Do("answer OK", "Reload", "Please connect your locator"));
+        }
+
+        [Fact]
+        public void NewCommandsAreSentForTheChosenCowsAndListed()
+        {
+            Locate();
+            Device.Do("tap Select cows to add", "Next cow");
+            Device.Do("type text 108", "108 (Dry pen)");
+            Device.Do("tap 108 (Dry pen)", "locateListDelete");
+            Device.Do("tap Next cow", "Duration in hours (1 - 12)");
+            Device.Do("type text 2", "text: 2");
+            Device.Do("tap v Vet check", "Pregnancy check");
+            Device.Do("answer Pregnancy check", "v Pregnancy check");
+            Assert.Contains("108  | Pregnancy check", Device.Do("tap Send", "108  | Pregnancy check"));
+            Assert.Contains("Toast: All commands were sent successfully", Device.Since);
+        }
+
+        [Fact]
+        public void CowDetailsFromTheListShowTheCowsSignal()
+        {
+            Connected();
+            Device.Do("tap 103  | Vet check", "FMC:");
+            var screen = Device.Do("ping 00158D0000000103 200 2", "FMC:\n#");
+            Assert.Contains("== [1] <- Up 103 ==", screen);
+            Assert.Contains("FMC:\n" + AllRings.Replace(" | ", "\n"), screen);
+            Device.Do("back", "Hoof trimming");
+        }
+    }
 }
