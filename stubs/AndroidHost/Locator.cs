@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.IO.Pipelines;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using BradaRio.Utilities;
@@ -25,20 +24,17 @@ namespace AndroidHost.Device
         readonly object _gate = new object();
         Android.Hardware.Usb.UsbDevice _device;
         StxEtxBinaryMessageStream _stream;
-        Stream _ack;
+        Stream _line;
         byte _sequence;
         bool _receiving;
 
-        /// <summary>The firmware it runs: older than the image the app ships, on hardware 9.30, which takes updates.</summary>
-        public byte MajorSoftwareVersion { get; private set; } = 2;
-        public byte MinorSoftwareVersion { get; private set; } = 0;
-        public GetConfigurationResponse Configuration { get; private set; } =
+        /// <summary>The firmware it runs: older than the image the app ships (2.1), on hardware 9.30, which takes updates.</summary>
+        byte _major = 2, _minor = 0;
+        GetConfigurationResponse _configuration =
             new GetConfigurationResponse { Role = DeviceRole.Coordinator, NwkAddress = 0x0000, PanId = 0xFFFF, LogicalChannel = 11, TxPower = 0, TuvMode = 0 };
         OtapDescriptor _descriptor;
         byte[] _image;
         bool _verified;
-
-        public bool Attached => _device != null;
 
         /// <summary>Plugs the stick into the phone.</summary>
         public void Attach()
@@ -51,8 +47,8 @@ namespace AndroidHost.Device
                 }
                 var toApp = new Pipe();
                 var toLocator = new Pipe();
-                _ack = new End(toLocator, toApp);
-                _stream = new StxEtxBinaryMessageStream(_ack, _ack);
+                _line = new End(toLocator, toApp);
+                _stream = new StxEtxBinaryMessageStream(_line, _line);
                 _stream.MessageReceived += (sender, args) => Answer(args.Message);
                 _stream.Start();
                 _receiving = false;
@@ -91,7 +87,7 @@ namespace AndroidHost.Device
         {
             lock (_gate)
             {
-                _ack.Write(new byte[] { 0x06 }, 0, 1);
+                _line.Write(new byte[] { 0x06 }, 0, 1);
                 var command = (CoordinatorCommand)frame[0];
                 DeviceScreen.Log("locator", command.ToString());
                 switch (command)
@@ -99,8 +95,8 @@ namespace AndroidHost.Device
                     case CoordinatorCommand.GetDeviceInformationV2:
                         Send(command, new GetDeviceInformationV2Response
                         {
-                            MajorSoftwareVersion = MajorSoftwareVersion,
-                            MinorSoftwareVersion = MinorSoftwareVersion,
+                            MajorSoftwareVersion = _major,
+                            MinorSoftwareVersion = _minor,
                             MajorHardwareVersion = 9,
                             MinorHardwareVersion = 30,
                             IeeeAddress = 0x00158D00000E0001,
@@ -109,18 +105,18 @@ namespace AndroidHost.Device
                         });
                         break;
                     case CoordinatorCommand.GetConfiguration:
-                        Send(command, Configuration);
+                        Send(command, _configuration);
                         break;
                     case CoordinatorCommand.SetConfiguration:
                         var set = Parse<SetConfigurationRequest>(frame);
-                        Configuration = new GetConfigurationResponse
+                        _configuration = new GetConfigurationResponse
                         {
                             Role = set.Role, NwkAddress = set.NwkAddress, PanId = set.PanID, LogicalChannel = (byte)set.Channel, TxPower = set.TxPower, TuvMode = 0,
                         };
                         Send(command, new SetConfigurationResponse());
                         break;
                     case CoordinatorCommand.Start:
-                        _receiving = Configuration.Role == DeviceRole.Locator;
+                        _receiving = _configuration.Role == DeviceRole.Locator;
                         Send(command, new StartResponse());
                         break;
                     case CoordinatorCommand.Stop:
@@ -150,8 +146,8 @@ namespace AndroidHost.Device
                         _receiving = false;
                         if (_verified)
                         {
-                            MajorSoftwareVersion = _descriptor.MajorVersion;
-                            MinorSoftwareVersion = _descriptor.MinorVersion;
+                            _major = _descriptor.MajorVersion;
+                            _minor = _descriptor.MinorVersion;
                             _verified = false;
                             _image = null;
                         }
