@@ -239,6 +239,10 @@ namespace AndroidHost
                         Row(() => Native(item));
                     }
                     return;
+                case AView block when !(block is ViewGroup) && Argb(block.Background) is int argb && argb >> 24 != 0:
+                    // A coloured block (a Find My Cow signal ring).
+                    Line($"#{argb:X8}");
+                    return;
                 case ViewGroup group:
                     if (click != null || longPress != null)
                     {
@@ -251,6 +255,13 @@ namespace AndroidHost
                     return;
             }
         }
+
+        static int? Argb(Android.Graphics.Drawables.Drawable drawable) => drawable switch
+        {
+            Android.Graphics.Drawables.GradientDrawable gradient => gradient.Color,
+            Android.Graphics.Drawables.ColorDrawable color => color.Color,
+            _ => null,
+        };
 
         void Children(ViewGroup group)
         {
@@ -333,7 +344,7 @@ namespace AndroidHost
             }
             if (leaf is ContentPage content)
             {
-                Element(content.Content);
+                Element(content.ControlTemplate == null ? content.Content : ((IElementController)content).LogicalChildren.FirstOrDefault());
             }
         }
 
@@ -421,6 +432,11 @@ namespace AndroidHost
                 case WebView web:
                     Line("Web page: " + (web.Source is UrlWebViewSource url ? url.Url
                         : Regex.Replace(Regex.Replace((web.Source as HtmlWebViewSource)?.Html ?? "", "<[^>]*>", " "), @"\s+", " ").Trim()));
+                    if (web.Source is UrlWebViewSource)
+                    {
+                        var page = Xamarin.Forms.Platform.Android.WebViewRenderer.Page(web);
+                        Line(page == null ? "(loading...)" : Regex.Replace(Regex.Replace(page, "<[^>]*>", " "), @"\s+", " ").Trim());
+                    }
                     return;
                 case TableView table:
                     foreach (var section in table.Root)
