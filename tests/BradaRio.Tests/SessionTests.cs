@@ -13,14 +13,14 @@ namespace BradaRio.Tests
     /// The device as the README starts it, in a process of its own (a phone has its own process: the app's
     /// process-wide state stays apart from the other tests), its screen read and its touches typed.
     /// </summary>
-    public sealed class PhoneProcess : IDisposable
+    public sealed class Device : IDisposable
     {
         const string Rule = "----------------------------------------";
         readonly Process _process;
         readonly StringBuilder _output = new StringBuilder();
         int _from;
 
-        public PhoneProcess(string data, string apiUrl)
+        public Device(string data, string apiUrl)
         {
             // Run on the tests' dependencies: with the API stand-in here, some libraries come from the ASP.NET framework.
             var start = new ProcessStartInfo("dotnet", "exec --runtimeconfig BradaRio.Tests.runtimeconfig.json --depsfile BradaRio.Tests.deps.json AndroidHost.dll")
@@ -102,7 +102,7 @@ namespace BradaRio.Tests
     {
         public readonly string Data = Directory.CreateTempSubdirectory("bradario-session").FullName;
         public readonly string ApiUrl;
-        public PhoneProcess Phone;
+        public Device Device;
         readonly Microsoft.AspNetCore.Builder.WebApplication _api;
 
         public SessionFixture()
@@ -115,14 +115,14 @@ namespace BradaRio.Tests
             ApiUrl = $"http://127.0.0.1:{port}/bradario.api";
             _api = BradaRioApi.Program.Build(Array.Empty<string>());
             _api.StartAsync().Wait();
-            Phone = new PhoneProcess(Data, ApiUrl);
-            Phone.WaitFor("POST_NOTIFICATIONS");
-            Phone.Do("answer Allow", "== Login ==");
+            Device = new Device(Data, ApiUrl);
+            Device.WaitFor("POST_NOTIFICATIONS");
+            Device.Do("answer Allow", "== Login ==");
         }
 
         public void Dispose()
         {
-            Phone.Dispose();
+            Device.Dispose();
             _api.StopAsync().Wait();
         }
     }
@@ -139,49 +139,49 @@ namespace BradaRio.Tests
             _fixture = fixture;
         }
 
-        PhoneProcess Phone => _fixture.Phone;
+        Device Device => _fixture.Device;
 
         /// <summary>Back to the login page from wherever the phone is, with the local server picked.</summary>
         string LoginPage()
         {
-            var screen = Phone.Screen;
+            var screen = Device.Screen;
             if (screen.Contains("== Company list =="))
             {
-                screen = Phone.Do("tap Logout", "== Login ==");
+                screen = Device.Do("tap Logout", "== Login ==");
             }
             else if (!screen.Contains("== Login =="))
             {
-                Phone.Do("menu", "Switch company");
-                Phone.Do("tap Logout", "Are you sure you want to log out?");
-                screen = Phone.Do("answer Yes", "== Login ==");
+                Device.Do("menu", "Switch company");
+                Device.Do("tap Logout", "Are you sure you want to log out?");
+                screen = Device.Do("answer Yes", "== Login ==");
             }
             if (!screen.Contains(Warning))
             {
                 // Ten quick taps on the logo.
                 for (int i = 0; i < 10; i++)
                 {
-                    Phone.Send("tap bradariologoWhite");
+                    Device.Send("tap bradariologoWhite");
                 }
-                Phone.WaitFor("Are you sure you want to change the server?");
-                Phone.Do("answer Yes", "DeveloperLocalEmulator");
-                screen = Phone.Do("answer DeveloperLocalEmulator", Warning);
+                Device.WaitFor("Are you sure you want to change the server?");
+                Device.Do("answer Yes", "DeveloperLocalEmulator");
+                screen = Device.Do("answer DeveloperLocalEmulator", Warning);
             }
             return screen;
         }
 
         string SignIn(string account)
         {
-            Phone.Do("tap Login", "Password:");
-            Phone.Do("type Account " + account, account);
-            Phone.Do("type Password secret", "Password:");
-            return Phone.Do("tap Sign in", "Greenfield Dairy");
+            Device.Do("tap Login", "Password:");
+            Device.Do("type Account " + account, account);
+            Device.Do("type Password secret", "Password:");
+            return Device.Do("tap Sign in", "Greenfield Dairy");
         }
 
         /// <summary>Picks the company: the spinner, the sync, then its home page showing the text.</summary>
         void Home(string company, string shows)
         {
-            var screen = Phone.Do("tap " + company, shows);
-            Assert.Contains("Loading data", Phone.Since);
+            var screen = Device.Do("tap " + company, shows);
+            Assert.Contains("Loading data", Device.Since);
             Assert.Contains($"== {company} ==", screen);
             Assert.Contains(shows, screen);
         }
@@ -189,7 +189,7 @@ namespace BradaRio.Tests
         /// <summary>The home page of Greenfield Dairy, signed in as the farmer, from wherever the phone is.</summary>
         void HomeOfGreenfield()
         {
-            var screen = Phone.Screen;
+            var screen = Device.Screen;
             if (screen.Contains("== Login =="))
             {
                 LoginPage();
@@ -197,10 +197,10 @@ namespace BradaRio.Tests
             }
             else if (!screen.Contains("== Company list ==") && !screen.Contains("== Greenfield Dairy =="))
             {
-                Phone.Do("menu", "Switch company");
-                Phone.Do("tap Switch company", "Greenfield Dairy");
+                Device.Do("menu", "Switch company");
+                Device.Do("tap Switch company", "Greenfield Dairy");
             }
-            if (!Phone.Screen.Contains("== Greenfield Dairy =="))
+            if (!Device.Screen.Contains("== Greenfield Dairy =="))
             {
                 Home("Greenfield Dairy", Heat3);
             }
@@ -212,29 +212,29 @@ namespace BradaRio.Tests
             string login = LoginPage();
             Assert.Contains(Warning, login);
 
-            Phone.Do("tap Login", "Password:");
-            Assert.Equal(login, Phone.Do("answer Cancel", "] (LOGIN)"));
+            Device.Do("tap Login", "Password:");
+            Assert.Equal(login, Device.Do("answer Cancel", "] (LOGIN)"));
 
             var companies = SignIn("farmer@bradario.test");
             Assert.Contains("Hilltop Farm", companies);
             Assert.DoesNotContain("Riverside Milchhof", companies);
-            Assert.DoesNotContain("Greenfield Dairy", Phone.Do("type Search hill", "Hilltop Farm", "Greenfield Dairy"));
-            var all = Phone.Do("type Search \"\"", "Greenfield Dairy");
+            Assert.DoesNotContain("Greenfield Dairy", Device.Do("type Search hill", "Hilltop Farm", "Greenfield Dairy"));
+            var all = Device.Do("type Search \"\"", "Greenfield Dairy");
             Assert.Contains("Greenfield Dairy", all);
             Assert.Contains("Hilltop Farm", all);
 
             Home("Greenfield Dairy", Heat3);
-            Assert.Contains("Health alerts\n(5)\n", Phone.Do("tap Health alerts", "Health alerts\n("));
-            Assert.Contains("All cows\n(24)\n", Phone.Do("tap All cows", "All cows\n("));
-            Assert.Contains("Removed alerts\n(3)\n", Phone.Do("tap Removed alerts", "Removed alerts\n("));
+            Assert.Contains("Health alerts\n(5)\n", Device.Do("tap Health alerts", "Health alerts\n("));
+            Assert.Contains("All cows\n(24)\n", Device.Do("tap All cows", "All cows\n("));
+            Assert.Contains("Removed alerts\n(3)\n", Device.Do("tap Removed alerts", "Removed alerts\n("));
         }
 
         [Fact]
         public void SwitchCompanyShowsTheCompanyList()
         {
             HomeOfGreenfield();
-            Phone.Do("menu", "Switch company");
-            var list = Phone.Do("tap Switch company", "Hilltop Farm");
+            Device.Do("menu", "Switch company");
+            var list = Device.Do("tap Switch company", "Hilltop Farm");
             Assert.Contains("== Company list ==", list);
             Assert.Contains("Greenfield Dairy", list);
             Home("Hilltop Farm", "Heat alerts\n(1)\n");
@@ -244,25 +244,25 @@ namespace BradaRio.Tests
         public void LogoutAsksFirst()
         {
             HomeOfGreenfield();
-            Phone.Do("menu", "Switch company");
-            Phone.Do("tap Logout", "Are you sure you want to log out?");
-            Assert.DoesNotContain("== Login ==", Phone.Do("answer No", "Switch company"));
-            Phone.Do("tap Logout", "Are you sure you want to log out?");
-            Assert.Contains("(LOGIN)", Phone.Do("answer Yes", "== Login =="));
+            Device.Do("menu", "Switch company");
+            Device.Do("tap Logout", "Are you sure you want to log out?");
+            Assert.DoesNotContain("== Login ==", Device.Do("answer No", "Switch company"));
+            Device.Do("tap Logout", "Are you sure you want to log out?");
+            Assert.Contains("(LOGIN)", Device.Do("answer Yes", "== Login =="));
         }
 
         [Fact]
         public void RestartGoesStraightToTheStoredCompany()
         {
             HomeOfGreenfield();
-            _fixture.Phone.Dispose();
-            _fixture.Phone = new PhoneProcess(_fixture.Data, _fixture.ApiUrl);
-            Assert.Contains("== Greenfield Dairy ==", Phone.WaitFor(Heat3));
-            Assert.DoesNotContain("== Login ==", Phone.Since);
+            _fixture.Device.Dispose();
+            _fixture.Device = new Device(_fixture.Data, _fixture.ApiUrl);
+            Assert.Contains("== Greenfield Dairy ==", Device.WaitFor(Heat3));
+            Assert.DoesNotContain("== Login ==", Device.Since);
 
             // Signed in silently: the API answers with the account's companies.
-            Phone.Do("menu", "Switch company");
-            Assert.Contains("Hilltop Farm", Phone.Do("tap Switch company", "Hilltop Farm"));
+            Device.Do("menu", "Switch company");
+            Assert.Contains("Hilltop Farm", Device.Do("tap Switch company", "Hilltop Farm"));
         }
     }
 }
