@@ -127,6 +127,7 @@ namespace BradaRio.Tests
         }
     }
 
+    [Collection("Device")]
     public class SessionTests : IClassFixture<SessionFixture>
     {
         const string Warning = "The user you entered belongs to an alternative server";
@@ -172,7 +173,7 @@ namespace BradaRio.Tests
         {
             Device.Do("tap Login", "Password:");
             Device.Do("type Account " + account, account);
-            Device.Do("type Password secret", "secret");
+            Device.Do("type Password secret", "Password:");
             return Device.Do("tap Sign in", "Greenfield Dairy");
         }
 
@@ -212,7 +213,7 @@ namespace BradaRio.Tests
             Assert.Contains(Warning, login);
 
             Device.Do("tap Login", "Password:");
-            Assert.Equal(login, Device.Do("answer Cancel", "== Login =="));
+            Assert.Equal(login, Device.Do("answer Cancel", "] (LOGIN)"));
 
             var companies = SignIn("farmer@bradario.test");
             Assert.Contains("Hilltop Farm", companies);
