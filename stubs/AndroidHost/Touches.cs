@@ -69,8 +69,14 @@ namespace AndroidHost
                 case "push":
                     Push(rest);
                     break;
-                case "usb":
-                    DeviceScreen.Log("usb", $"{rest}: no USB device is at hand on this phone");
+                case "usb" when rest == "attach":
+                    Locator.Stick.Attach();
+                    break;
+                case "usb" when rest == "detach":
+                    Locator.Stick.Detach();
+                    break;
+                case "ping":
+                    Ping(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
                     break;
                 case "scan":
                     DeviceScreen.Log("camera", $"\"{rest}\" held before the camera");
@@ -79,7 +85,7 @@ namespace AndroidHost
                     return false;
                 default:
                     Say("Commands: tap|pick|longpress|pull <n|text>, type <n|placeholder> <text>, back, menu, answer <text>, "
-                        + "wait <seconds>, push <json>, usb attach|detach, scan <text>, quit");
+                        + "wait <seconds>, push <json>, usb attach|detach, ping <sensor mac> <lqi> [seconds], scan <text>, quit");
                     break;
             }
             return true;
@@ -137,19 +143,43 @@ namespace AndroidHost
         static void Touch(string what, Func<Touchable, Action> action) =>
             Act(what, "Nothing to touch that way:", screen => Find(screen, what, action) is Touchable found ? action(found) : null);
 
-        /// <summary>type n text, or type placeholder text (the longest placeholder that matches).</summary>
+        /// <summary>type n text, or type placeholder text (the longest placeholder that matches); "" clears the field.</summary>
         static void Type(string rest) => Act(rest, "Nothing to type into:", screen =>
         {
             for (int end = rest.LastIndexOf(' '); end > 0; end = rest.LastIndexOf(' ', end - 1))
             {
                 if (Find(screen, rest.Substring(0, end), t => t.Type) is Touchable found)
                 {
-                    string text = rest.Substring(end + 1);
+                    string text = rest.Substring(end + 1) is var typed && typed == "\"\"" ? "" : typed;
                     return () => found.Type(text);
                 }
             }
             return null;
         });
+
+        /// <summary>The locator hears the sensor's ping (0..255; higher is nearer), or its pings three times a second for the seconds.</summary>
+        static void Ping(string[] args)
+        {
+            if (args.Length < 2 || !ulong.TryParse(args[0], System.Globalization.NumberStyles.HexNumber, null, out ulong mac) || !byte.TryParse(args[1], out byte lqi))
+            {
+                Say("ping <sensor mac> <lqi 0..255> [seconds]");
+                return;
+            }
+            var end = DateTime.UtcNow.AddSeconds(args.Length > 2 ? double.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture) : 0);
+            if (!Locator.Stick.Ping(mac, lqi))
+            {
+                Say("The locator is not receiving.");
+                return;
+            }
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (DateTime.UtcNow < end)
+                {
+                    await System.Threading.Tasks.Task.Delay(333);
+                    Locator.Stick.Ping(mac, lqi);
+                }
+            });
+        }
 
         /// <summary>A Firebase data message: {"data": {...}} or the data's fields alone.</summary>
         static void Push(string json)
