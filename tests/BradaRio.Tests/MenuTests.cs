@@ -245,7 +245,11 @@ namespace BradaRio.Tests
         [Fact]
         public void RefusedSignInOnAnApiCallGoesToTheLoginPage()
         {
-            using var api = new ApiProcess(seed => seed["accounts"].AsArray().RemoveAt(0));
+            using var api = new ApiProcess(seed =>
+            {
+                var accounts = seed["accounts"].AsArray();
+                accounts.Remove(accounts.First(a => (string)a["email"] == "farmer@bradario.test"));
+            });
             var home = _fixture.Home(api);
             Assert.Contains("(LOGIN)", Device.Do("tap " + Touch(home, "(tap)"), "== Login =="));
         }
@@ -258,7 +262,7 @@ namespace BradaRio.Tests
             Device.Do("answer Yes", "== Login ==");
             // Once signed in for real, the demo skips the form for the user's details.
             Device.Do("tap DEMO", "(SKIP)");
-            var demo = Device.Do("tap SKIP", "== Demo ==");
+            Device.Do("tap SKIP", "== Demo ==");
             Assert.Contains("Heat alerts\n(2)\n", Device.WaitFor("Heat alerts\n(2)"));
             Assert.Contains("All cows\n(7)\n", Device.Do("tap All cows", "All cows\n("));
             Assert.Contains("Close-up\n(1)\n", Device.Do("tap Close-up", "Close-up\n("));
