@@ -55,13 +55,14 @@ namespace BradaRio.Tests
             };
             await parent.OrderPropertyChangedCommand.Execute();
 
-            int[] Shown() => viewModel.AnimalsList.Select(a => a.AnimalNr.Value).OrderBy(n => n).ToArray();
-            for (var i = 0; i < 50 && !Shown().SequenceEqual(expected); i++)
+            // The list is bound on the thread its change comes from, and its count is set after each row:
+            // it is read once the count is in.
+            for (var i = 0; i < 50 && viewModel.AnimalCount != expected.Length; i++)
             {
                 await Task.Delay(100);
             }
 
-            Assert.Equal(expected, Shown());
+            Assert.Equal(expected, viewModel.AnimalsList.Select(a => a.AnimalNr.Value).OrderBy(n => n));
             Assert.Equal(expected.Length, viewModel.AnimalCount);
         }
 
