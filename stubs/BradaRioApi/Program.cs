@@ -57,11 +57,12 @@ namespace BradaRioApi
         // Tests may start the server in-process: Build(args).StartAsync().
         public static WebApplication Build(string[] args)
         {
-            var port = Environment.GetEnvironmentVariable("BRADARIO_API_PORT") ?? "5080";
+            var builder = WebApplication.CreateBuilder(args);
+            // From the environment, or an argument (--BRADARIO_API_PORT=0: any free port, read from Urls once started).
+            var port = builder.Configuration["BRADARIO_API_PORT"] ?? "5080";
             var maintenance = Environment.GetEnvironmentVariable("BRADARIO_API_MAINTENANCE") == "1";
             Db = Seed.Load(Environment.GetEnvironmentVariable("BRADARIO_API_SEED") ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
-            var builder = WebApplication.CreateBuilder(args);
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Services.ConfigureHttpJsonOptions(o =>

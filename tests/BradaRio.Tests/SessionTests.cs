@@ -1,8 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -107,14 +106,9 @@ namespace BradaRio.Tests
 
         public SessionFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Environment.SetEnvironmentVariable("BRADARIO_API_PORT", port.ToString());
-            ApiUrl = $"http://127.0.0.1:{port}/bradario.api";
-            _api = BradaRioApi.Program.Build(Array.Empty<string>());
+            _api = BradaRioApi.Program.Build(new[] { "--BRADARIO_API_PORT=0" });
             _api.StartAsync().Wait();
+            ApiUrl = _api.Urls.Single() + "/bradario.api";
             Device = new Device(Data, ApiUrl);
             Device.WaitFor("POST_NOTIFICATIONS");
             Device.Do("answer Allow", "== Login ==");
