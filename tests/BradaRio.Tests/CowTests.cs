@@ -45,20 +45,7 @@ namespace BradaRio.Tests
             }
             if (_device.Screen.Contains("== Login =="))
             {
-                if (_account == null)
-                {
-                    for (int i = 0; i < 10; i++)
-                    {
-                        _device.Send("tap bradariologoWhite");
-                    }
-                    _device.WaitFor("Are you sure you want to change the server?");
-                    _device.Do("answer Yes", "DeveloperLocalEmulator");
-                    _device.Do("answer DeveloperLocalEmulator", "alternative server");
-                }
-                _device.Do("tap Login", "Password:");
-                _device.Do("type Account " + account, account);
-                _device.Do("type Password x", "Password: x");
-                _device.Do("tap Sign in", "Greenfield Dairy");
+                _device.SignIn(account);
                 _device.Do("tap Greenfield Dairy", "Heat alerts\n(3)\n");
                 _account = account;
             }

@@ -178,17 +178,7 @@ namespace BradaRio.Tests
         {
             if (Device.Screen.Contains("== Login =="))
             {
-                for (int i = 0; i < 10; i++)
-                {
-                    Device.Send("tap bradariologoWhite");
-                }
-                Device.WaitFor("Are you sure you want to change the server?");
-                Device.Do("answer Yes", "DeveloperLocalEmulator");
-                Device.Do("answer DeveloperLocalEmulator", "alternative server");
-                Device.Do("tap Login", "Password:");
-                Device.Do("type Account farmer@bradario.test", "farmer@bradario.test");
-                Device.Do("type Password secret", "secret");
-                Device.Do("tap Sign in", "Greenfield Dairy");
+                Device.SignIn("farmer@bradario.test");
                 Device.Do("tap Greenfield Dairy", "Heat alerts");
             }
             while (!Device.Screen.Contains("== Greenfield Dairy =="))

@@ -17,24 +17,8 @@ namespace BradaRio.Tests
 
         public HomeFixture()
         {
-            SignIn(Session.Device, "farmer@bradario.test");
-        }
-
-        /// <summary>From the login page: the local server, the account, Greenfield Dairy; its home page.</summary>
-        public static string SignIn(Device device, string account)
-        {
-            for (int i = 0; i < 10; i++)
-            {
-                device.Send("tap bradariologoWhite");
-            }
-            device.WaitFor("Are you sure you want to change the server?");
-            device.Do("answer Yes", "DeveloperLocalEmulator");
-            device.Do("answer DeveloperLocalEmulator", "alternative server");
-            device.Do("tap Login", "Password:");
-            device.Do("type Account " + account, account);
-            device.Do("type Password x", "Password: x");
-            device.Do("tap Sign in", "Greenfield Dairy");
-            return device.Do("tap Greenfield Dairy", "Heat alerts\n(3)\n");
+            Session.Device.SignIn("farmer@bradario.test");
+            Session.Device.Do("tap Greenfield Dairy", "Heat alerts\n(3)\n");
         }
 
         public void Dispose() => Session.Dispose();
@@ -122,7 +106,8 @@ namespace BradaRio.Tests
             using var worker = new Device(Directory.CreateTempSubdirectory("bradario-worker").FullName, _fixture.Session.ApiUrl);
             worker.WaitFor("POST_NOTIFICATIONS");
             worker.Do("answer Allow", "== Login ==");
-            var home = HomeFixture.SignIn(worker, "worker@bradario.test");
+            worker.SignIn("worker@bradario.test");
+            var home = worker.Do("tap Greenfield Dairy", "Heat alerts\n(3)\n");
 
             var tabs = Regex.Replace(home.Split('\n').First(l => l.StartsWith("Tabs:")), @"\[\d+\] ", "");
             Assert.Equal("Tabs: *Heat alerts*  All cows  Fresh cows  Open cows  Open young stock  Close-up  Milking cows  Dry cows  Young stock  Not linked  Removed alerts", tabs);

@@ -68,13 +68,6 @@ namespace BradaRio.Tests
             Using = Api;
             Device.WaitFor("POST_NOTIFICATIONS");
             Device.Do("answer Allow", "== Login ==");
-            for (int i = 0; i < 10; i++)
-            {
-                Device.Send("tap bradariologoWhite");
-            }
-            Device.WaitFor("Are you sure you want to change the server?");
-            Device.Do("answer Yes", "DeveloperLocalEmulator");
-            Device.Do("answer DeveloperLocalEmulator", "alternative server");
         }
 
         /// <summary>The device (started anew against the given API if another one) on the home page.</summary>
@@ -91,10 +84,7 @@ namespace BradaRio.Tests
             var screen = Device.Screen;
             if (screen.Contains("== Login =="))
             {
-                Device.Do("tap Login", "Password:");
-                Device.Do("type Account farmer@bradario.test", "farmer@bradario.test");
-                Device.Do("type Password x", "Password: x");
-                Device.Do("tap Sign in", "Greenfield Dairy");
+                Device.SignIn("farmer@bradario.test");
                 screen = Device.Do("tap Greenfield Dairy", "Heat alerts\n(", "Loading data");
             }
             for (int i = 0; i < 5 && !screen.Contains("== Greenfield Dairy =="); i++)

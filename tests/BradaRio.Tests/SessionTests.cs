@@ -86,6 +86,31 @@ namespace BradaRio.Tests
 
         static string Last(string output) => output.Substring(Math.Max(0, output.LastIndexOf(Rule)));
 
+        /// <summary>On the login page: ten quick taps on the logo, then the local server picked.</summary>
+        public string PickLocalServer()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                Send("tap bradariologoWhite");
+            }
+            WaitFor("Are you sure you want to change the server?");
+            Do("answer Yes", "DeveloperLocalEmulator");
+            return Do("answer DeveloperLocalEmulator", "alternative server");
+        }
+
+        /// <summary>From the login page (the local server picked first unless it is): the account's companies.</summary>
+        public string SignIn(string account)
+        {
+            if (!Screen.Contains("alternative server"))
+            {
+                PickLocalServer();
+            }
+            Do("tap Login", "Password:");
+            Do("type Account " + account, account);
+            Do("type Password secret", "Password: secret");
+            return Do("tap Sign in", "Greenfield Dairy");
+        }
+
         public void Dispose()
         {
             _process.StandardInput.WriteLine("quit");
@@ -149,26 +174,7 @@ namespace BradaRio.Tests
                 Device.Do("tap Logout", "Are you sure you want to log out?");
                 screen = Device.Do("answer Yes", "== Login ==");
             }
-            if (!screen.Contains(Warning))
-            {
-                // Ten quick taps on the logo.
-                for (int i = 0; i < 10; i++)
-                {
-                    Device.Send("tap bradariologoWhite");
-                }
-                Device.WaitFor("Are you sure you want to change the server?");
-                Device.Do("answer Yes", "DeveloperLocalEmulator");
-                screen = Device.Do("answer DeveloperLocalEmulator", Warning);
-            }
-            return screen;
-        }
-
-        string SignIn(string account)
-        {
-            Device.Do("tap Login", "Password:");
-            Device.Do("type Account " + account, account);
-            Device.Do("type Password secret", "Password:");
-            return Device.Do("tap Sign in", "Greenfield Dairy");
+            return screen.Contains(Warning) ? screen : Device.PickLocalServer();
         }
 
         /// <summary>Picks the company: the spinner, the sync, then its home page showing the text.</summary>
@@ -186,8 +192,7 @@ namespace BradaRio.Tests
             var screen = Device.Screen;
             if (screen.Contains("== Login =="))
             {
-                LoginPage();
-                SignIn("farmer@bradario.test");
+                Device.SignIn("farmer@bradario.test");
             }
             else if (!screen.Contains("== Company list ==") && !screen.Contains("== Greenfield Dairy =="))
             {
@@ -209,7 +214,7 @@ namespace BradaRio.Tests
             Device.Do("tap Login", "Password:");
             Assert.Equal(login, Device.Do("answer Cancel", "] (LOGIN)"));
 
-            var companies = SignIn("farmer@bradario.test");
+            var companies = Device.SignIn("farmer@bradario.test");
             Assert.Contains("Hilltop Farm", companies);
             Assert.DoesNotContain("Riverside Milchhof", companies);
             Assert.DoesNotContain("Greenfield Dairy", Device.Do("type Search hill", "Hilltop Farm", "Greenfield Dairy"));
