@@ -176,15 +176,7 @@ namespace BradaRio.Tests
         /// <summary>The Find My Cow screen of Greenfield Dairy (signed in as the farmer), from wherever the phone is.</summary>
         string Locate()
         {
-            if (Device.Screen.Contains("== Login =="))
-            {
-                Device.SignIn("farmer@bradario.test");
-                Device.Do("tap Greenfield Dairy", "Heat alerts");
-            }
-            while (!Device.Screen.Contains("== Greenfield Dairy =="))
-            {
-                Device.Do("back", "");
-            }
+            Device.Greenfield();
             Device.Do("menu", "Find My Cow");
             return Device.Do("tap Find My Cow", "Hoof trimming");
         }

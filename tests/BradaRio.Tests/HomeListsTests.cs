@@ -32,10 +32,7 @@ namespace BradaRio.Tests
         public HomeListsTests(HomeFixture fixture)
         {
             _fixture = fixture;
-            for (int i = 0; i < 5 && !Device.Screen.Contains("== Greenfield Dairy =="); i++)
-            {
-                Device.Do("back", "==");
-            }
+            Device.Greenfield();
         }
 
         Device Device => _fixture.Session.Device;

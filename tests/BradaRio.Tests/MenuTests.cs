@@ -81,16 +81,7 @@ namespace BradaRio.Tests
                 Using = api;
                 Device.WaitFor("==");
             }
-            var screen = Device.Screen;
-            if (screen.Contains("== Login =="))
-            {
-                Device.SignIn("farmer@bradario.test");
-                screen = Device.Do("tap Greenfield Dairy", "Heat alerts\n(", "Loading data");
-            }
-            for (int i = 0; i < 5 && !screen.Contains("== Greenfield Dairy =="); i++)
-            {
-                screen = Device.Do("back", "==");
-            }
+            Device.Greenfield();
             return Device.WaitFor("Heat alerts\n(");
         }
 

@@ -111,6 +111,21 @@ namespace BradaRio.Tests
             return Do("tap Sign in", "Greenfield Dairy");
         }
 
+        /// <summary>Greenfield Dairy's home page, from the login page (signed in as the farmer) or a page above it.</summary>
+        public string Greenfield()
+        {
+            if (Screen.Contains("== Login =="))
+            {
+                SignIn("farmer@bradario.test");
+                Do("tap Greenfield Dairy", "Heat alerts\n(", "Loading data");
+            }
+            for (int i = 0; i < 6 && !Screen.Contains("== Greenfield Dairy =="); i++)
+            {
+                Do("back", "==");
+            }
+            return Screen;
+        }
+
         public void Dispose()
         {
             _process.StandardInput.WriteLine("quit");
