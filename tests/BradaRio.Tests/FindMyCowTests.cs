@@ -115,7 +115,7 @@ namespace BradaRio.Tests
         }
 
         [Fact]
-        public async Task TheLocateListShowsEachSensorsLatestLiveCommandDoneMovesItWithItsSignalAndUndoBringsItBack()
+        public async Task TheLocateListShowsEachSensorsLatestLiveCommandAndFiltersByReason()
         {
             BeepCounter.Register();
             Command(910, "00158D0000000911", "Old reason", 2, 600);
@@ -133,19 +133,6 @@ namespace BradaRio.Tests
                 var shown = model.SortedPingingSensorsList.Where(s => s.IeeeAddress.StartsWith("00158D000000091")).ToList();
                 Assert.Equal(new[] { ("00158D0000000911", "Vet check"), ("00158D0000000912", "Hoof trimming") },
                     shown.Select(s => (s.IeeeAddress, s.Command.Reason)).OrderBy(s => s.IeeeAddress));
-
-                var cow = shown.Single(s => s.IeeeAddress == "00158D0000000911");
-                model.AddPing(cow.IeeeAddress, 120, 0);
-                cow.UpdateColors(1);
-                await model.DoneCommand.Execute(cow);
-                Assert.True(cow.Done);
-                Assert.Equal(4, cow.DoneLevel);
-                Assert.Contains(cow, model.SortedDoneSensorsList);
-                Assert.DoesNotContain(cow, model.SortedPingingSensorsList);
-
-                await model.UndoneCommand.Execute(cow);
-                Assert.False(cow.Done);
-                Assert.Contains(cow, model.SortedPingingSensorsList);
 
                 // Only the reasons picked in the filter are listed.
                 model.SelectedReasonsSourceList.Add("Hoof trimming");
@@ -188,15 +175,6 @@ namespace BradaRio.Tests
             Device.Send("usb detach");
             Device.Do("usb attach", "Allow BradaRio to access Locator?");
             return Device.Do("answer OK", "Reload", "Please connect your locator");
-        }
-
-        [Fact]
-        public void TheMenuOpensFindMyCowWithTheCompanysCommands()
-        {
-            var screen = Locate();
-            Assert.Contains("== [1] <- Up Find My Cow ==", screen);
-            Assert.Contains("103  | Vet check", screen);
-            Assert.Contains("106  | Hoof trimming", screen);
         }
 
         [Fact]

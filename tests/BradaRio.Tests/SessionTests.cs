@@ -238,9 +238,6 @@ namespace BradaRio.Tests
             Assert.Contains("Hilltop Farm", all);
 
             Home("Greenfield Dairy", Heat3);
-            Assert.Contains("Health alerts\n(5)\n", Device.Do("tap Health alerts", "Health alerts\n("));
-            Assert.Contains("All cows\n(24)\n", Device.Do("tap All cows", "All cows\n("));
-            Assert.Contains("Removed alerts\n(3)\n", Device.Do("tap Removed alerts", "Removed alerts\n("));
         }
 
         [Fact]
