@@ -11,31 +11,18 @@ using Xunit;
 namespace BradaRio.Tests
 {
     /// <summary>The farmer's phone on the home page of Greenfield Dairy, against the API stand-in.</summary>
-    public sealed class HomeFixture : IDisposable
-    {
-        public readonly SessionFixture Session = new SessionFixture();
-
-        public HomeFixture()
-        {
-            Session.Device.SignIn("farmer@bradario.test");
-            Session.Device.Do("tap Greenfield Dairy", "Heat alerts\n(3)\n");
-        }
-
-        public void Dispose() => Session.Dispose();
-    }
-
     [Collection("Device")]
-    public class HomeListsTests : IClassFixture<HomeFixture>
+    public class HomeListsTests : IClassFixture<SessionFixture>
     {
-        readonly HomeFixture _fixture;
+        readonly SessionFixture _fixture;
 
-        public HomeListsTests(HomeFixture fixture)
+        public HomeListsTests(SessionFixture fixture)
         {
             _fixture = fixture;
             Device.Greenfield();
         }
 
-        Device Device => _fixture.Session.Device;
+        Device Device => _fixture.Device;
 
         string Tab(string list) => Device.Do("tap " + list, list + "\n(");
 
@@ -50,7 +37,7 @@ namespace BradaRio.Tests
         string Api(HttpMethod method, string path, string json = null)
         {
             var claims = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"emails\":[\"farmer@bradario.test\"]}")).TrimEnd('=');
-            var request = new HttpRequestMessage(method, _fixture.Session.ApiUrl + path);
+            var request = new HttpRequestMessage(method, _fixture.ApiUrl + path);
             request.Headers.Add("Authorization", $"Bearer x.{claims}.");
             request.Headers.Add("X-COMPANY-IDENTIFIER", "NL-1001");
             request.Headers.Add("Api-Version", "1");
@@ -100,7 +87,7 @@ namespace BradaRio.Tests
         [Fact]
         public void AWorkerSeesOnlyTheListsItsPermissionsAllowAndNoSnooze()
         {
-            using var worker = new Device(Directory.CreateTempSubdirectory("bradario-worker").FullName, _fixture.Session.ApiUrl);
+            using var worker = new Device(Directory.CreateTempSubdirectory("bradario-worker").FullName, _fixture.ApiUrl);
             worker.WaitFor("POST_NOTIFICATIONS");
             worker.Do("answer Allow", "== Login ==");
             worker.SignIn("worker@bradario.test");
