@@ -225,10 +225,15 @@ namespace BradaRio.Tests
             Device.Do("type text 108", "108 (Dry pen)");
             Device.Do("tap 108 (Dry pen)", "locateListDelete");
             Device.Do("tap Next cow", "Duration in hours (1 - 12)");
+            // Back from the send page, the selection page searches and goes on again.
+            Device.Do("back", "locateListDelete");
+            Device.Do("type text 107", "107 (Dry pen)");
+            Device.Do("tap 107 (Dry pen)", "00158D0000000107 | ");
+            Device.Do("tap Next cow", "Duration in hours (1 - 12)");
             Device.Do("type text 2", "text: 2");
             Device.Do("tap v Vet check", "Pregnancy check");
             Device.Do("answer Pregnancy check", "v Pregnancy check");
-            Assert.Contains("108  | Pregnancy check", Device.Do("tap Send", "108  | Pregnancy check"));
+            Assert.Contains("107  | Pregnancy check", Device.Do("tap Send", "108  | Pregnancy check"));
             Assert.Contains("Toast: All commands were sent successfully", Device.Since);
         }
 

@@ -73,8 +73,8 @@ namespace BradaRio.Activities
         {
             _viewDisposables = new CompositeDisposable();
 
-            // A reused layout can still be attached to its old container. It is detached here
-            // because a view with a parent cannot be returned and added again.
+            // OnDestroyView drops the layout, so each view is inflated and bound anew. A layout
+            // still held is detached here: a view with a parent cannot be added again.
             if (Layout != null)
             {
                 var parent = (ViewGroup) Layout.Parent;
@@ -287,8 +287,10 @@ namespace BradaRio.Activities
         {
             base.OnDestroyView();
             // Ends the popup, keyboard and command subscriptions made in OnCreateView when the
-            // fragment's view is torn down.
+            // fragment's view is torn down, and drops the layout so that OnCreateView binds a new
+            // one when the fragment comes back from the back stack.
             _viewDisposables.Dispose();
+            Layout = null;
         }
 
         private class SearchResultView : ReactiveViewHost<AnimalModel>
