@@ -244,7 +244,12 @@ namespace BradaRio.Tests
             // Once signed in for real, the demo skips the form for the user's details.
             Device.Do("tap DEMO", "(SKIP)");
             Device.Do("tap SKIP", "== Demo ==");
-            Assert.Contains("Heat alerts\n(2)\n", Device.WaitFor("Heat alerts\n(2)"));
+            var home = Device.WaitFor("Heat alerts\n(2)");
+            Assert.Contains("Heat alerts\n(2)\n", home);
+            // Cow 3's heat alert tile opens her activity chart, drawn from the demo files.
+            var tile = Regex.Match(home, @"\] 3 \|[^\n]*?\[(\d+)\]").Groups[1].Value;
+            Assert.Matches(@"LineSeries Heat state: 1[56] points", Device.Do("tap " + tile, "LineSeries Heat state"));
+            Device.Do("back", "== Demo ==");
             Assert.Contains("All cows\n(7)\n", Device.Do("tap All cows", "All cows\n("));
             Assert.Contains("Close-up\n(1)\n", Device.Do("tap Close-up", "Close-up\n("));
 
