@@ -435,7 +435,13 @@ namespace AndroidHost
                     if (web.Source is UrlWebViewSource)
                     {
                         var page = Xamarin.Forms.Platform.Android.WebViewRenderer.Page(web);
-                        Line(page == null ? "(loading...)" : Regex.Replace(Regex.Replace(page, "<[^>]*>", " "), @"\s+", " ").Trim());
+                        Line(page == null ? "(loading...)" : Regex.Replace(Regex.Replace(Regex.Replace(page, "<form.*?</form>", " ", RegexOptions.Singleline), "<[^>]*>", " "), @"\s+", " ").Trim());
+                        var form = Xamarin.Forms.Platform.Android.WebViewRenderer.Form(web);
+                        foreach (var field in form?.Fields ?? new())
+                        {
+                            Line(Touch(field.Placeholder, null, t => field.Value = t) + ": " + field.Value);
+                        }
+                        Line(form == null ? null : Touch($"({form.Button})", form.Submit));
                     }
                     return;
                 case TableView table:

@@ -1,6 +1,7 @@
 // Stand-in for the BradaRio web API, the server behind IIBradaRioService (002_BradaRio): every endpoint
 // of that interface under /bradario.api and the maintenance page /index.html, over plain HTTP on
-// 127.0.0.1, answered from in-memory data loaded from seed.json (Seed.cs).
+// 127.0.0.1, answered from in-memory data loaded from seed.json (Seed.cs); beside it the demo-access
+// form under /demo-access (DemoAccess.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,6 +74,7 @@ namespace BradaRioApi
             var app = builder.Build();
             app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"BradaRio API stand-in listening on http://127.0.0.1:{port}/bradario.api{(maintenance ? " (in maintenance)" : "")}"));
             app.UsePathBase("/bradario.api");
+            DemoAccess.Map(app);
 
             var gate = new SemaphoreSlim(1);
             app.Use(async (h, next) =>

@@ -238,11 +238,20 @@ namespace BradaRio.Tests
         [Fact]
         public void DemoShowsTheDemoCompanyFromTheDemoFiles()
         {
-            _fixture.Home();
+            // A first-time user (a fresh install) fills in the form for the user's details first; a later demo skips it.
+            _fixture.Device.Dispose();
+            _fixture.Device = new Device(Directory.CreateTempSubdirectory("bradario-demo").FullName, _fixture.Api.Url);
+            Device.WaitFor("POST_NOTIFICATIONS");
+            Device.Do("answer Allow", "== Login ==");
+            Assert.Contains("https://go.demo-access.example/DemoAppAccessEN", Device.Do("tap DEMO", "(Submit)"));
+            Device.Send("type Name Anna");
+            Device.Send("type E-mail anna@farm.test");
+            Device.Do("type Company Boer Dairy", "Company: Boer Dairy");
+            Device.Do("tap Submit", "(SKIP)");
+            Device.Do("tap SKIP", "== Demo ==");
             _fixture.Menu("Logout", "Are you sure you want to log out?");
             Device.Do("answer Yes", "== Login ==");
-            // Once signed in for real, the demo skips the form for the user's details.
-            Device.Do("tap DEMO", "(SKIP)");
+            Assert.Contains("(SKIP)", Device.Do("tap DEMO", "(SKIP)"));
             Device.Do("tap SKIP", "== Demo ==");
             Assert.Contains("Heat alerts\n(2)\n", Device.WaitFor("Heat alerts\n(2)"));
             Assert.Contains("All cows\n(7)\n", Device.Do("tap All cows", "All cows\n("));

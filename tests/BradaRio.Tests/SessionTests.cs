@@ -31,6 +31,7 @@ namespace BradaRio.Tests
             };
             start.Environment["BRADARIO_DEVICE_DATA"] = data;
             start.Environment["BRADARIO_LOCAL_API_URL"] = apiUrl;
+            start.Environment["BRADARIO_DEMO_ACCESS_URL"] = apiUrl.Replace("bradario.api", "demo-access");
             _process = Process.Start(start);
             _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
             _process.ErrorDataReceived += (_, e) => { };
