@@ -238,6 +238,22 @@ namespace BradaRio.Tests
         [Fact]
         public void DemoShowsTheDemoCompanyFromTheDemoFiles()
         {
+            // A first-time user (a fresh install) fills in the form for the user's details first; a later demo skips it.
+            using (var fresh = new Device(Directory.CreateTempSubdirectory("bradario-demo").FullName, _fixture.Api.Url))
+            {
+                fresh.WaitFor("POST_NOTIFICATIONS");
+                fresh.Do("answer Allow", "== Login ==");
+                Assert.Contains("https://go.demo-access.example/DemoAppAccessEN", fresh.Do("tap DEMO", "(Submit)"));
+                fresh.Send("type Name Anna");
+                fresh.Send("type E-mail anna@farm.test");
+                fresh.Do("type Company Boer Dairy", "Company: Boer Dairy");
+                fresh.Do("tap Submit", "(SKIP)");
+                fresh.Do("tap SKIP", "== Demo ==");
+                fresh.Do("menu", "Logout");
+                fresh.Do("tap Logout", "Are you sure you want to log out?");
+                fresh.Do("answer Yes", "== Login ==");
+                Assert.Contains("(SKIP)", fresh.Do("tap DEMO", "(SKIP)"));
+            }
             _fixture.Home();
             _fixture.Menu("Logout", "Are you sure you want to log out?");
             Device.Do("answer Yes", "== Login ==");
