@@ -1,5 +1,5 @@
-// Stand-in for Mono.Android's Android.Graphics (Color, Canvas, Path, RectF) and
-// Android.Graphics.Drawables. Nothing is drawn on this device: drawables keep what they show.
+// Stand-in for Mono.Android's Android.Graphics (Color, Canvas, Paint, Path, RectF) and
+// Android.Graphics.Drawables. Nothing is drawn on this device: drawables and canvases keep what they show.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -91,8 +91,18 @@ namespace Android.Graphics
         }
     }
 
+    public class Paint : Java.Lang.Object
+    {
+        public Color Color { get; set; }
+    }
+
     public class Canvas : Java.Lang.Object
     {
+        /// <summary>What was drawn, one line per shape: kind, size and colour.</summary>
+        public List<string> Drawn { get; } = new List<string>();
+
+        public void DrawCircle(float cx, float cy, float radius, Paint paint) => Drawn.Add($"circle r={radius:0} {paint.Color}");
+
         public int Save() => 1;
 
         public bool ClipPath(Path path) => true;

@@ -199,7 +199,9 @@ namespace Android.Views
 
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
-        public virtual void Draw(Canvas canvas)
+        public virtual void Draw(Canvas canvas) => OnDraw(canvas);
+
+        protected virtual void OnDraw(Canvas canvas)
         {
         }
 

@@ -243,6 +243,12 @@ namespace AndroidHost
                     // A coloured block (a Find My Cow signal ring).
                     Line($"#{argb:X8}");
                     return;
+                case AView drawn when !(drawn is ViewGroup):
+                    // A view that draws itself: what it drew, shape by shape.
+                    var canvas = new Android.Graphics.Canvas();
+                    drawn.Draw(canvas);
+                    canvas.Drawn.ForEach(Line);
+                    return;
                 case ViewGroup group:
                     if (click != null || longPress != null)
                     {

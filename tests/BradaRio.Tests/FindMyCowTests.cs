@@ -183,7 +183,15 @@ namespace BradaRio.Tests
             Connected();
             Assert.Contains("103  | Vet check | " + AllRings, Device.Do("ping 00158D0000000103 200 2", "103  | Vet check | #"));
             // The locator ran 2.0 on hardware 9.30; the app brought it to the 2.1 it ships.
-            Assert.Contains("2.1\n9.30", Device.Do("tap Settings", "9.30"));
+            var settings = Device.Do("tap Settings", "9.30");
+            Assert.Contains("2.1\n9.30", settings);
+            Assert.Contains("[ ] Visually stable sort", settings);
+            // The example: seven rings, red outside to green inside; Green widens them all, Sensitivity the step between them.
+            const string Example = "Example\ncircle r=91 #FFFF0000\ncircle r=84 #FFFF7F00\ncircle r=76 #FFFF7F00\ncircle r=69 #FFFFFF00\ncircle r=62 #FFFFFF00\ncircle r=55 #FF00FF00\ncircle r=47 #FF00FF00\n";
+            Assert.Contains(Example, settings);
+            Assert.Contains("circle r=123 #FFFF0000\ncircle r=116 #FFFF7F00", Device.Do("type fragment_fmc_settings_seek_green 100", "seek_green: 99"));
+            Assert.Contains("circle r=150 #FFFF0000\ncircle r=139 #FFFF7F00", Device.Do("type fragment_fmc_settings_seek_sensitivity 900", "seek_sensitivity: 899"));
+            Assert.Contains(Example, Device.Do("tap Defaults", "seek_sensitivity: 409"));
             Device.Do("back", "Hoof trimming");
             Assert.Contains("Please connect your locator", Device.Do("usb detach", "Please connect your locator"));
         }
