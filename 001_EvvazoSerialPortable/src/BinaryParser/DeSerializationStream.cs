@@ -246,21 +246,19 @@ namespace Evvazo.Serial.Portable.BinaryParser
 
         public float ReadSingle(string field)
         {
-            var floatBytes = new byte[4];
-            innerStream.Read(floatBytes, 0, floatBytes.Length);
-            var value = BitConverter.ToSingle(floatBytes, 0);
-            if (endiannes == Endiannes.BigEndian)
+            var floatBytes = Read(field, 4);
+            if (endiannes == Endiannes.LittleEndian)
             {
                 Array.Reverse(floatBytes);
             }
+            var value = BitConverter.ToSingle(floatBytes, 0);
             _logger.Debug(string.Format("{0} : {1}", field, value));
             return value;
         }
 
         public double ReadDouble(string field)
         {
-            var doubleBytes = new byte[8];
-            innerStream.Read(doubleBytes, 0, doubleBytes.Length);
+            var doubleBytes = Read(field, 8);
             if (endiannes == Endiannes.LittleEndian)
             {
                 Array.Reverse(doubleBytes);
@@ -273,8 +271,7 @@ namespace Evvazo.Serial.Portable.BinaryParser
 
         public string ReadString(string field, Encoding encoding, int length)
         {
-            byte[] buffer = new byte[length];
-            innerStream.Read(buffer, 0, buffer.Length);
+            byte[] buffer = Read(field, length);
             return encoding.GetString(buffer, 0, buffer.Length);
         }
 
@@ -289,16 +286,14 @@ namespace Evvazo.Serial.Portable.BinaryParser
                 : int.MaxValue;
             if (length > (ulong) available)
                 throw new IndexOutOfRangeException("End of stream reached, unable to deserialize");
-            byte[] buffer = new byte[length];
-            innerStream.Read(buffer, 0, buffer.Length);
+            byte[] buffer = Read(field, (int) length);
             return encoding.GetString(buffer, 0, buffer.Length);
         }
 
         public string ReadStringToEnd(string field, Encoding encoding)
         {
             // BytesLeft requires a seekable stream with a known Length.
-            var buffer = new byte[BytesLeft];
-            innerStream.Read(buffer, 0, buffer.Length);
+            var buffer = Read(field, BytesLeft);
             return encoding.GetString(buffer, 0, buffer.Length);
         }
         
@@ -331,7 +326,13 @@ namespace Evvazo.Serial.Portable.BinaryParser
         public byte[] Read(string field, int length)
         {
             byte[] data = new byte[length];
-            innerStream.Read(data, 0, data.Length);
+            int offset = 0;
+            while (offset < data.Length)
+            {
+                int read = innerStream.Read(data, offset, data.Length - offset);
+                if (read <= 0) throw new IndexOutOfRangeException("End of stream reached, unable to deserialize");
+                offset += read;
+            }
             return data;
         }
 

@@ -82,8 +82,12 @@ namespace Evvazo.Serial.Portable.BinaryParser
 
         public void Write(string field, float val)
         {
-            // ReadSingle converts the bytes as they come, in either mode.
-            Write(field, BitConverter.GetBytes(val));
+            var bytes = BitConverter.GetBytes(val);
+            if (Endiannes == Endiannes.LittleEndian)
+            {
+                Array.Reverse(bytes);
+            }
+            Write(field, bytes);
         }
 
         public void Write(string field, double val)
