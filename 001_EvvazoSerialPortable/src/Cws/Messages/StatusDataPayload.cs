@@ -105,11 +105,18 @@ namespace Evvazo.Serial.Portable.Cws.Messages
 
 			if (this.StatusCode.HasValue)
 			{
-				// Assumes AccelerometerValue and Temperature are present whenever a status code
-				// is; otherwise this throws.
-				text += string.Format(", code: 0x{0:X}, V: {1:F3} Vscan: {2:F3}, Acc: {3},{4},{5}, T1: {6:F2}, T2:{7:F2}", this.StatusCode, (this.BatteryVoltageMillivolt / 1000.0), (this.BatteryVoltageScanMillivolt / 1000.0),
-					this.AccelerometerValue[0], this.AccelerometerValue[1], this.AccelerometerValue[2],
-					this.Temperature[0] / 100.0, this.Temperature[1] / 100.0);
+				// AccelerometerValue and Temperature are shown only when present.
+				text += string.Format(", code: 0x{0:X}, V: {1:F3} Vscan: {2:F3}", this.StatusCode, (this.BatteryVoltageMillivolt / 1000.0), (this.BatteryVoltageScanMillivolt / 1000.0));
+				if (this.AccelerometerValue != null)
+				{
+					text += string.Format(", Acc: {0},{1},{2}",
+						this.AccelerometerValue[0], this.AccelerometerValue[1], this.AccelerometerValue[2]);
+				}
+				if (this.Temperature != null)
+				{
+					text += string.Format(", T1: {0:F2}, T2:{1:F2}",
+						this.Temperature[0] / 100.0, this.Temperature[1] / 100.0);
+				}
 			}
 
 			return text;
