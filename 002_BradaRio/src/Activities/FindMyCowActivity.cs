@@ -48,7 +48,7 @@ namespace BradaRio.Activities
             _usbReceiver = new UsbPermissionBroadcastRecevier(){Parent = this};
             // The broadcast sent back by UsbManager carries the device and the grant flag as
             // extras. Mutable lets the system add those extras to the intent.
-            var permissionIntent = PendingIntent.GetBroadcast(this, 0, new Intent(ActionUsbPermission), PendingIntentFlags.Mutable);
+            var permissionIntent = PendingIntent.GetBroadcast(this, 0, new Intent(ActionUsbPermission).SetPackage(PackageName), PendingIntentFlags.Mutable);
             var filter = new IntentFilter(ActionUsbPermission);
             // NotExported means only broadcasts from this app or the system reach the receiver.
             RegisterReceiver(_usbReceiver, filter, ReceiverFlags.NotExported);
