@@ -44,12 +44,12 @@ namespace BradaRio.Activities
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			// Created fresh on every call, although the subscriptions below are only made on first
-			// inflation, so after the first OnDestroyView the reused layout has no live bindings.
+			// Created fresh on every call; OnDestroyView disposes it and drops the layout, so each
+			// new view is inflated and bound again.
 			_viewDisposables = new CompositeDisposable();
 
-			// The inflated layout is reused across view recreations; it must be detached from its
-			// old parent before being returned, or adding it to the new container throws.
+			// An inflated layout that is still held must be detached from its old parent before
+			// being returned, or adding it to the new container throws.
 			if (Layout != null)
 			{
 				var parent = (ViewGroup)Layout.Parent;
@@ -169,6 +169,7 @@ namespace BradaRio.Activities
 			base.OnDestroyView();
 
 			_viewDisposables.Dispose();
+			Layout = null;
 		}
 
 		public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
