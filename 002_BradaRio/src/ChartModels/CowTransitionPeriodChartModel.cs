@@ -274,6 +274,7 @@ namespace BradaRio.ChartModels
         {
 
             _sdSerie.Points.Clear();
+            _sdSerie.Points2.Clear();
 
             // Null data check before enumerating over items
             if (data == null)
