@@ -138,9 +138,9 @@ namespace BradaRio.ChartModels
             var min2 = _animalTemperatureSeries.Points.Select(point => point.X).DefaultIfEmpty(-1).Min();
             var max2 = _animalTemperatureSeries.Points.Select(point => point.X).DefaultIfEmpty(-1).Max();
 
-            // If only one series has points, the -1 from the empty one wins the Min and the chart
-            // shows no data until both series are filled.
-            var absoluteMin = Math.Min(min1, min2);
+            // If only one series has points, the -1 from the empty one is skipped for the Min, so
+            // the chart shows data as soon as either series is filled.
+            var absoluteMin = min1 < 0 ? min2 : (min2 < 0 ? min1 : Math.Min(min1, min2));
             var absoluteMax = Math.Max(max1, max2);
 
             // The range must also be nonzero; a single timestamp, or all points at one time,
