@@ -76,9 +76,8 @@ namespace BradaRio.CustomRenderers
         {
             base.OnSizeChanged(w, h, oldw, oldh);
 
-            // Bounds are replaced only when both width and height change; a change in one
-            // dimension alone keeps the previous rectangle.
-            if (w != oldw && h != oldh)
+            // Bounds are replaced when either the width or the height changes.
+            if (w != oldw || h != oldh)
             {
                 _bounds = new RectF(0, 0, w, h);
             }
