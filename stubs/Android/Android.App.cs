@@ -72,9 +72,6 @@ namespace Android.App
 
         string _title;
 
-        /// <summary>The framework action bar (the app's toolbar stands in it).</summary>
-        public ActionBar ActionBar { get; } = new ActionBar();
-
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 
         public virtual MenuInflater MenuInflater => new MenuInflater(this);
@@ -305,15 +302,6 @@ namespace Android.Content
 
 namespace Android.App
 {
-    public class ActionBar : Java.Lang.Object
-    {
-        public string Title { get; set; }
-
-        public Android.Graphics.Drawables.Drawable Icon { get; private set; }
-
-        public void SetIcon(Android.Graphics.Drawables.Drawable icon) => Icon = icon;
-    }
-
     public enum Importance
     {
         Foreground = 100,

@@ -584,6 +584,10 @@ namespace AndroidX.AppCompat.App
         public bool DisplayHomeAsUp { get; private set; }
 
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUp = showHomeAsUp;
+
+        public Android.Graphics.Drawables.Drawable Icon { get; private set; }
+
+        public void SetIcon(Android.Graphics.Drawables.Drawable icon) => Icon = icon;
     }
 
     public class AppCompatActivity : FragmentActivity

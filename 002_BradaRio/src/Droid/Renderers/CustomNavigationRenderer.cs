@@ -34,7 +34,7 @@ namespace BradaRio.Droid.Renderers
         private void RemoveAppIconFromActionBar()
         {
             // The cast fails unless the hosting activity is a FormsAppCompatActivity.
-            var actionBar = ((FormsAppCompatActivity)this.Context).ActionBar;
+            var actionBar = ((FormsAppCompatActivity)this.Context).SupportActionBar;
 
             // A transparent drawable keeps the icon slot but shows nothing.
             actionBar.SetIcon(new ColorDrawable(Xamarin.Forms.Color.Transparent.ToAndroid()));
