@@ -58,11 +58,13 @@ namespace BradaRio.Helpers
 
                 if (lIsNumber && rIsNumber)
                 {
-                    // Digit runs longer than long.MaxValue make Parse throw OverflowException.
+                    // Digit runs of any length compare by length, then digit by digit.
                     // Leading zeros are dropped, so "007" and "7" compare equal here.
-                    var lLong = long.Parse(l.Value);
-                    var rLong = long.Parse(r.Value);
-                    var retVal = Comparer.Default.Compare(lLong, rLong);
+                    var lDigits = l.Value.TrimStart('0');
+                    var rDigits = r.Value.TrimStart('0');
+                    var retVal = lDigits.Length != rDigits.Length
+                        ? lDigits.Length.CompareTo(rDigits.Length)
+                        : Math.Sign(string.CompareOrdinal(lDigits, rDigits));
                     if (retVal != 0)
                     {
                         return retVal;
