@@ -26,7 +26,7 @@ namespace BradaRio.JsonConverters
             var defaultValueAttribute = (TolerantStringEnumConvertDefaultValueAttribute) enumType.GetCustomAttribute(typeof(TolerantStringEnumConvertDefaultValueAttribute));
             // Computed before reading the token, so an enum with no members fails here whatever
             // the input.
-            var defaultValue = defaultValueAttribute?.Value ?? names.FirstOrDefault(n => string.Equals(n, "Unknown", StringComparison.OrdinalIgnoreCase)) ?? names.First();
+            var defaultValue = defaultValueAttribute?.Value ?? Enum.Parse(enumType, names.FirstOrDefault(n => string.Equals(n, "Unknown", StringComparison.OrdinalIgnoreCase)) ?? names.First());
 
             switch (reader.TokenType)
             {
