@@ -39,9 +39,16 @@ namespace BradaRio.Services
                 {
                     this.Log().Info("Starting background task (due to reconnecting internet)");
                     // Goes through the locator so the registered instance runs; an exception here
-                    // escapes an async void handler.
-                    await Splat.Locator.Current.GetService<IBackgroundSyncService>().Trigger().ConfigureAwait(false);
-                    this.Log().Info("Background task finished (due to reconnecting internet)");
+                    // is caught and logged, since this is an async void handler.
+                    try
+                    {
+                        await Splat.Locator.Current.GetService<IBackgroundSyncService>().Trigger().ConfigureAwait(false);
+                        this.Log().Info("Background task finished (due to reconnecting internet)");
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Log().Error($"Background task failed (due to reconnecting internet): {ex}");
+                    }
                 }
             };
         }
