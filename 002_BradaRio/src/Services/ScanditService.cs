@@ -76,13 +76,17 @@ namespace BradaRio.Services
 
 		public async Task<bool> StartCamera()
 		{
-			var success = await CurrentCamera?.SwitchToDesiredStateAsync(FrameSourceState.On);
+			if (CurrentCamera == null)
+				return false;
+			var success = await CurrentCamera.SwitchToDesiredStateAsync(FrameSourceState.On);
 			return success;
 		}
 
 		public async Task<bool> StopCamera()
 		{
-			var success = await CurrentCamera?.SwitchToDesiredStateAsync(FrameSourceState.Off);
+			if (CurrentCamera == null)
+				return false;
+			var success = await CurrentCamera.SwitchToDesiredStateAsync(FrameSourceState.Off);
 			return success;
 		}
 	}
