@@ -50,9 +50,10 @@ namespace BradaRio.Usb
         public bool Connect ()
         {
             var m = (UsbManager)_context.GetSystemService (Context.UsbService);
-            // Takes the first device whose key starts with "/dev/bus/usb"; with none, dev is null
-            // and OpenDevice is handed null.
-            var dev = m.DeviceList.ToList().Where (o => o.Key.StartsWith ("/dev/bus/usb")).FirstOrDefault().Value;
+            // Opens the device that belongs to the driver; with none, reports failure.
+            var dev = _driver.GetDevice ();
+            if (dev == null)
+                return false;
             _connection = m.OpenDevice (dev);
             if (_connection == null)
                 return false;
