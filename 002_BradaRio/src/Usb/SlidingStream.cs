@@ -45,8 +45,11 @@ namespace BradaRio.Usb
                 throw new TimeoutException ("No data available");
 
             lock (_syncRoot) {
+                while (_pendingSegments.Count == 0) {
+                    if (!Monitor.Wait (_syncRoot, ReadTimeout))
+                        throw new TimeoutException ("No data available");
+                }
                 var bytesRead = 0;
-                var bytesSkipped = 0;
 
                 while (bytesRead < count) {
                     var segment = _pendingSegments.First.Value;
@@ -54,14 +57,9 @@ namespace BradaRio.Usb
 
                     var i = segment.Offset;
                     for (; i < segment.Offset + segment.Count && bytesRead < count; ++i) {
-                        // The offset argument is treated as a count of queued bytes to discard,
-                        // not a position in buffer; data always lands from buffer[0].
-                        if (bytesSkipped < offset) {
-                            ++bytesSkipped;
-                        } else {
-                            buffer[bytesRead] = segment.Array[i];
-                            ++bytesRead;
-                        }
+                        // Data lands in buffer starting at the offset argument.
+                        buffer[offset + bytesRead] = segment.Array[i];
+                        ++bytesRead;
                     }
                     // A partly consumed segment goes back to the front so the next Read continues
                     // from the first unread byte.
@@ -106,6 +104,7 @@ namespace BradaRio.Usb
                 Array.Copy (buffer, offset, copy, 0, count);
                 _pendingSegments.AddLast (new ArraySegment<byte> (copy));
                 _dataAvailableResetEvent.Set ();
+                Monitor.PulseAll (_syncRoot);
             }
         }
     }
