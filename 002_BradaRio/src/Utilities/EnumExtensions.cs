@@ -13,6 +13,10 @@ namespace BradaRio.Utilities
 		public static string GetDescription(this Enum enumValue)
 		{
 			var fieldInfo = enumValue.GetType().GetField(enumValue.ToString());
+			if (fieldInfo == null)
+			{
+				return enumValue.ToString();
+			}
 
 			var attributes =
 				(DescriptionAttribute[])fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
