@@ -126,7 +126,7 @@ namespace BradaRio.ViewModels
             });
             
             // to open the chart page
-            NavigateToChartCommand = ReactiveCommand.Create<(AnimalModel,AlertType)>(async (args) =>
+            NavigateToChartCommand = ReactiveCommand.CreateFromTask<(AnimalModel,AlertType)>(async (args) =>
             {
                 await new CowDetailsCollectionPageNavigator(null).ToChart(ActualAnimalList, args.Item1, args.Item2);
             });
