@@ -80,6 +80,7 @@ namespace BradaRio.ViewModels
             //Acknowledge an alert: Setup alerts again!!
             periodicWebserviceCall.ActionAlertsUpdated
                 .Throttle(TimeSpan.FromMilliseconds(300)) // prevent multiple calls in short time, because loop over dic
+                .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(actionAlert =>
                 {
                     ResetAlerts(actionAlert);
@@ -90,8 +91,8 @@ namespace BradaRio.ViewModels
         {
             // Setting CowToShow here fires both WhenAnyValue subscriptions from the parameterless
             // constructor.
-            this.CowToShow = CowToShow;
             _showActionAlertButton = showActionAlertButton;
+            this.CowToShow = CowToShow;
         }
 
         private void AddCowDetailsToForm(AnimalModel cow)
@@ -236,6 +237,11 @@ namespace BradaRio.ViewModels
 
         private void ResetAlerts(ActionAlertModel actionAlert)
         {
+            if (CowToShow == null)
+            {
+                return;
+            }
+
             // The key is AlertId directly followed by AlertType, so 12 and Heat give "12Heat".
             // ResetSnoozedAlerts always receives exactly one entry.
             var dict = new Dictionary<string, ActionAlertModel>
