@@ -71,7 +71,9 @@ namespace BradaRio.ViewModels
             // second after construction.
             this.WhenAnyValue(x => x.SearchTerm)
                 .Throttle(TimeSpan.FromSeconds(1), RxApp.MainThreadScheduler)
-                .InvokeCommand(SearchCommand);
+                .Select(term => SearchCommand.Execute(term).Catch(Observable.Empty<LinkedAnimalsPageModel>()))
+                .Switch()
+                .Subscribe();
 
             // Setup title property bound to totalresults
             this.WhenAnyValue(x => x.TotalResults)
