@@ -77,6 +77,7 @@ namespace BradaRio.ViewModels
                 // "A"), only the currently shown devices are filtered again instead of the whole
                 // reference list.
                 if (!string.IsNullOrWhiteSpace(this._prevSearchTerm)
+                    && this.SearchTerm != this._prevSearchTerm
                     && this.SearchTerm?.StartsWith(this._prevSearchTerm) == true)
                 {
                     relevantDevices = this.DevicesList;
