@@ -361,9 +361,15 @@ namespace BradaRio.ViewModels
                 )
                 .Subscribe(item =>
                 {
-                    // With no Done or Undo entry, the current state is kept. Only the newest of
+                    // With no Done or Undo entry, the state is reset to not done. Only the newest of
                     // the two counts.
-                    if (item != null)
+                    if (item == null)
+                    {
+                        Done = false;
+                        DoneAt = null;
+                        DoneLevel = null;
+                    }
+                    else
                     {
                         switch (item.Action)
                         {
