@@ -103,11 +103,13 @@ namespace BradaRio.ViewModels
 					mutableList.AddOrUpdate(groups);
 				});
 
-				IsAllSelected = physicalGroupsService.IsAllSelected;
-				IsNotInGroupSelected = physicalGroupsService.IsNotInGroupSelected;
-				// Raised again so the next ToggleAll, fired by the IsAllSelected change above, is
-				// skipped rather than overwriting the loaded selections.
+				var allSelectedChanged = IsAllSelected != physicalGroupsService.IsAllSelected;
 				_toggledFromCodeBehind = true;
+				IsNotInGroupSelected = physicalGroupsService.IsNotInGroupSelected;
+				// Raised only when IsAllSelected changes, so the ToggleAll fired by that change is
+				// skipped rather than overwriting the loaded selections.
+				_toggledFromCodeBehind = allSelectedChanged;
+				IsAllSelected = physicalGroupsService.IsAllSelected;
 			});
 			SaveCommand = ReactiveCommand.Create(() =>
 			{
