@@ -53,7 +53,8 @@ namespace BradaRio.ViewModels
                .Connect()
                .Filter(searchFilter)
                .Sort(SortExpressionComparer<CowToShow>.Descending(cow => cow.AnimalNrOrName == SearchTerm)
-                                                      .ThenByAscending(GetAnimalSortField()))
+                                                      .ThenByAscending(GetAnimalSortField()),
+                     searchFilter.Select(_ => Unit.Default))
                .ObserveOn(RxApp.MainThreadScheduler)
                .Bind(out _cowsList)
                .DisposeMany()
