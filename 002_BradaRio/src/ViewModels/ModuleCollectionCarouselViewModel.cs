@@ -163,7 +163,6 @@ namespace BradaRio.ViewModels
                     // alert.
                     var alerts = Database.Connection.Table<AlertModel>().ToDictionaryForgiving(model => model.AnimalId);
                     var transitionAlerts = Database.Connection.Table<TransitionAlertModel>().ToDictionaryForgiving(model => model.AnimalId);
-                    var groups = Database.Connection.Table<GroupModel>().ToDictionaryForgiving(model => model.Id);
                     var devices = Database.Connection.Table<DeviceModel>().ToDictionaryForgiving(model => model.MacAddress);
                     // The key is AlertId joined to AlertType, so the same AlertId under different
                     // types maps to separate entries.
@@ -179,7 +178,7 @@ namespace BradaRio.ViewModels
 
                         if (model.Group.HasValue)
                         {
-                            model.PhysicalGroupName = groups.GetValue(model.Group.Value)?.Name;
+                            model.PhysicalGroupName = physicalGroups.GetValue(model.Group.Value)?.Name;
                         }
                         else
                         {
