@@ -173,7 +173,13 @@ namespace BradaRio.Tests
             page = Device.Do("tap OPEN NOTIFICATION SETTINGS", $"Hour: {end:00}:00");
             Assert.Contains($"Start time: {start:00}:00", page);
             Assert.Contains($": {end:00}:59", page);
-            Device.Do("tap " + After(page, "Select period"), "Select period", "Start time");
+            page = Device.Do("tap " + After(page, "Select period"), "Select period", "Start time");
+
+            // With the window off any hour is taken; switching the window on again is then refused and switched back off.
+            Device.Do("tap " + Touch(page, "v Hour"), "+-- Hour");
+            page = Device.Do($"answer {(end + 1) % 24:00}:00", $"Hour: {(end + 1) % 24:00}:00");
+            Device.Do("tap " + After(page, "Select period"), "must include the transition alert notification hour");
+            Assert.DoesNotContain("Start time", Device.Do("answer OK", "Hour: ", "must include"));
             Device.Do("back", "Management settings");
         }
 

@@ -40,7 +40,7 @@ namespace BradaRio.ViewModels
         {
             get
             {
-                return new PushNotificationSettingsViewModel(null);
+                return new PushNotificationSettingsViewModel(Locator.Current.GetService<IAuthorizationService>());
             }
         }
         
@@ -370,6 +370,7 @@ namespace BradaRio.ViewModels
                 // SetTransitionAlertHourRangeAsync runs once more with the restored values.
                 StartTime = previousStartTime;
                 EndTime = previousEndTime;
+                UseTimeWindow = timeWindow.preChange.Item3;
             }
             else
             {
@@ -389,14 +390,14 @@ namespace BradaRio.ViewModels
                 TransitionAlertNotificationHourOptions = transitionAlertNotificationHourOptions;
 
                 // The hour is matched on UTC, the same basis used for saving. If no option
-                // matches, FirstOrDefault yields default(DateTime).
+                // matches, FirstOrDefault yields default(DateTime) and the first option is used.
                 var selectedHour = SelectedTransitionAlertNotificationHour.ToUniversalTime().Hour;
                 var selectedTransitionAlertNotificationHour = TransitionAlertNotificationHourOptions.FirstOrDefault(time => time.ToUniversalTime().Hour == selectedHour);
                 // RaiseAndSetIfChanged raises only on a change. Setting MinValue first makes the
                 // picker re-read the value even when it is unchanged but the option list was
                 // replaced.
                 SelectedTransitionAlertNotificationHour = DateTime.MinValue;
-                SelectedTransitionAlertNotificationHour = selectedTransitionAlertNotificationHour;
+                SelectedTransitionAlertNotificationHour = selectedTransitionAlertNotificationHour == default(DateTime) ? TransitionAlertNotificationHourOptions.First() : selectedTransitionAlertNotificationHour;
             }
         }
 
@@ -496,8 +497,8 @@ namespace BradaRio.ViewModels
             {
                 _loadingFromDto = true;
                 
-                DeviceToken = dto.DeviceToken;
-                InstallationId = dto.InstallationId;
+                DeviceToken = dto?.DeviceToken;
+                InstallationId = dto?.InstallationId;
 
                 LoadTimeWindowFromDto(dto);
                 
