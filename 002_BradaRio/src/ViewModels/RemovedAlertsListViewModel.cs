@@ -140,7 +140,7 @@ namespace BradaRio.ViewModels
                     .Error(exception, $"Error in {nameof(AnimalSelectionCommand)}");
             });
 
-            NavigateToChartCommand = ReactiveCommand.Create<(AnimalModel animal, AlertType alertType)>(async args =>
+            NavigateToChartCommand = ReactiveCommand.CreateFromTask<(AnimalModel animal, AlertType alertType)>(async args =>
             {
                 var animals = GetOriginalAnimals();
                 var selectedAnimal = animals.FirstOrDefault(a => a.Id == args.animal.Id);
@@ -280,7 +280,7 @@ namespace BradaRio.ViewModels
                              .ToCollection()
                              .StartWithEmpty()
                              .Subscribe(c => animalList = c.ToList())
-                             .DisposeWith(CompositeDisposable);
+                             .Dispose();
 
             var result = new List<AnimalModel>();
             foreach (var aa in _removedAlertsList)
