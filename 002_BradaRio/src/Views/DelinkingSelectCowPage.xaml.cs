@@ -138,7 +138,7 @@ namespace BradaRio.Views
                 AbsoluteLayout.SetLayoutBounds(ScanBarcodeView, new Rectangle(0, 0, 1, 1));
             }
             else { //portrait mode
-                AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0, 0, 1, 1));
+                AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0, 0, 1, 0.5));
                 AbsoluteLayout.SetLayoutBounds(HexadecimalKeyboard, new Rectangle(0, 1, 1, 0.5));
                 AbsoluteLayout.SetLayoutBounds(ScanBarcodeView, new Rectangle(0, 0, 1, 1));
 

@@ -136,8 +136,8 @@ public partial class LinkingSelectCowPage : ContentPage, Helpers.StringToHighlig
         AbsoluteLayout.SetLayoutFlags(HexadecimalKeyboard, AbsoluteLayoutFlags.All);
             
         // Proportional bounds with All flags: landscape puts the list in the left half and the
-        // keypad in the right half. At 800x400 that is 0–400 and 400–800. Portrait lets the list
-        // fill the page with the keypad over its bottom half.
+        // keypad in the right half. At 800x400 that is 0–400 and 400–800. Portrait puts the list
+        // in the top half and the keypad in the bottom half.
         if (_width > _height)
         {
             AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0,0,0.5,1));
@@ -145,7 +145,7 @@ public partial class LinkingSelectCowPage : ContentPage, Helpers.StringToHighlig
         }
         else
         {
-            AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0,0,1,1));
+            AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0,0,1,0.5));
             AbsoluteLayout.SetLayoutBounds(HexadecimalKeyboard, new Rectangle(0,1,1,0.5));
         }
     }

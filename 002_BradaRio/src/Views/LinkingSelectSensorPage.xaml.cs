@@ -169,8 +169,8 @@ namespace BradaRio.Views
                 AbsoluteLayout.SetLayoutFlags(ScanBarcodeView, AbsoluteLayoutFlags.All);
 
                 // Proportional bounds. In landscape the list takes the left half and the keypad
-                // the right half (x = 1 aligns right). In portrait the keypad covers the bottom
-                // half over a full-size list.
+                // the right half (x = 1 aligns right). In portrait the list takes the top half and
+                // the keypad the bottom half.
                 if (_width > _height)
                 {
                     AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0, 0, .5, 1));
@@ -179,7 +179,7 @@ namespace BradaRio.Views
                 }
                 else
                 {
-                    AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0, 0, 1, 1));
+                    AbsoluteLayout.SetLayoutBounds(MainView, new Rectangle(0, 0, 1, .5));
                     AbsoluteLayout.SetLayoutBounds(HexadecimalKeyboard, new Rectangle(0, 1, 1, .5));
                     AbsoluteLayout.SetLayoutBounds(ScanBarcodeView, new Rectangle(0, 0, 1, 1));
                 }
