@@ -95,7 +95,7 @@ namespace BradaRio.Views
         {
             try
             {
-                // Skip and Next stay disabled after a failed selection; only the warning is
+                // Skip and Next are enabled again after a failed selection, and the warning is
                 // logged.
                 SkipButton.IsEnabled = false;
                 NextButton.IsEnabled = false;
@@ -108,6 +108,11 @@ namespace BradaRio.Views
             catch (Exception ex)
             {
                 this.Log().Warn(ex, "Eddor during initial loading of data");
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    SkipButton.IsEnabled = true;
+                    NextButton.IsEnabled = true;
+                });
             }
 
         }
