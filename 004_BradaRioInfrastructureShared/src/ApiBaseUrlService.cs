@@ -116,10 +116,16 @@ namespace BradaRio.Infrastructure.Shared
                     _currentAlias = defaultAlias;
                 }
 
-                // This runs outside the try block. If the insert throws, the completion source is
-                // never set and WaitForInitialized never completes.
-                await _keyValueStore.InsertAsync("ApiUrlAsString", _currentBaseApiUrl);
-                tcs.TrySetResult(true);
+                // This runs outside the try block above. The completion source is set in the
+                // finally block, so WaitForInitialized completes even if the insert throws.
+                try
+                {
+                    await _keyValueStore.InsertAsync("ApiUrlAsString", _currentBaseApiUrl);
+                }
+                finally
+                {
+                    tcs.TrySetResult(true);
+                }
             });
         }
 
