@@ -62,28 +62,33 @@ namespace BradaRio.Infrastructure.Shared
         [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task InvalidateAsync(string key)
         {
+            var found = false;
             try
             {
                 await _currentStore.InvalidateAsync(key).ConfigureAwait(false);
-                return;
+                found = true;
             }
             catch (BradaRioException kse) when (kse.Code == ErrorCode.StorageKeyNotFound)
             {
             }
 
-            // Stops at the first store that removes the key, so copies in later fallback stores
-            // stay in place.
+            // Removes the key from every fallback store that holds it, so no stale copy remains.
             foreach (var store in _fallbackStores)
             {
                 try
                 {
                     await store.InvalidateAsync(key).ConfigureAwait(false);
-                    return;
+                    found = true;
                 }
                 catch (BradaRioException kse) when (kse.Code == ErrorCode.StorageKeyNotFound)
                 {
                     continue;
                 }
+            }
+
+            if (found)
+            {
+                return;
             }
 
             // Reached only when the current store and every fallback store report the key missing;
