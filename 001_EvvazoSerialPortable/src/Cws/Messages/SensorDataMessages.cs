@@ -92,7 +92,7 @@ namespace Evvazo.Serial.Portable.Cws.Messages
 		int ReadBit()
 		{
 			// Throws IndexOutOfRangeException when reading past the buffer end.
-			int rr = (this.buffer[this.byteIndex] >> this.bitIndex) & 1;
+			int bit = (this.buffer[this.byteIndex] >> this.bitIndex) & 1;
 			this.bitIndex--;
 			if (this.bitIndex < 0)
 			{
@@ -100,7 +100,7 @@ namespace Evvazo.Serial.Portable.Cws.Messages
 				this.byteIndex++;
 			}
 
-			return rr;
+			return bit;
 		}
 	}
 
