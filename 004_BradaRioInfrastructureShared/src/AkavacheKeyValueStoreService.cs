@@ -62,20 +62,17 @@ namespace BradaRio.Infrastructure.Shared
             {
                 try
                 {
-                    var valueUserAccount = BlobCache.UserAccount.GetObject<T>(key);
-                    return await valueUserAccount;
+                    return await BlobCache.UserAccount.GetObject<T>(key);
                 }
                 catch { }
 
                 try
                 {
-                    var value = BlobCache.LocalMachine.GetObject<T>(key);
-                    return await value;
+                    return await BlobCache.LocalMachine.GetObject<T>(key);
                 }
                 catch { }
 
-                var valueSecure = BlobCache.Secure.GetObject<T>(key);
-                return await valueSecure;
+                return await BlobCache.Secure.GetObject<T>(key);
             }
             finally
             {
