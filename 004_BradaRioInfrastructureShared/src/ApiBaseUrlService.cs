@@ -29,7 +29,7 @@ namespace BradaRio.Infrastructure.Shared
             ("DeveloperLocalEmulator", Environment.GetEnvironmentVariable("BRADARIO_LOCAL_API_URL") ?? "https://10.0.2.2/bradario.api", "<DEV_AADB2C_CLIENT_ID>")
         }.AsReadOnly();
 
-        IReadOnlyList<(string alias, string apiUrl, string websiteUrl)> IApiBaseUrlService.AvailableApiUrls => AvailableApiUrls;
+        IReadOnlyList<(string alias, string apiUrl, string aadB2CclientId)> IApiBaseUrlService.AvailableApiUrls => AvailableApiUrls;
 
         private readonly IKeyValueStoreService _keyValueStore;
 

@@ -10,10 +10,10 @@ namespace BradaRio.Core.Interfaces
         string CurrentBaseWebsiteUrl { get; }
         string CurrentAADB2CclientId { get; }
         /// <summary>
-        /// Each tuple pairs an alias with its API and website URLs; SetBaseApiUrl chooses among
-        /// these.
+        /// Each tuple pairs an alias with its API URL and AADB2C client id; SetBaseApiUrl chooses
+        /// among these.
         /// </summary>
-        IReadOnlyList<(string alias, string apiUrl, string websiteUrl)> AvailableApiUrls { get; }
+        IReadOnlyList<(string alias, string apiUrl, string aadB2CclientId)> AvailableApiUrls { get; }
         void SetBaseApiUrl(string url);
 
         /// <summary>
