@@ -365,7 +365,7 @@ namespace BradaRio.Activities
 
                 view.Events().Click.Subscribe(args =>
                                               {
-                                                  // #411: Defensive null check
+                                                  // Defensive null check
                                                   if (ViewModel?.Device?.Animal == null) return;
 
                                                   Bundle data = new Bundle();

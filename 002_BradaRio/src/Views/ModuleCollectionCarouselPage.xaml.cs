@@ -158,7 +158,7 @@ namespace BradaRio.Views
                 NavigateToAnimalSearchPage, priority: order++
             ));
 
-            // #3644 "More" menu
+            // "More" menu
             ToolbarItems.Add(new ToolbarItem
             (
                 "More",
