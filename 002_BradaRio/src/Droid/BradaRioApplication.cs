@@ -130,8 +130,8 @@ namespace BradaRio.Droid
             {
                 // The version code is stored only after the token was sent successfully, recording
                 // which build last registered.
-                var message = PackageManager.GetPackageInfo(PackageName, PackageInfoFlags.Activities);
-                var versionCode = message.VersionCode;
+                var packageInfo = PackageManager.GetPackageInfo(PackageName, PackageInfoFlags.Activities);
+                var versionCode = packageInfo.VersionCode;
                 var keyValue = Locator.Current.GetService<IKeyValueStoreService>();
                 try
                 {
