@@ -69,38 +69,38 @@ namespace BradaRio.Views
                 default: lang = "en";break;
             }
 
-            string test;
+            string alertKind;
             switch (AlertType)
             {
                 case AlertType.Heat:
                     Title.Text = Translations.Translations.HeatAlert;
                     // Overwrites any Text set from outside, so the alert kind decides the text.
                     Text = Translations.Translations.DemoPopupHeatAlerts;
-                    test = "Heat";
+                    alertKind = "Heat";
                     break;
                 case AlertType.Health:
                     Title.Text = Translations.Translations.HealthAlert;
                     Text = Translations.Translations.DemoPopupHealthAlerts;
-                    test = "Health";
+                    alertKind = "Health";
                     break;
                 case AlertType.TransitionAlert:
                     Title.Text = Translations.Translations.TransitionAlerts;
                     Text = Translations.Translations.DemoPopupTransitionAlerts;
-                    test = "Transition";
+                    alertKind = "Transition";
                     break;
                 case AlertType.Group:
                     Title.Text = Translations.Translations.GroupAlerts;
                     Text = Translations.Translations.DemoPopupGroupAlerts;
-                    test = "Group";
+                    alertKind = "Group";
                     break;
                 default:
                     Title.Text = "??";
                     Text = "??";
-                    test = "??";
+                    alertKind = "??";
                     break;
             }
             // For example, Heat in Deutsch gives "demoPopupHeat_de.png".
-            AlertImage.Source = "demoPopup"+test+"_"+lang+".png";
+            AlertImage.Source = "demoPopup"+alertKind+"_"+lang+".png";
             
             // The default case fills Text with "??", so AlertType.None is what hides the popup.
             IsVisible = DemoState.DemoMode && !string.IsNullOrWhiteSpace(Text) && AlertType != AlertType.None;
