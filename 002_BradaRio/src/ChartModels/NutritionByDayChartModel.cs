@@ -251,15 +251,15 @@ namespace BradaRio.ChartModels
 
         void CreateTemperatureAxis()
         {
-            var celsiusMinTemp = 0;
-            var celsiusMaxTemp = 40;
+            var minTemperature = 0;
+            var maxTemperature = 40;
 
             // The 0 to 40 range is converted so the axis matches the Fahrenheit points. With the
             // usual formula this gives 32 to 104, and the int cast drops any fraction.
             if (_fahrenheitEnabled)
             {
-                celsiusMinTemp = (int)TemperatureConverter.CelsiusToFahrenheit(celsiusMinTemp);
-                celsiusMaxTemp = (int)TemperatureConverter.CelsiusToFahrenheit(celsiusMaxTemp);
+                minTemperature = (int)TemperatureConverter.CelsiusToFahrenheit(minTemperature);
+                maxTemperature = (int)TemperatureConverter.CelsiusToFahrenheit(maxTemperature);
             }
 
             _temperatureAxis = new LinearAxis();
@@ -272,10 +272,10 @@ namespace BradaRio.ChartModels
             // Ticks every 5 degrees, in whichever unit is active.
             _temperatureAxis.MajorStep = 5;
             _temperatureAxis.MinorGridlineThickness = 0;
-            _temperatureAxis.Minimum = celsiusMinTemp;
-            _temperatureAxis.Maximum = celsiusMaxTemp;
-            _temperatureAxis.AbsoluteMaximum = celsiusMaxTemp;
-            _temperatureAxis.AbsoluteMinimum = celsiusMinTemp;
+            _temperatureAxis.Minimum = minTemperature;
+            _temperatureAxis.Maximum = maxTemperature;
+            _temperatureAxis.AbsoluteMaximum = maxTemperature;
+            _temperatureAxis.AbsoluteMinimum = minTemperature;
             _temperatureAxis.IsZoomEnabled = false;
             _temperatureAxis.IsPanEnabled = false;
 
