@@ -164,9 +164,9 @@ namespace BradaRio.Views
         /// Both labels of a row share one visibility. None hides the whole row, and any other type
         /// shows it, even when the value text is empty.
         /// </summary>
-        private static void ConfigureRow(VisualElement rowLeft, VisualElement rowRight, AnimalListFieldType firstFieldType)
+        private static void ConfigureRow(VisualElement rowLeft, VisualElement rowRight, AnimalListFieldType fieldType)
         {
-            if (firstFieldType == AnimalListFieldType.None)
+            if (fieldType == AnimalListFieldType.None)
             {
                 rowLeft.IsVisible = false;
                 rowRight.IsVisible = false;
