@@ -86,7 +86,7 @@ namespace BradaRio.Activities
 
             // Assumes the host is FindMyCowLocateActivity, otherwise the cast throws; with no
             // version info the labels stay unchanged.
-            var deviceInfo = ((FindMyCowLocateActivity)((Android.Views.View)view).Context.GetActivity()).GetVersionInfo();
+            var deviceInfo = ((FindMyCowLocateActivity)view.Context.GetActivity()).GetVersionInfo();
             if(deviceInfo != null)
             {
                 var softwareText = (TextView)view.FindViewById(Resource.Id.findmycow_hwsw_version_textview_software_var);

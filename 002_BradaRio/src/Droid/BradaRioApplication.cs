@@ -139,7 +139,7 @@ namespace BradaRio.Droid
                         .GetToken();
 
                     // The token is converted to a string through Java.Lang.Object.
-                    await UpdateFirebaseTokenInternal((token as Java.Lang.Object).ToString()).ConfigureAwait(false);
+                    await UpdateFirebaseTokenInternal(token.ToString()).ConfigureAwait(false);
 
                     await keyValue.InsertAsync("PackageVersionCodeForFirebaseToken", versionCode).ConfigureAwait(false);
                 }
