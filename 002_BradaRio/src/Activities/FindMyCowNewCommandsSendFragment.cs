@@ -99,9 +99,7 @@ namespace BradaRio.Activities
 						fragment => fragment.ReasonSpinner.Adapter,
 						x => new SourceListAdapter<FmcReasonDto>(x, (item, parent) =>
 						{
-							View view = LayoutInflater.FromContext(parent.Context).Inflate(Android.Resource.Layout.SimpleListItem1, null);
-
-							return view;
+							return LayoutInflater.FromContext(parent.Context).Inflate(Android.Resource.Layout.SimpleListItem1, null);
 						}, (item, view) => view.FindViewById<TextView>(Android.Resource.Id.Text1).Text = item.Reason))
 					.DisposeWith(_viewDisposables);
 

@@ -206,8 +206,7 @@ namespace BradaRio.Activities
 
             public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
             {
-                FindMyCowRowView v = new FindMyCowRowView(parent.Context);
-                return new LocateListViewHolder(_parent, v);
+                return new LocateListViewHolder(_parent, new FindMyCowRowView(parent.Context));
             }
 
             public override long GetItemId(int position)

@@ -260,8 +260,7 @@ namespace BradaRio.ChartModels
             // Labels omit the year to keep the rotated tick text short.
             _dateAxis.LabelFormatter = (d) =>
             {
-                var dt = DateTimeAxis.ToDateTime(d);
-                return dt.ToString(Translations.Translations.DateTimeFormat_MediumDateTimeWithoutYear);
+                return DateTimeAxis.ToDateTime(d).ToString(Translations.Translations.DateTimeFormat_MediumDateTimeWithoutYear);
             };
         }
 

@@ -186,8 +186,7 @@ namespace BradaRio.Views
 
 		private void ReloadData()
 		{
-			var alertAction = ActionAlert;
-			switch (alertAction)
+			switch (ActionAlert)
 			{
 				case ActionAlerts.Delete:
 					ActionAlertImageSource = "snooze.png";
