@@ -57,15 +57,15 @@ namespace BradaRio.Activities
             seekGreen.Max = 1000;
             // Inverted mapping: SelectedFound 2.0 maps to 0 and 0.5 to 1000, so progress 500 gives
             // 1.25.
-            this.Bind(this.ViewModel, model => model.Settings.SelectedFound, view => view.seekGreen.Progress, seekGreen.Events().ProgressChanged, progress => { return (int)Map(progress, 2.0, 0.5, 0, 1000); }, progress => Map(progress, 0, 1000, 2.0, 0.5)).DisposeWith(viewBindings);
+            this.Bind(this.ViewModel, model => model.Settings.SelectedFound, view => view.seekGreen.Progress, seekGreen.Events().ProgressChanged, found => { return (int)Map(found, 2.0, 0.5, 0, 1000); }, progress => Map(progress, 0, 1000, 2.0, 0.5)).DisposeWith(viewBindings);
             // The preview green runs from 2.0 at 2.0 to 0 at 0.5, so 1.25 previews as 1.0.
-            this.WhenAnyValue(v => v.ViewModel.Settings.SelectedFound).Select(progress => Map(progress, 2.0, 0.5, 2.0, 0)).Subscribe(green => fmcSettingsView.Green = green).DisposeWith(viewBindings);
+            this.WhenAnyValue(v => v.ViewModel.Settings.SelectedFound).Select(found => Map(found, 2.0, 0.5, 2.0, 0)).Subscribe(green => fmcSettingsView.Green = green).DisposeWith(viewBindings);
 
             seekSensitivity.Max = 1000;
             // SelectedScale 2.0 to 4.0 maps linearly to 0 to 1000; progress 250 gives 2.5.
             this.Bind(this.ViewModel, model => model.Settings.SelectedScale, view => view.seekSensitivity.Progress, seekSensitivity.Events().ProgressChanged, scale => { return (int)Map(scale, 2.0, 4.0, 0, 1000); }, progress => Map(progress, 0, 1000, 2.0, 4.0)).DisposeWith(viewBindings);
             // Preview sensitivity 0.1 at scale 2.0 to 0.3 at 4.0, so 3.0 previews as 0.2.
-            this.WhenAnyValue(v => v.ViewModel.Settings.SelectedScale).Select(progress => Map(progress, 2.0, 4.0, 0.1f, 0.3f)).Subscribe(sensitivity => fmcSettingsView.Sensitivity = sensitivity).DisposeWith(viewBindings);
+            this.WhenAnyValue(v => v.ViewModel.Settings.SelectedScale).Select(scale => Map(scale, 2.0, 4.0, 0.1f, 0.3f)).Subscribe(sensitivity => fmcSettingsView.Sensitivity = sensitivity).DisposeWith(viewBindings);
 
             defaultsButton.Events().Click.Subscribe((args) => {
                 this.ViewModel.Settings.LoadDefaults();
