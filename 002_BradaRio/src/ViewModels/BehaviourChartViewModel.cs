@@ -23,7 +23,7 @@ namespace BradaRio.ViewModels
 		/// Absolute expiry fixed once at construction, so every entry this instance caches expires
 		/// one hour after the view model was created, not one hour after it was written.
 		/// </summary>
-		private readonly DateTimeOffset _cachingDuration = DateTimeOffset.Now.AddHours(1);
+		private readonly DateTimeOffset _cachingDuration = DateTimeOffset.Now.AddHours(AppConfig.ChartCachingDurationInHours);
 
 		[Reactive]
 		public string Title { get; set; }
