@@ -105,7 +105,7 @@ namespace BradaRio.ViewModels
 
             // Serves the cached object while it is unexpired; only on a miss does it call the API,
             // and the result is stored under the same key and expiry.
-            var r = await BlobCache.LocalMachine.GetOrFetchObject(CacheKey, async () =>
+            return await BlobCache.LocalMachine.GetOrFetchObject(CacheKey, async () =>
             {
                 this.Log().Info("cow-nutrition chart cache miss, fetch from API");
 
@@ -113,8 +113,6 @@ namespace BradaRio.ViewModels
 
                 return _CowNutrition;
             }, _cachingDuration);
-
-            return r;
         }
 
         void HandleException(Exception exception)

@@ -49,8 +49,7 @@ namespace BradaRio.ViewModels
 
             var settings = Locator.Current.GetService<SettingsService>();
 
-            var defaultSetting = settings.GetSetting<bool>("SettingShowAnimalName", false);
-            ShowAnimalName = defaultSetting;
+            ShowAnimalName = settings.GetSetting<bool>("SettingShowAnimalName", false);
 
             _linkedAnimalsSourceList = new SourceCache<LinkedAnimalModel, long>(c => c.Id);
             _linkedAnimalsSourceList.Connect()
