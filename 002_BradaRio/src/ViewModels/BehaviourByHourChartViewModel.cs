@@ -13,7 +13,7 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Splat;
 using Xamarin.Forms;
-using AlertType = BradaRio.Enums.AlertLevel;
+using AlertLevel = BradaRio.Enums.AlertLevel;
 
 namespace BradaRio.ViewModels
 {
@@ -103,7 +103,7 @@ namespace BradaRio.ViewModels
             // A missing alert is treated like a Normal level and gets the normal explanation.
             this.WhenAnyValue(x => x.Animal.Alert)
                 .Subscribe(et =>
-                    ExplanationText = (et == null || et.HealthLevel == AlertType.Normal)
+                    ExplanationText = (et == null || et.HealthLevel == AlertLevel.Normal)
                         ? Translations.Translations.DemoExplanationCowBehaviorHourly
                         : Translations.Translations.DemoExplanationCowBehaviorHourlyHealthAlert);
 
