@@ -137,18 +137,18 @@ namespace BradaRio.ViewModels
 			{
 				// Load group alerts, all groups, physical groups and biological groups
 				// into memory
-				var allAnimals = Database.Connection.Table<GroupAlertModel>().ToList();
+				var allGroupAlerts = Database.Connection.Table<GroupAlertModel>().ToList();
 				var allGroups = Database.Connection.Table<GroupModel>().ToDictionaryForgiving(model => model.Id);
 				var allPhysicalGroups = Database.Connection.Table<PhysicalGroupModel>().ToDictionaryForgiving(model => model.Id);
 				// Holds only the biological groups, keyed by Id; any alert whose group is among
 				// them passes the filter below.
-				var selectedGroupIdsToAnimals = Database.Connection.Table<GroupModel>().ToList()
+				var biologicalGroups = Database.Connection.Table<GroupModel>().ToList()
 					.Where(g => g.IsBiologicalGroup)
 					.ToDictionaryForgiving(model => model.Id);
 
 				var alertsToAdd = new List<GroupAlertModel>();
 
-				foreach (var alert in allAnimals)
+				foreach (var alert in allGroupAlerts)
 				{
 					// Null when no group row has this GroupId; such alerts are kept only when
 					// "all" or "not in group" is selected.
@@ -163,7 +163,7 @@ namespace BradaRio.ViewModels
 						{
 							if (alert.Group == null || !(allPhysicalGroups.GetValue(alert.Group.Id)?.IsSelected ?? false))
 							{
-								if (alert.Group == null || selectedGroupIdsToAnimals.GetValue(alert.Group.Id) == null)
+								if (alert.Group == null || biologicalGroups.GetValue(alert.Group.Id) == null)
 								{
 									continue;
 								}
