@@ -43,8 +43,8 @@ namespace BradaRio.ViewModels
         BaseChartModel IChartViewModel.ChartModel => ChartModel;
 
         /// <summary>
-        /// LoadChart reads the cache first (FetchObjectAsync); FetchChart always asks the API
-        /// (LoadObjectAsync).
+        /// LoadChart reads the cache first (LoadChartAsync); FetchChart always asks the API
+        /// (FetchChartAsync).
         /// </summary>
         public NutritionByDayChartViewModel(GroupModel group) : base(TimeSpan.FromDays(25))
         {
@@ -52,16 +52,16 @@ namespace BradaRio.ViewModels
             Icon = "nutrition.png";
             _cachingDuration = DateTimeOffset.Now.AddHours(AppConfig.ChartCachingDurationInHours);
 
-            LoadChart = ReactiveCommand.CreateFromTask(FetchObjectAsync);
-            LoadChart.ThrownExceptions.Subscribe(OnBeforeFailed);
-            FetchChart = ReactiveCommand.CreateFromTask(LoadObjectAsync);
-            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnObjectInserted);
+            LoadChart = ReactiveCommand.CreateFromTask(LoadChartAsync);
+            LoadChart.ThrownExceptions.Subscribe(OnLoadFailed);
+            FetchChart = ReactiveCommand.CreateFromTask(FetchChartAsync);
+            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnChartFetched);
             FetchChart.ThrownExceptions.Subscribe(OnFetchFailed);
             Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(OnNutritionProcessed);
 
             this.WhenAnyValue(x => x.Group).Where(x => x != null).Subscribe(DetermineExplanationText());
             this.WhenAnyValue(x => x.Group).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
-            this.WhenAnyValue(x => x.Nutrition).Where(x => x != null).Subscribe(OnLoadingNextData);
+            this.WhenAnyValue(x => x.Nutrition).Where(x => x != null).Subscribe(OnNutritionChanged);
 
             Group = group;
         }
@@ -108,7 +108,7 @@ namespace BradaRio.ViewModels
             };
         }
         
-        private async Task<NutritionPageModel> FetchObjectAsync(CancellationToken arg)
+        private async Task<NutritionPageModel> LoadChartAsync(CancellationToken arg)
         {
             // Both loaders clear the chart before anything is awaited, so the old group's series
             // never stays on screen while new data arrives. The clear is posted to the UI thread
@@ -127,13 +127,13 @@ namespace BradaRio.ViewModels
             }, _cachingDuration);
         }
 
-        private void OnBeforeFailed(Exception exception)
+        private void OnLoadFailed(Exception exception)
         {
             LogHost.Log(this).Warn("Could not load data");
             ApiExceptionHandler.HandleException(exception);
         }
 
-        private async Task<NutritionPageModel> LoadObjectAsync(CancellationToken arg)
+        private async Task<NutritionPageModel> FetchChartAsync(CancellationToken arg)
         {
             Device.BeginInvokeOnMainThread(() => ChartModel.Clear());
             LogHost.Log(this).Info("Load activity chart from API");
@@ -145,7 +145,7 @@ namespace BradaRio.ViewModels
             return data;
         }
 
-        private void OnObjectInserted(NutritionPageModel model)
+        private void OnChartFetched(NutritionPageModel model)
         {
             BlobCache.LocalMachine.InsertObject(CacheKey, model, _cachingDuration);
         }
@@ -161,7 +161,7 @@ namespace BradaRio.ViewModels
             Nutrition = x;
         }
 
-        private void OnLoadingNextData(NutritionPageModel x)
+        private void OnNutritionChanged(NutritionPageModel x)
         {
                 Device.BeginInvokeOnMainThread(() =>
                 {   
