@@ -129,7 +129,7 @@ namespace BradaRio.ViewModels
             LoadChart = ReactiveCommand.CreateFromTask(LoadChartAsync);
             LoadChart.ThrownExceptions.Subscribe(ShowLoadExceptionMessage);
             FetchChart = ReactiveCommand.CreateFromTask(FetchChartAsync);
-            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(SetNutrition);
+            FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(CacheNutrition);
             FetchChart.ThrownExceptions.Subscribe(ShowExceptionMessage);
             Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(SetChartData);
 
@@ -220,7 +220,7 @@ namespace BradaRio.ViewModels
         #region Fetch chart
 
         /// <summary>
-        /// Skips the cache on purpose; the result is not written back here, and SetNutrition does
+        /// Skips the cache on purpose; the result is not written back here, and CacheNutrition does
         /// that with the same key and expiry.
         /// </summary>
         private async Task<NutritionPageModel> FetchChartAsync(CancellationToken cancellationToken)
@@ -245,7 +245,7 @@ namespace BradaRio.ViewModels
         /// Overwrites the cached entry for the current group so a later LoadChart returns the fresh
         /// data until the expiry passes.
         /// </summary>
-        private void SetNutrition(NutritionPageModel model)
+        private void CacheNutrition(NutritionPageModel model)
         {
             BlobCache.LocalMachine.InsertObject(key: CacheKey, value: model, absoluteExpiration: _cachingDuration);
         }
