@@ -85,10 +85,10 @@ namespace BradaRio.ViewModels
             // Requests a window from 30 days before today's midnight up to today's midnight,
             // formatted with the invariant culture so the server sees the same date text on every
             // device locale.
-            CowNutritionPageModel _CowNutrition = await apiService.GetAnimalNutrition(Animal.Id
+            CowNutritionPageModel cowNutrition = await apiService.GetAnimalNutrition(Animal.Id
                 , DateTime.Now.Date.AddDays(-30).ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture)
                 , DateTime.Now.Date.ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture));
-            return _CowNutrition;
+            return cowNutrition;
         }
 
         async Task<CowNutritionPageModel> LoadCowNutritionChart(CancellationToken _)
@@ -109,9 +109,9 @@ namespace BradaRio.ViewModels
             {
                 this.Log().Info("cow-nutrition chart cache miss, fetch from API");
 
-                CowNutritionPageModel _CowNutrition = await GetChartData();
+                CowNutritionPageModel cowNutrition = await GetChartData();
 
-                return _CowNutrition;
+                return cowNutrition;
             }, _cachingDuration);
         }
 
@@ -136,9 +136,9 @@ namespace BradaRio.ViewModels
             await FetchEvents.Execute();
 
             var apiService = Locator.Current.GetService<IBradaRioApiServiceFactory>();
-            var _CowNutrition = await GetChartData();
+            var cowNutrition = await GetChartData();
 
-            return _CowNutrition;
+            return cowNutrition;
         }
 
         void OnChartDataFetched(CowNutritionPageModel model)
