@@ -65,7 +65,7 @@ namespace BradaRio.ViewModels
             FetchChart.ThrownExceptions.Subscribe(HandleFetchException);
             var chartData = Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler);
             chartData.Subscribe(UpdateViewModel);
-            chartData.Subscribe(UpdateViewModelD);
+            chartData.Subscribe(UpdateExplanationText);
 
             this.WhenAnyValue(x => x.Animal).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
             this.WhenAnyValue(x => x.CowNutrition).Where(x => x != null).Subscribe(UpdateDashboardModel);
@@ -156,7 +156,7 @@ namespace BradaRio.ViewModels
 
         void UpdateViewModel(CowNutritionPageModel x) => CowNutrition = x;
 
-        void UpdateViewModelD(CowNutritionPageModel a)
+        void UpdateExplanationText(CowNutritionPageModel a)
         {
             ExplanationText = Translations.Translations.DemoExplanationCowNutrition;
         }
