@@ -88,7 +88,7 @@ namespace BradaRio.ViewModels
 		/// Entry 0 is treated as the default server; any other current URL shows the
 		/// alternative-server warning.
 		/// </summary>
-		public System.Collections.Generic.IReadOnlyList<(string name, string url, string platform)> AvailableApiUrls => _baseApiService.AvailableApiUrls;
+		public System.Collections.Generic.IReadOnlyList<(string name, string url, string aadB2CclientId)> AvailableApiUrls => _baseApiService.AvailableApiUrls;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="LoginViewModel"/> class.
