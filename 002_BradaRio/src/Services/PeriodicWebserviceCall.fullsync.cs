@@ -64,33 +64,23 @@ namespace BradaRio.Services
 
                 // All requests start here without being awaited, so they run in parallel and are
                 // joined by the WhenAll below.
-                var instance1 = await service.GetInstance();
-                var groups = BradaRioServiceExtension.GetAllGroups(instance1);
-                var instance2 = await service.GetInstance();
-                var physicalgroups = BradaRioServiceExtension.GetAllPhysicalGroups(instance2);
-                var instance3 = await service.GetInstance();
-                var settings = BradaRioServiceExtension.GetAllSettings(instance3);
-                var instance4 = await service.GetInstance();
-                var security = instance4.GetSecurity();
-                var instance5 = await service.GetInstance();
-                var alerts = BradaRioServiceExtension.GetAllAlerts(instance5);
-                var instance6 = await service.GetInstance();
-                var transitionAlerts = BradaRioServiceExtension.GetAllTransitionAlerts(instance6);
-                var instance7 = await service.GetInstance();
-                var groupAlerts = BradaRioServiceExtension.GetAllGroupAlerts(instance7);
-                var instance8 = await service.GetInstance();
-                var actionAlerts = BradaRioServiceExtension.GetAllActionAlerts(instance8);
+                var groups = BradaRioServiceExtension.GetAllGroups(await service.GetInstance());
+                var physicalgroups = BradaRioServiceExtension.GetAllPhysicalGroups(await service.GetInstance());
+                var settings = BradaRioServiceExtension.GetAllSettings(await service.GetInstance());
+                var security = (await service.GetInstance()).GetSecurity();
+                var alerts = BradaRioServiceExtension.GetAllAlerts(await service.GetInstance());
+                var transitionAlerts = BradaRioServiceExtension.GetAllTransitionAlerts(await service.GetInstance());
+                var groupAlerts = BradaRioServiceExtension.GetAllGroupAlerts(await service.GetInstance());
+                var actionAlerts = BradaRioServiceExtension.GetAllActionAlerts(await service.GetInstance());
 
                 Task<List<DeviceModel>> devices;
                 if (lastDevicesSync != null)
                 {
-                    var instance10 = await service.GetInstance();
-                    devices = BradaRioServiceExtension.GetModifiedSystemStatus(instance10, lastDevicesSync.Value);
+                    devices = BradaRioServiceExtension.GetModifiedSystemStatus(await service.GetInstance(), lastDevicesSync.Value);
                 }
                 else
                 {
-                    var instance9 = await service.GetInstance();
-                    devices = BradaRioServiceExtension.GetCompleteSystemStatus(instance9);
+                    devices = BradaRioServiceExtension.GetCompleteSystemStatus(await service.GetInstance());
                 }
 
                 var notificationSettingsService = Locator.Current.GetService<NotificationsSettingsService>();
