@@ -69,12 +69,12 @@ namespace BradaRio.Helpers
                     // Wrapping in a root element lets several top-level nodes or bare text parse
                     // as one document.
                     var doc = XDocument.Parse($"<root>{text}</root>");
-                    var formattedString = new List<Span>();
-                    WalkElement(formattedString, doc.Root.FirstNode, fontSize, false, false, false, false);
-                    var strtest = new FormattedString();
-                    foreach (var span in formattedString)
-                        strtest.Spans.Add(span);
-                    return strtest;
+                    var spans = new List<Span>();
+                    WalkElement(spans, doc.Root.FirstNode, fontSize, false, false, false, false);
+                    var formattedString = new FormattedString();
+                    foreach (var span in spans)
+                        formattedString.Spans.Add(span);
+                    return formattedString;
                 }
             }
             catch
