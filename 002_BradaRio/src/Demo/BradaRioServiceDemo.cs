@@ -295,7 +295,7 @@ namespace BradaRio.Demo
         {
             CalculateTimeShift();
             
-            var animals = new List<DeviceModel>();
+            var devices = new List<DeviceModel>();
 
             var animalFile = DemoFileManager.GetFile<AnimalPageModel>(DemoFileManager.FilenameTemplates.AllAnimals);
             if (animalFile != null)
@@ -316,17 +316,17 @@ namespace BradaRio.Demo
                         Animal = a,
                         LastSynchonisation = DateTime.Now
                     };
-                    animals.Add(device);
+                    devices.Add(device);
                 }
             }
 
             var result = new DevicePageModel {
                 DevicesDto = new DeviceDtoModel
                 {
-                    Total = animals.Count,
+                    Total = devices.Count,
                     Page = page,
                     PageSize = pagesize,
-                    Devices = animals
+                    Devices = devices
                 }
             };
             return Task.FromResult(result);
@@ -731,14 +731,14 @@ namespace BradaRio.Demo
         {
             CalculateTimeShift();
             
-            var animals = new List<LinkableDeviceDto>();
+            var devices = new List<LinkableDeviceDto>();
 
             var exampleMacAddress = "AO000ABBEA01234x";
             // Five fake devices are made from one template: the lowercase x becomes the loop
             // counter, so for i = 3 the last character is 3.
             for (var i = 1; i <= 5; i++)
             {
-                animals.Add(new LinkableDeviceDto
+                devices.Add(new LinkableDeviceDto
                 {
                     Id = i,
                     MacAddress = exampleMacAddress.Replace("x", $"{i}")
@@ -748,8 +748,8 @@ namespace BradaRio.Demo
             var result = new LinkableDevicesDto(){
                 Page = page,
                 PageSize = pagesize,
-                LinkableDevices = animals,
-                Total = animals.Count
+                LinkableDevices = devices,
+                Total = devices.Count
             };
             
             return Task.FromResult(result);
