@@ -71,15 +71,15 @@ namespace Demo
         {
             try
             {
-                var ne = _assemblyName + "." + _path + "." + fileName;
+                var resourceName = _assemblyName + "." + _path + "." + fileName;
 
-                using var stream = _assembly.GetManifestResourceStream(ne);
+                using var stream = _assembly.GetManifestResourceStream(resourceName);
 
                 // A missing resource returns null instead of throwing; callers must handle null.
                 if (stream == null)
                 {
 
-                    LogHost.Default.Debug("Embedded demo file notfound: " + ne, "GetFile");
+                    LogHost.Default.Debug("Embedded demo file notfound: " + resourceName, "GetFile");
 
                     return null;
                 }
