@@ -393,16 +393,16 @@ namespace BradaRio.Services
         {
             // Once the stored flag is true it is returned without further checks. Otherwise it
             // becomes true for any logged-in, non-demo user.
-            var isPartnerUser = await BlobCache.UserAccount.GetOrCreateObject("IsRegularUser", () => false);
-            if (isPartnerUser || !IsLoggedIn || CurrentUsername == DemoState.Username)
+            var isRegularUser = await BlobCache.UserAccount.GetOrCreateObject("IsRegularUser", () => false);
+            if (isRegularUser || !IsLoggedIn || CurrentUsername == DemoState.Username)
             {
-                return isPartnerUser;
+                return isRegularUser;
             }
 
-            isPartnerUser = true;
-            await BlobCache.UserAccount.InsertObject("IsRegularUser", isPartnerUser);
+            isRegularUser = true;
+            await BlobCache.UserAccount.InsertObject("IsRegularUser", isRegularUser);
 
-            return isPartnerUser;
+            return isRegularUser;
         }
 
         private void InvalidateAuthenticationClient()
