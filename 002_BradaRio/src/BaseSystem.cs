@@ -230,8 +230,7 @@ namespace BradaRio
                     {
                         // Throws KeyNotFoundException when no token is cached, which skips the
                         // logout and the invalidation.
-                        var res = await BlobCache.Secure.GetObject<AccessTokenModel>(authService.CacheKeyAccessToken).GetAwaiter();
-                        var accessToken = res;
+                        var accessToken = await BlobCache.Secure.GetObject<AccessTokenModel>(authService.CacheKeyAccessToken).GetAwaiter();
 
                         await authService.Logout(false).ConfigureAwait(false);
 
