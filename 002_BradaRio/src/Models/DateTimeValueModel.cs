@@ -28,15 +28,13 @@ namespace BradaRio.Models
             // Integer division truncates toward zero, so points before startTime share bucket 0
             // with the first window. Output order follows first appearance in the input, not
             // bucket order.
-            var headList = points
+            return points
                 .GroupBy(ms => (int)((ms.Time - startTime).TotalHours / intervalInHours))
                 .Select(grouping => new DateTimeValue
                 {
                     Time = startTime.AddHours(grouping.Key * intervalInHours + intervalInHours / 2),
                     Value = aggregateMethod(grouping)
                 }).ToList();
-
-            return headList;
         }
     }
 }
