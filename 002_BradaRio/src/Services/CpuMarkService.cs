@@ -38,11 +38,9 @@ namespace BradaRio.Services
             // mark is known.
             Task.Run(async () =>
             {
-                var history = await _keyValueStore.GetOrCreateObject(CpuMarkHistoryKey, () => new List<long>()).ConfigureAwait(false);
-                _cpuMarkHistory = history;
+                _cpuMarkHistory = await _keyValueStore.GetOrCreateObject(CpuMarkHistoryKey, () => new List<long>()).ConfigureAwait(false);
 
-                var lastModified = await _keyValueStore.GetOrCreateObject(CpuMarkLastCheckKey, () => (DateTimeOffset?)null).ConfigureAwait(false);
-                _lastCheck = lastModified;
+                _lastCheck = await _keyValueStore.GetOrCreateObject(CpuMarkLastCheckKey, () => (DateTimeOffset?)null).ConfigureAwait(false);
 
                 CalculateMark();
                 _isLoadedTcs.SetResult(true);
