@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Text;
 using Acr.UserDialogs;
+using BradaRio.Core;
 using BradaRio.Translations;
 
 namespace BradaRio.Utilities
@@ -27,7 +28,7 @@ namespace BradaRio.Utilities
 			dlgs.Toast(new ToastConfig($"{Translations.Translations.Succeeded}: {message}")
 			{
 				Duration = TimeSpan.FromSeconds(1),
-				BackgroundColor = Color.FromArgb(255, Color.FromArgb(0x239945)),
+				BackgroundColor = Color.FromArgb(255, Color.FromArgb(Constants.ColorBradarioGreenHex)),
 				MessageTextColor = Color.Black,
 			});
 		}
