@@ -314,13 +314,13 @@ namespace BradaRio.BackgroundServices
 
                 // Sends the image in 200-byte blocks; a 1000-byte image goes out at offsets 0,
                 // 200, 400, 600 and 800.
-                for (uint offset = 0; offset < firmware.Length; offset += 200)
+                for (uint offset = 0; offset < firmware.Length; offset += SetOtapDataLongRequest.MaxDataLength)
                 {
                     this.Log().Info($"Uploading firmware {(int)((offset / (double)firmware.Length) * 100)}%");
                     await _wibConnection.SendRequest<SetOtapDataLongResponse>(new SetOtapDataLongRequest()
                     {
                         Offset = offset,
-                        Data = firmware.Skip((int)offset).Take(200).ToArray()
+                        Data = firmware.Skip((int)offset).Take(SetOtapDataLongRequest.MaxDataLength).ToArray()
                     }, 5000).ConfigureAwait(false);
 
                     intent = new Intent(FirmwareUpdateProgress);
