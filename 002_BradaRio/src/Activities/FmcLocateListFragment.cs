@@ -206,8 +206,7 @@ namespace BradaRio.Activities
 
             public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
             {
-                FindMyCowRowView v = new FindMyCowRowView(parent.Context);
-                return new LocateListViewHolder(_parent, v);
+                return new LocateListViewHolder(_parent, new FindMyCowRowView(parent.Context));
             }
 
             public override long GetItemId(int position)
@@ -365,7 +364,7 @@ namespace BradaRio.Activities
 
                 view.Events().Click.Subscribe(args =>
                                               {
-                                                  // #411: Defensive null check
+                                                  // Defensive null check
                                                   if (ViewModel?.Device?.Animal == null) return;
 
                                                   Bundle data = new Bundle();

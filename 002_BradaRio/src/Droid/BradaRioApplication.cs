@@ -130,8 +130,8 @@ namespace BradaRio.Droid
             {
                 // The version code is stored only after the token was sent successfully, recording
                 // which build last registered.
-                var message = PackageManager.GetPackageInfo(PackageName, PackageInfoFlags.Activities);
-                var versionCode = message.VersionCode;
+                var packageInfo = PackageManager.GetPackageInfo(PackageName, PackageInfoFlags.Activities);
+                var versionCode = packageInfo.VersionCode;
                 var keyValue = Locator.Current.GetService<IKeyValueStoreService>();
                 try
                 {
@@ -139,7 +139,7 @@ namespace BradaRio.Droid
                         .GetToken();
 
                     // The token is converted to a string through Java.Lang.Object.
-                    await UpdateFirebaseTokenInternal((token as Java.Lang.Object).ToString()).ConfigureAwait(false);
+                    await UpdateFirebaseTokenInternal(token.ToString()).ConfigureAwait(false);
 
                     await keyValue.InsertAsync("PackageVersionCodeForFirebaseToken", versionCode).ConfigureAwait(false);
                 }

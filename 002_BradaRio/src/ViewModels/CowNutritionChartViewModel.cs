@@ -65,7 +65,7 @@ namespace BradaRio.ViewModels
             FetchChart.ThrownExceptions.Subscribe(HandleFetchException);
             var chartData = Observable.Merge(LoadChart, FetchChart).ObserveOn(RxApp.MainThreadScheduler);
             chartData.Subscribe(UpdateViewModel);
-            chartData.Subscribe(UpdateViewModelD);
+            chartData.Subscribe(UpdateExplanationText);
 
             this.WhenAnyValue(x => x.Animal).Where(x => x != null).Select(_ => Unit.Default).InvokeCommand(LoadChart);
             this.WhenAnyValue(x => x.CowNutrition).Where(x => x != null).Subscribe(UpdateDashboardModel);
@@ -85,10 +85,10 @@ namespace BradaRio.ViewModels
             // Requests a window from 30 days before today's midnight up to today's midnight,
             // formatted with the invariant culture so the server sees the same date text on every
             // device locale.
-            CowNutritionPageModel _CowNutrition = await apiService.GetAnimalNutrition(Animal.Id
+            CowNutritionPageModel cowNutrition = await apiService.GetAnimalNutrition(Animal.Id
                 , DateTime.Now.Date.AddDays(-30).ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture)
                 , DateTime.Now.Date.ToString(Translations.Translations.DateTimeFormat_ServerDateTime, CultureInfo.InvariantCulture));
-            return _CowNutrition;
+            return cowNutrition;
         }
 
         async Task<CowNutritionPageModel> LoadCowNutritionChart(CancellationToken _)
@@ -105,16 +105,14 @@ namespace BradaRio.ViewModels
 
             // Serves the cached object while it is unexpired; only on a miss does it call the API,
             // and the result is stored under the same key and expiry.
-            var r = await BlobCache.LocalMachine.GetOrFetchObject(CacheKey, async () =>
+            return await BlobCache.LocalMachine.GetOrFetchObject(CacheKey, async () =>
             {
                 this.Log().Info("cow-nutrition chart cache miss, fetch from API");
 
-                CowNutritionPageModel _CowNutrition = await GetChartData();
+                CowNutritionPageModel cowNutrition = await GetChartData();
 
-                return _CowNutrition;
+                return cowNutrition;
             }, _cachingDuration);
-
-            return r;
         }
 
         void HandleException(Exception exception)
@@ -138,9 +136,9 @@ namespace BradaRio.ViewModels
             await FetchEvents.Execute();
 
             var apiService = Locator.Current.GetService<IBradaRioApiServiceFactory>();
-            var _CowNutrition = await GetChartData();
+            var cowNutrition = await GetChartData();
 
-            return _CowNutrition;
+            return cowNutrition;
         }
 
         void OnChartDataFetched(CowNutritionPageModel model)
@@ -158,7 +156,7 @@ namespace BradaRio.ViewModels
 
         void UpdateViewModel(CowNutritionPageModel x) => CowNutrition = x;
 
-        void UpdateViewModelD(CowNutritionPageModel a)
+        void UpdateExplanationText(CowNutritionPageModel a)
         {
             ExplanationText = Translations.Translations.DemoExplanationCowNutrition;
         }

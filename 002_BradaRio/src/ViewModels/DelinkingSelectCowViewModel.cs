@@ -49,8 +49,7 @@ namespace BradaRio.ViewModels
 
             var settings = Locator.Current.GetService<SettingsService>();
 
-            var defaultSetting = settings.GetSetting<bool>("SettingShowAnimalName", false);
-            ShowAnimalName = defaultSetting;
+            ShowAnimalName = settings.GetSetting<bool>("SettingShowAnimalName", false);
 
             _linkedAnimalsSourceList = new SourceCache<LinkedAnimalModel, long>(c => c.Id);
             _linkedAnimalsSourceList.Connect()
@@ -71,7 +70,9 @@ namespace BradaRio.ViewModels
             // second after construction.
             this.WhenAnyValue(x => x.SearchTerm)
                 .Throttle(TimeSpan.FromSeconds(1), RxApp.MainThreadScheduler)
-                .InvokeCommand(SearchCommand);
+                .Select(term => SearchCommand.Execute(term).Catch(Observable.Empty<LinkedAnimalsPageModel>()))
+                .Switch()
+                .Subscribe();
 
             // Setup title property bound to totalresults
             this.WhenAnyValue(x => x.TotalResults)
