@@ -137,6 +137,18 @@ namespace BradaRio.Tests
                 // Only the reasons picked in the filter are listed.
                 model.SelectedReasonsSourceList.Add("Hoof trimming");
                 Assert.Equal(new[] { "00158D0000000912" }, model.SortedPingingSensorsList.Select(s => s.IeeeAddress));
+
+                // A sensor whose command is gone leaves the list and no longer follows the device cache.
+                Database.Connection.InsertOrReplace(new DeviceModel { MacAddress = "00158D0000000912" });
+                model.AnimalDataCache.Refresh();
+                var dropped = shown.Single(s => s.IeeeAddress == "00158D0000000912");
+                var device = dropped.Device;
+                Assert.NotNull(device);
+                Database.Connection.Delete<FmcCommandDatabaseModel>(912);
+                await model.ReloadCommandsCommand.Execute();
+                Assert.Empty(model.SortedPingingSensorsList);
+                model.AnimalDataCache.Refresh();
+                Assert.Same(device, dropped.Device);
             }
             finally
             {
@@ -229,9 +241,10 @@ namespace BradaRio.Tests
         public void NewCommandsAreSentForTheChosenCowsAndListed()
         {
             Locate();
-            Device.Do("tap Select cows to add", "Next cow");
+            // The prompt shows while no cow is chosen and goes once one is.
+            Assert.Contains("clearViewInput\nSelect cows to add\n", Device.Do("tap Select cows to add", "Next cow"));
             Device.Do("type text 108", "108 (Dry pen)");
-            Device.Do("tap 108 (Dry pen)", "locateListDelete");
+            Assert.DoesNotContain("Select cows to add", Device.Do("tap 108 (Dry pen)", "locateListDelete"));
             Device.Do("tap Next cow", "Duration in hours (1 - 12)");
             // Back from the send page, the selection page searches and goes on again.
             Device.Do("back", "locateListDelete");

@@ -10,6 +10,25 @@ namespace BradaRio.Tests
 {
     public class SerialProtocolTests
     {
+        [ParsableClass]
+        public class OptionalRolesMessage
+        {
+            [Field(0)]
+            public byte Count { get; set; }
+
+            [Field(1, Optional = true, FieldLengthType = FieldLengthType.FixedLength, FieldLength = 2)]
+            public DeviceRole[] Roles { get; set; }
+        }
+
+        [Fact]
+        public void AnOptionalFixedArrayOfEnumsIsReadWhenItsBytesAreThereAndSkippedWhenNot()
+        {
+            var parser = new GenericParser(new[] { typeof(OptionalRolesMessage).Assembly });
+            Assert.Equal(new[] { DeviceRole.Router, DeviceRole.Locator },
+                parser.ParseObject<OptionalRolesMessage>(new DeSerializationStream(new byte[] { 2, 2, 3 })).Roles);
+            Assert.Null(parser.ParseObject<OptionalRolesMessage>(new DeSerializationStream(new byte[] { 0 })).Roles);
+        }
+
         [Fact]
         public async Task LocatorConfigurationRequestCrossesTheLinkIntact()
         {

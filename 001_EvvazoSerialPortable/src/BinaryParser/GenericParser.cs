@@ -483,9 +483,12 @@ namespace Evvazo.Serial.Portable.BinaryParser
             {
                 _logger.Debug(level, string.Format("{0}[{1}]:", property.Name, field.FieldLength));
                 // An optional fixed array is skipped, left null, when too few bytes remain for all
-                // its elements. Marshal.SizeOf gives each element's size; for example, 4 Int32
-                // elements need 16 bytes. Nothing is consumed in that case.
-                if (field.Optional && stream.BytesLeft < (field.FieldLength)*Marshal.SizeOf(elementType))
+                // its elements. Marshal.SizeOf gives a value element's size (an enum's is its
+                // underlying type's); for example, 4 Int32 elements need 16 bytes. A parsable class
+                // element counts as at least one byte. Nothing is consumed in that case.
+                var elementSize = elementType.GetTypeInfo().IsEnum ? Marshal.SizeOf(Enum.GetUnderlyingType(elementType))
+                    : elementType.GetTypeInfo().IsValueType ? Marshal.SizeOf(elementType) : 1;
+                if (field.Optional && stream.BytesLeft < (field.FieldLength)*elementSize)
                 {
                     return null;
                 }

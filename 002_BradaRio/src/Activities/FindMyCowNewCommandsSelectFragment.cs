@@ -157,10 +157,10 @@ namespace BradaRio.Activities
                 var placeHolder = Layout.FindViewById<TextView>(Resource.Id.placeholder);
                 placeHolder.Text = Translations.Translations.SelectCowsToAdd;
 
-                // The placeholder is shown while the selection has entries and hidden when it is
-                // empty, following the shown condition.
-                this.WhenAnyValue(fragment => fragment.ViewModel.SelectedAnimals)
-                    .Select(list => list.Any())
+                // The placeholder is shown while the selection is empty and hidden once it has
+                // entries; the count follows each change of the selection.
+                this.WhenAnyValue(fragment => fragment.ViewModel.SelectedAnimals.Count)
+                    .Select(count => count == 0)
                     .Subscribe(b => { placeHolder.Visibility = b ? ViewStates.Visible : ViewStates.Invisible; })
                     .DisposeWith(_viewDisposables);
 

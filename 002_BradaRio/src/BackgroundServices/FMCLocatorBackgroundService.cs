@@ -334,6 +334,12 @@ namespace BradaRio.BackgroundServices
 
                 var verifyResponse = await _wibConnection.SendRequest<VerifyOtapDataResponse>(new VerifyOtapDataRequest(), 5000).ConfigureAwait(false);
                 this.Log().Info($"Verification status was: {verifyResponse.Status}");
+                // Any status but 0 is a failed verification: the stick is not reset into the
+                // image, and the update ends as failed.
+                if (verifyResponse.Status != 0)
+                {
+                    throw new InvalidOperationException($"Firmware verification failed with status {verifyResponse.Status}");
+                }
 
                 await _wibConnection.SendMessage(new ResetRequest()).ConfigureAwait(false);
                 this.Log().Info("Waiting for reboot");

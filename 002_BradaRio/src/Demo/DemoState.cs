@@ -26,11 +26,10 @@ namespace BradaRio.Demo
             {
                 if(_demoMode != value)
                 {
-                    // Handlers run before the new value is stored, so reading DemoMode inside them
-                    // still returns the old value.
-                    OnDemoModeChanged?.Invoke(null, EventArgs.Empty);
                     _demoMode = value;
                     _settingsService.SetSetting("DemoMode", _demoMode.Value);
+                    // Handlers run after the new value is stored, so they read the new DemoMode.
+                    OnDemoModeChanged?.Invoke(null, EventArgs.Empty);
                 }
             }
         }

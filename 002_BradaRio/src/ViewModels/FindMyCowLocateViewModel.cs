@@ -110,12 +110,13 @@ namespace BradaRio.ViewModels
                         }
                     }
 
-                    // Any sensor whose MAC is no longer among the returned commands is dropped. An
-                    // empty result therefore clears the whole list.
+                    // Any sensor whose MAC is no longer among the returned commands is dropped and
+                    // detached from the cache. An empty result therefore clears the whole list.
                     var macAddressesInCommands = commands.Select(x => x.MacAddress).ToList();
                     var toRemove = AvailableSensors.Items.Where(x => !macAddressesInCommands.Contains(x.IeeeAddress)).ToList();
                     this.Log().Info("Removing {0} commands from fmc list", toRemove.Count);
                     AvailableSensors.Remove(toRemove);
+                    foreach (var removed in toRemove) removed.Dispose();
                 }
 
                 NoSyncingWarning = false;

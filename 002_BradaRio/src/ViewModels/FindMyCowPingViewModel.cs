@@ -17,9 +17,10 @@ using Splat;
 
 namespace BradaRio.ViewModels
 {
-    public class FindMyCowPingViewModel : INotifyPropertyChanged
+    public class FindMyCowPingViewModel : INotifyPropertyChanged, IDisposable
     {
         private readonly SourceCache<FmcCommandActionLogModel, int> _commandsSourceList;
+        private IDisposable _deviceSubscription;
         private bool _wasFoundBefore = false;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -402,8 +403,8 @@ namespace BradaRio.ViewModels
             if (animalDataCache != null)
             {
                 // The device is looked up again whenever the address changes or the cache
-                // refreshes.
-                Observable.Merge(
+                // refreshes, until Dispose detaches this model from the cache.
+                _deviceSubscription = Observable.Merge(
                         WhenPropertyChanged.Where(propertyName =>
                                                           propertyName == nameof(IeeeAddress))
                                            .Select(_ => Unit.Default),
@@ -721,6 +722,11 @@ namespace BradaRio.ViewModels
         {
             // Force name change
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Name)));
+        }
+
+        public void Dispose()
+        {
+            _deviceSubscription?.Dispose();
         }
     }
 }
