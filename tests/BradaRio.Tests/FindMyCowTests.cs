@@ -172,19 +172,23 @@ namespace BradaRio.Tests
 
         Device Device => _fixture.Device;
 
-        /// <summary>The Find My Cow screen of Greenfield Dairy (signed in as the farmer), from wherever the phone is.</summary>
-        string Locate()
+        /// <summary>The Find My Cow screen of Greenfield Dairy (signed in as the farmer), from wherever the phone is;
+        /// unplugged, the locator is pulled out before the screen opens, so no connection to it is still being made.</summary>
+        string Locate(bool unplugged = false)
         {
             Device.Greenfield();
+            if (unplugged)
+            {
+                Device.Send("usb detach");
+            }
             Device.Do("menu", "Find My Cow");
-            return Device.Do("tap Find My Cow", "Hoof trimming");
+            return Device.Do("tap Find My Cow", unplugged ? "Please connect your locator" : "Hoof trimming");
         }
 
         /// <summary>The Find My Cow screen with the locator plugged in (again), allowed and connected.</summary>
         string Connected()
         {
-            Locate();
-            Device.Send("usb detach");
+            Locate(true);
             Device.Do("usb attach", "Allow BradaRio to access Locator?");
             return Device.Do("answer OK", "Reload", "Please connect your locator");
         }
@@ -226,8 +230,7 @@ namespace BradaRio.Tests
         [Fact]
         public void TheConnectScreenAsksForUsbAccessAndSaysWhenItIsRefused()
         {
-            Locate();
-            Device.Do("usb detach", "Please connect your locator");
+            Locate(true);
             Device.Do("tap Please connect your locator", "(Please connect your locator)");
             Device.Do("usb attach", "(Continue)");
             Device.Do("tap Continue", "Allow BradaRio to access Locator?");
